@@ -1,0 +1,505 @@
+using System;
+using System.Collections.Generic;
+using System.Collections;
+using System.Linq;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Data;
+using System.Drawing;
+using System.Web;
+using System.Web.SessionState;
+using System.Data.SqlClient;
+using System.Configuration;
+using DravanoDataAccess;
+
+public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
+{
+    protected void Save()
+    {
+        try
+        {
+            string strdate = String.Empty;
+            int colno = 0;
+            string strsec = string.Empty;
+            string secParam = string.Empty;
+            int noh = 0;
+            int schorder = 0;
+            string strday = string.Empty;
+            string strqa1 = string.Empty;
+            int nodays = 0;
+            string strqa2ins = string.Empty;
+            string attnew = string.Empty;
+            string frdate = string.Empty;
+            string strqa = string.Empty;
+            string strstdate = string.Empty;
+            string strord1 = string.Empty;
+            string day = string.Empty;
+            string strqa1ins = string.Empty;
+            string attquery = string.Empty;
+            string getTT = string.Empty;
+
+            string batch = ddlbatch.SelectedValue.ToString();
+            string strbranch = ddlbranch.SelectedValue.ToString();
+            string sem = ddlduration.SelectedItem.ToString();
+
+            DataSet ds = new DataSet();
+            bool remSubAndStafAllocForDiffCae = false;
+
+            string[] days = new string[7];
+            days[0] = "Sunday";
+            days[1] = "Monday";
+            days[2] = "Tuesday";
+            days[3] = "Wednesday";
+            days[4] = "Thursday";
+            days[5] = "Friday";
+            days[6] = "Saturday";
+
+
+            SqlConnection TimeTablecon = new SqlConnection(ConfigurationManager.AppSettings["DSN"]);
+
+            string smssetting = dacess.GetFunction("select value from Master_Settings where settings='Alternatesms'");
+
+            Dictionary<string, byte> dayOrder = getDayOrder();
+
+            if (SpdInfo.Sheets[0].RowCount > 0)
+            {
+                if (this.ddlsec.Items.Count == 0)
+                {
+                    strsec = string.Empty;
+                    secParam = string.Empty;
+                }
+                else
+                {
+                    strsec = " and sections='" + this.ddlsec.SelectedValue.ToString() + "'";
+                    secParam = " and sections=@sections";
+                }
+                string altClassFK = string.Empty;
+                string altClassFKSave = string.Empty;
+                if (ddlsec.Items.Count > 0)
+                {
+                    string secValue = Convert.ToString(ddlsec.SelectedItem.Text).Trim();
+                    if (!string.IsNullOrEmpty(secValue) && secValue.Trim().ToLower() != "all" && secValue.Trim().ToLower() != "-1")
+                    {
+                        altClassFK = " and ct.TT_sec='" + Convert.ToString(secValue).Trim() + "'";
+                        altClassFKSave = " and nct.TT_sec='" + Convert.ToString(secValue).Trim() + "'";
+                    }
+                }
+                int numOfSets = Convert.ToInt32(txtnoofalter.Text);
+                Hashtable getHashValues = new Hashtable();
+                colno = 1;
+                while (colno <= SpdInfo.Sheets[0].ColumnCount)
+                {
+                    strdate = this.SpdInfo.Sheets[0].ColumnHeader.Cells[0, colno - 1].Note;
+                    string[] sdate = strdate.Split(new char[]
+                    {
+                        '/'
+                    });
+                    frdate = sdate[1].ToString() + "/" + sdate[0].ToString() + "/" + sdate[2].ToString();
+                    DateTime str1 = Convert.ToDateTime(frdate.ToString());
+                    ConnectionEight.Open();
+                    PendingCommand = new SqlCommand("Select No_of_hrs_per_day,schorder,nodays from periodattndschedule where degree_code=@degree_code and semester = @semester", ConnectionEight);
+                    PendingCommand.Parameters.AddWithValue("@degree_code", ddlbranch.SelectedValue.ToString());
+                    PendingCommand.Parameters.AddWithValue("@semester", ddlduration.SelectedValue.ToString());
+                    SqlDataReader dr8;
+                    dr8 = PendingCommand.ExecuteReader();
+                    dr8.Read();
+                    if (dr8.HasRows == true)
+                    {
+                        if (dr8["No_of_hrs_per_day"].ToString() != "")
+                        {
+                            noh = Convert.ToInt32(dr8["No_of_hrs_per_day"]);
+                            schorder = Convert.ToInt32(dr8["schorder"]);
+                            nodays = Convert.ToInt32(dr8["nodays"]);
+                        }
+                    }
+                    MainConnection.Close();
+                    MainConnection.Open();
+                    cmd = new SqlCommand("select * from seminfo where degree_code=@degree_code and semester=@semester and batch_year=@batch_year ", MainConnection);
+                    cmd.Parameters.AddWithValue("@degree_code", ddlbranch.SelectedValue.ToString());
+                    cmd.Parameters.AddWithValue("@semester", ddlduration.SelectedValue.ToString());
+                    cmd.Parameters.AddWithValue("@batch_year", ddlbatch.Text.ToString());
+                    SqlDataReader dr;
+                    dr = cmd.ExecuteReader();
+                    dr.Read();
+                    if (dr.HasRows == true)
+                    {
+                        if (dr["start_date"].ToString() != "" && dr["start_date"].ToString() != "\0")
+                        {
+                            string[] splstardate = dr["start_date"].ToString().Split(' ');
+                            strstdate = splstardate[0].ToString();
+                            if (Convert.ToString(dr["starting_dayorder"]) != "")
+                            {
+                                this.start_dayorder = dr["starting_dayorder"].ToString();
+                            }
+                            else
+                            {
+                                this.start_dayorder = "1";
+                            }
+                        }
+                        else
+                        {
+                            this.norecordlbl.Visible = true;
+                            this.norecordlbl.Text = "Update semester Information";
+                            this.norecordlbl.ForeColor = Color.Red;
+                        }
+                    }
+                    else
+                    {
+                        this.norecordlbl.Visible = true;
+                        this.norecordlbl.Text = "Update semester Information";
+                        this.norecordlbl.ForeColor = Color.Red;
+                    }
+                    if (noh > 0)
+                    {
+                        if (schorder != 0)
+                        {
+                            strday = str1.ToString("ddd");
+                        }
+                        else
+                        {
+                            strord1 = this.SpdInfo.Sheets[0].ColumnHeader.Cells[1, colno].Note;
+                            string[] ordr = strord1.ToString().Split(new char[]
+                            {
+                                '/'
+                            });
+                            string strord = ordr[1] + '/' + ordr[0] + '/' + ordr[2];
+                            strday = dacess.findday(strord.ToString(), ddlbranch.SelectedValue.ToString(), ddlduration.SelectedValue.ToString(), ddlbatch.Text.ToString(), strstdate.ToString(), nodays.ToString(), this.start_dayorder.ToString());
+                        }
+                        getTT = dacess.GetFunction("select  top 1 ttname from Semester_Schedule where batch_year=" + ddlbatch.SelectedValue.ToString() + " and degree_code = " + ddlbranch.SelectedValue.ToString() + " and semester = " + ddlduration.SelectedValue.ToString() + " and FromDate <='" + frdate + "'" + strsec + " order by FromDate desc");
+
+                        getTT = dirAcc.selectScalarString("select top 1 ct.TT_name from TT_ClassTimetable ct, TT_ClassTimetableDet ctd,subject s,sub_sem ss,TT_Day_Dayorder do where ctd.TT_Day =do.TT_Day_DayorderPK and  s.subject_no = ctd.TT_subno and s.syll_code=ss.syll_code and s.subType_no = ss.subType_no and ct.TT_ClassPK = ctd.TT_ClassFk and ct.TT_colCode='" + Convert.ToString(Session["collegecode"]).Trim() + "' and ct.TT_degCode='" + Convert.ToString(ddlbranch.SelectedValue).Trim() + "' and ct.TT_batchyear='" + ddlbatch.SelectedValue + "' and ct.TT_sem='" + Convert.ToString(ddlduration.SelectedValue).Trim() + "' " + altClassFK + " and ct.TT_date=(select MAX(nct.TT_date) from TT_ClassTimetable nct where nct.TT_colCode='" + Convert.ToString(Session["collegecode"]).Trim() + "' and nct.TT_degCode='" + Convert.ToString(ddlbranch.SelectedValue).Trim() + "' and nct.TT_batchyear='" + ddlbatch.SelectedValue + "' and nct.TT_sem='" + Convert.ToString(ddlduration.SelectedValue).Trim() + "' " + altClassFKSave + " ) order by ct.TT_date desc");
+                        dirAcc.selectScalarString("select top 1 ct.TT_ClassPK from TT_ClassTimetable ct, TT_ClassTimetableDet ctd,subject s,sub_sem ss,TT_Day_Dayorder do where ctd.TT_Day =do.TT_Day_DayorderPK and  s.subject_no = ctd.TT_subno and s.syll_code=ss.syll_code and s.subType_no = ss.subType_no and ct.TT_ClassPK = ctd.TT_ClassFk and ct.TT_colCode='" + Convert.ToString(Session["collegecode"]).Trim() + "' and ct.TT_degCode='" + Convert.ToString(ddlbranch.SelectedValue).Trim() + "' and ct.TT_batchyear='" + ddlbatch.SelectedValue + "' and ct.TT_sem='" + Convert.ToString(ddlduration.SelectedValue).Trim() + "' " + altClassFK + " and ct.TT_date=(select MAX(nct.TT_date) from TT_ClassTimetable nct where nct.TT_colCode='" + Convert.ToString(Session["collegecode"]).Trim() + "' and nct.TT_degCode='" + Convert.ToString(ddlbranch.SelectedValue).Trim() + "' and nct.TT_batchyear='" + ddlbatch.SelectedValue + "' and nct.TT_sem='" + Convert.ToString(ddlduration.SelectedValue).Trim() + "' " + altClassFKSave + " ) order by ct.TT_date desc");
+
+                        if (getTT.Trim() != "" && getTT != null && getTT.Trim() != "0")
+                        {
+                            getTT = " and Timetablename='" + getTT + "'";
+                        }
+                        strqa = string.Empty;
+                        strqa = "select top 1 ";
+                        strqa1ins = string.Empty;
+                        for (int j = 1; j <= noh; j++)
+                        {
+                            strqa = strqa + strday + j.ToString() + ",";
+                            if (strqa1ins == "")
+                            {
+                                strqa1ins = strday + j.ToString();
+                            }
+                            else
+                            {
+                                strqa1ins = strqa1ins + "," + strday + j.ToString();
+                            }
+                        }
+                        ConnectionEight.Close();
+                        TimeTablecon.Close();
+                        TimeTablecon.Open();
+                        strqa1 = strqa + " degree_code , semester , batch_year,lastrec,sections,TTName,Fromdate from Alternate_schedule where batch_year=@batch_year and degree_code = @degree_code and semester = @semester and FromDate =@fromdate" + secParam + " order by FromDate";
+                        SqlCommand cmdqa1 = new SqlCommand(strqa1, TimeTablecon);
+                        cmdqa1.Parameters.AddWithValue("@batch_year", ddlbatch.SelectedValue.ToString());
+                        cmdqa1.Parameters.AddWithValue("@degree_code", ddlbranch.SelectedValue.ToString());
+                        cmdqa1.Parameters.AddWithValue("@semester", ddlduration.SelectedValue.ToString());
+                        cmdqa1.Parameters.AddWithValue("@fromdate", frdate);
+                        cmdqa1.Parameters.AddWithValue("@sections", ddlsec.SelectedValue.ToString());
+                        SqlDataReader drqa1 = cmdqa1.ExecuteReader();
+                        drqa1.Read();
+
+                        #region New Table Save
+                        string attvalues = string.Empty;
+                        string attnew1 = string.Empty;
+                        string strsecvalue = string.Empty;
+                        bool dsProceed = false;
+                        if (ddlsec.Text.ToString() != "" && ddlsec.Text.ToString() != "All")
+                        {
+                            strsecvalue = ddlsec.Text.ToString();
+                        }
+
+                        for (int newqueryIns = 1; newqueryIns <= numOfSets; newqueryIns++)
+                        {
+                            string strqa2 = strqa + " degree_code , semester , batch_year,lastrec,sections,TTName,Fromdate,No_of_Alter from tbl_alter_schedule_Details where batch_year=" + ddlbatch.SelectedValue.ToString() + " and degree_code = " + ddlbranch.SelectedValue.ToString() + " and semester = " + ddlduration.SelectedValue.ToString() + " and FromDate ='" + frdate + "'" + strsec + " and No_of_Alter='" + newqueryIns + "' order by FromDate";
+                            ds = dacess.select_method(strqa2, QueryParams, "Text");
+                            if (ds.Tables[0].Rows.Count > 0)
+                            {
+                                strqa2ins = "delete from tbl_alter_schedule_Details where batch_year=" + ddlbatch.SelectedValue.ToString() + " and degree_code = " + ddlbranch.SelectedValue.ToString() + " and semester = " + ddlduration.SelectedValue.ToString() + " and FromDate ='" + frdate + "'" + strsec + " and No_of_Alter='" + newqueryIns + "'";
+                                dacess.update_method_wo_parameter(strqa2ins, "Text");
+                            }
+                            string attqueryNew2 = string.Empty;
+                            string strqa2view = string.Empty;
+
+                            int curColumnAdd = (newqueryIns + colno) - 1;
+                            for (int i = 0; i < noh; i++)
+                            {
+                                string currentCellValue = this.SpdInfo.Sheets[0].Cells[i, curColumnAdd].Text;
+                                string currentCellTag = this.SpdInfo.Sheets[0].Cells[i, curColumnAdd].Note;
+                                string columnHeader = strday + Convert.ToInt32(i + 1);
+
+                                string strnotvalue = string.Empty;
+                                if (currentCellValue != "" && currentCellTag != "" && currentCellValue != "Sunday")
+                                {
+                                    if (!this.SpdInfo.Sheets[0].Cells[i, curColumnAdd].Locked)
+                                    {
+                                        if (!getHashValues.Contains(columnHeader))
+                                        {
+                                            if (!string.IsNullOrEmpty(Convert.ToString(this.SpdInfo.Sheets[0].Cells[i, curColumnAdd].Tag).Trim()) && this.SpdInfo.Sheets[0].Cells[i, curColumnAdd].Tag != null)
+                                            {
+                                                strnotvalue = "/" + this.SpdInfo.Sheets[0].Cells[i, curColumnAdd].Tag;
+                                            }
+                                            getHashValues.Add(columnHeader, currentCellTag + strnotvalue);
+                                        }
+                                        else
+                                        {
+                                            if (!string.IsNullOrEmpty(Convert.ToString(this.SpdInfo.Sheets[0].Cells[i, curColumnAdd].Tag).Trim()) && this.SpdInfo.Sheets[0].Cells[i, curColumnAdd].Tag != null)
+                                            {
+                                                strnotvalue = "/" + this.SpdInfo.Sheets[0].Cells[i, curColumnAdd].Tag;
+                                            }
+                                            getHashValues[columnHeader] = currentCellTag + strnotvalue;
+                                        }
+                                        if (strqa2view == "")
+                                        {
+                                            strqa2view = "'" + currentCellTag + "'";
+                                        }
+                                        else
+                                        {
+                                            strqa2view = strqa2view + ",'" + currentCellTag + "'";
+                                        }
+                                    }
+                                    else
+                                    {
+                                        if (strqa2view == "")
+                                        {
+                                            strqa2view = "''";
+                                        }
+                                        else
+                                        {
+                                            strqa2view = strqa2view + ",''";
+                                        }
+                                    }
+                                }
+                                else
+                                {
+                                    if (strqa2view == "")
+                                    {
+                                        strqa2view = "''";
+                                    }
+                                    else
+                                    {
+                                        strqa2view = strqa2view + ",''";
+                                    }
+
+                                }
+                            }
+                            if (strqa2view != "" && noh > 0)
+                            {
+                                attqueryNew2 = "insert into tbl_alter_schedule_Details(degree_code,semester,batch_year,fromdate,lastrec,sections,No_of_Alter," + strqa1ins + ") values(" + ddlbranch.SelectedValue.ToString() + "," + ddlduration.SelectedValue.ToString() + "," + ddlbatch.SelectedValue.ToString() + ",'" + frdate + "',0,'" + strsecvalue + "','" + newqueryIns + "'," + strqa2view + ")";
+                                dacess.update_method_wo_parameter(attqueryNew2, "Text");
+                            }
+                        }
+                        #endregion New Table Save
+
+                        if (drqa1.HasRows == true)
+                        {
+                            string delquery = string.Empty;
+                            TimeTablecon.Close();
+                            TimeTablecon.Open();
+                            delquery = "delete from Alternate_schedule where batch_year=@batch_year and degree_code = @degree_code and semester = @semester and FromDate =@fromdate" + secParam + "";
+                            SqlCommand cmddel = new SqlCommand(delquery, TimeTablecon);
+                            cmddel.Parameters.AddWithValue("@batch_year", ddlbatch.SelectedValue.ToString());
+                            cmddel.Parameters.AddWithValue("@degree_code", ddlbranch.SelectedValue.ToString());
+                            cmddel.Parameters.AddWithValue("@semester", ddlduration.SelectedValue.ToString());
+                            cmddel.Parameters.AddWithValue("@fromdate", frdate);
+                            cmddel.Parameters.AddWithValue("@sections", ddlsec.SelectedValue.ToString());
+                            SqlDataReader drdel = cmddel.ExecuteReader();
+                            drdel.Read();
+
+                        }
+
+                        string secName = string.Empty;
+                        string secCondition = string.Empty;
+                        if (strsecvalue != "")
+                        {
+                            secName = ddlsec.SelectedItem.ToString();
+                            secCondition = "and sections='" + secName + "'";
+                        }
+
+                        #region Subject & Staff Release
+                        for (int i = 0; i < noh; i++)
+                        {
+                            attnew = String.Empty;
+                            attnew1 = String.Empty;
+                            day = strday + Convert.ToInt32(i + 1);
+                            if (getHashValues.Contains(day))
+                            {
+                                attnew = GetCorrespondingKey(day, getHashValues).ToString();
+                                attnew1 = GetCorrespondingKey(day, getHashValues).ToString();
+                            }
+                            if (attnew != "" && attnew1 != "")
+                            {
+                                string strhour = String.Empty;
+                                try
+                                {
+                                    string[] sp;
+                                    string[] sp1;
+                                    string[] sp2;
+                                    string getclspan = String.Empty;
+                                    string insertTTCC_Hour = string.Empty;
+                                    char[] splitcal = { '/' };
+                                    sp = attnew1.Split(splitcal);
+                                    strhour = sp[0].ToString();
+                                    char[] splhr = { ';' };
+                                    sp1 = strhour.Split(splhr);
+                                    for (int week = 0; week <= sp1.GetUpperBound(0); week++)
+                                    {
+                                        char[] spstat = { '-' };
+                                        sp2 = sp1[week].Split(spstat);
+                                        char[] spstat2 = { '-' };
+                                        string[] opStaffSplit = sp1[week].Split(spstat2, StringSplitOptions.RemoveEmptyEntries);
+                                        //// To release the subject and staff allocation from TimeTable
+                                        if (sp.GetUpperBound(0) > 0)
+                                        {
+                                            remSubAndStafAllocForDiffCae = true;
+                                            getclspan = sp[1].ToString();
+                                            string[] sppp;
+                                            char[] hrspan = { ',' };
+                                            sppp = getclspan.Split(hrspan);
+                                            string subjno = string.Empty;
+                                            string periodspan = sppp[0].ToString();
+                                            int remSubAndStaff = int.Parse(sppp[1]) + 1;
+                                            if (week == 0)
+                                            {
+                                                subjno = "delete from subjectChooser_New where subject_no='" + sp2[0].ToString() + "' and semester='" + sem + "' and fromdate='" + frdate + "' and roll_no in( select roll_no from Registration where  batch_year='" + batch + "' and degree_code='" + strbranch + "' and semester='" + sem + "' " + secCondition + " and cc=0 and delflag=0 and exam_flag<>'debar' )";
+                                                dacess.update_method_wo_parameter(subjno, "Text");
+
+                                                string insquery = "delete from laballoc_new where  batch_year='" + batch + "' and degree_code='" + strbranch + "' and semester='" + sem + "' " + secCondition + " and day_value='" + strday + "' and hour_value='" + remSubAndStaff + "' and fdate='" + frdate + "'";
+                                                dacess.update_method_wo_parameter(insquery, "Text");
+                                            }
+                                            subjno = "select distinct s.subtype_no,s.Batch,r.roll_no from Registration r ,subjectChooser s where r.Roll_No=s.roll_no and r.Current_Semester=s.semester and r.CC=0 and r.DelFlag=0 and r.Exam_Flag<>'Debar' and s.subject_no='" + sp2[0].ToString() + "' and batch_year='" + batch + "' and r.degree_code='" + strbranch + "' and s.semester='" + sem + "' " + secCondition + "";
+                                            ds = dacess.select_method_wo_parameter(subjno, "Text");
+                                            if (ds.Tables[0].Rows.Count > 0)
+                                            {
+                                                subjno = "insert into subjectChooser_New (semester,roll_no,subject_no,subtype_no,Batch,fromdate,todate) ";
+                                                subjno += "(select s.semester,s.roll_no,s.subject_no,s.subtype_no,s.Batch,'" + frdate + "' as fromdate ,'" + frdate + "' as todate from Registration r ,subjectChooser s where r.Roll_No=s.roll_no and r.Current_Semester=s.semester and r.CC=0 and r.DelFlag=0 and r.Exam_Flag<>'Debar' and s.subject_no='" + sp2[0].ToString() + "' and batch_year='" + batch + "' and r.degree_code='" + strbranch + "' and s.semester='" + sem + "' " + secCondition + ")";
+                                                dacess.update_method_wo_parameter(subjno, "Text");
+                                            }
+
+                                            subjno = "select distinct Stu_Batch,Day_Value,Hour_Value from laballoc where batch_year='" + batch + "' and degree_code='" + strbranch + "' and semester='" + sem + "' " + secCondition + " and day_value='" + periodspan + "' and hour_value='" + remSubAndStaff + "' and subject_no='" + sp2[0].ToString() + "' " + getTT + "";
+                                            ds = dacess.select_method_wo_parameter(subjno, "Text");
+                                            for (int z = 0; z < ds.Tables[0].Rows.Count; z++)
+                                            {
+                                                string Batch = ds.Tables[0].Rows[z]["Stu_Batch"].ToString();
+                                                string Day_Value = ds.Tables[0].Rows[z]["Day_Value"].ToString();
+                                                string Hour_Value = ds.Tables[0].Rows[z]["Day_Value"].ToString();
+                                                subjno = "insert into laballoc_new (Batch_Year,Degree_Code,Semester,Sections,Subject_No,Stu_Batch,Day_Value,Hour_Value,fdate,tdate) ";
+                                                subjno = subjno + "values('" + batch + "','" + strbranch + "','" + sem + "','" + secName + "','" + sp2[0].ToString() + "','" + Batch + "','" + strday + "','" + remSubAndStaff + "','" + frdate + "','" + frdate + "')";
+                                                dacess.update_method_wo_parameter(subjno, "Text");
+                                            }
+                                        }
+                                        else
+                                        {
+
+                                            int schClVal = i + 1;
+
+
+                                            string subjno = "delete from subjectChooser_New where subject_no='" + sp2[0].ToString() + "' and semester='" + sem + "' and fromdate='" + frdate + "' and roll_no in( select roll_no from Registration where  batch_year='" + batch + "' and degree_code='" + strbranch + "' and semester='" + sem + "' " + secCondition + " and cc=0 and delflag=0 and exam_flag<>'debar' )";
+                                            dacess.update_method_wo_parameter(subjno, "Text");
+
+                                            string insquery = "delete from laballoc_new where  batch_year='" + batch + "' and degree_code='" + strbranch + "' and semester='" + sem + "' " + secCondition + " and day_value='" + strday + "' and hour_value='" + schClVal + "' and fdate='" + frdate + "'";
+                                            dacess.update_method_wo_parameter(insquery, "Text");
+
+                                            subjno = "select distinct s.subtype_no,s.Batch,r.roll_no from Registration r ,subjectChooser s where r.Roll_No=s.roll_no and r.Current_Semester=s.semester and r.CC=0 and r.DelFlag=0 and r.Exam_Flag<>'Debar' and s.subject_no='" + sp2[0].ToString() + "' and batch_year='" + batch + "' and r.degree_code='" + strbranch + "' and s.semester='" + sem + "' " + secCondition + "";
+                                            ds = dacess.select_method_wo_parameter(subjno, "Text");
+                                            if (ds.Tables.Count > 0)
+                                            {
+                                                if (ds.Tables[0].Rows.Count > 0)
+                                                {
+                                                    subjno = "insert into subjectChooser_New (semester,roll_no,subject_no,subtype_no,Batch,fromdate,todate) ";
+                                                    subjno += "(select s.semester,s.roll_no,s.subject_no,s.subtype_no,s.Batch,'" + frdate + "' as fromdate ,'" + frdate + "' as todate from Registration r ,subjectChooser s where r.Roll_No=s.roll_no and r.Current_Semester=s.semester and r.CC=0 and r.DelFlag=0 and r.Exam_Flag<>'Debar' and s.subject_no='" + sp2[0].ToString() + "' and batch_year='" + batch + "' and r.degree_code='" + strbranch + "' and s.semester='" + sem + "' " + secCondition + ")";
+                                                    dacess.update_method_wo_parameter(subjno, "Text");
+                                                    remSubAndStafAllocForDiffCae = true;
+                                                }
+                                            }
+                                        }
+
+                                        string currentSave = days[Convert.ToInt32(GetWeakDay(strday))];
+                                        string currentDayOrder = dayOrder[currentSave].ToString();
+
+                                        string classFk = Convert.ToString(this.SpdInfo.Sheets[0].Cells[i, colno - 1].Tag).Trim();
+
+                                        insertTTCC_Hour = " delete from TT_AlterTimetableDet where TT_Hour ='" + (i + 1) + "' and TT_Day='" + currentDayOrder + "' and  TT_AlterDate='" + frdate + "' and TT_ClassFk='" + classFk + "'";
+                                        dirAcc.insertData(insertTTCC_Hour);
+                                        if (opStaffSplit.Length > 2)
+                                        {
+                                            for (int w = 1; w < opStaffSplit.Length - 1; w++)
+                                            {
+                                                string staffcode = opStaffSplit[w];
+                                                string altcmd = " if exists ( select TT_AlterDetPK from TT_AlterTimetableDet where TT_Hour ='" + (i + 1) + "' and TT_Day='" + currentDayOrder + "' and TT_ClassFK='" + classFk + "' and TT_subno='" + opStaffSplit[0] + "' and TT_staffcode='" + staffcode + "' and TT_AlterDate='" + frdate + "') update TT_AlterTimetableDet  set TT_subno='" + opStaffSplit[0] + "',TT_staffcode='" + staffcode + "'  where TT_Hour ='" + (i + 1) + "' and TT_Day='" + currentDayOrder + "' and TT_ClassFK='" + classFk + "'  and TT_subno='" + opStaffSplit[0] + "' and TT_staffcode='" + staffcode + "' and TT_AlterDate='" + frdate + "' else insert into TT_AlterTimetableDet (TT_Hour,TT_Day,TT_ClassFK,TT_subno,TT_staffcode,TT_Room,TT_AlterDate) values ('" + (i + 1) + "','" + currentDayOrder + "','" + classFk + "','" + opStaffSplit[0] + "','" + staffcode + "','0','" + frdate + "') ";
+                                                dirAcc.updateData(altcmd);
+                                            }
+                                        }
+                                    }
+                                }
+                                catch (Exception)
+                                {
+                                }
+
+                                if (attvalues == "")
+                                {
+                                    attvalues = "'" + strhour + "'";
+                                    dsProceed = true;
+                                }
+                                else
+                                {
+                                    attvalues = attvalues + ",'" + strhour + "'";
+                                    dsProceed = true;
+                                }
+                                if (smssetting.Trim() != "" && smssetting != null && smssetting.Trim() != "0")
+                                {
+                                    sendsms(day.ToString(), ddlbatch.SelectedValue.ToString(), ddlbranch.SelectedValue.ToString(), ddlduration.SelectedValue.ToString(), strsecvalue, frdate, strhour);
+                                }
+                            }
+                            else
+                            {
+                                if (attvalues == "")
+                                {
+                                    attvalues = "''";
+                                }
+                                else
+                                {
+                                    attvalues = attvalues + ",''";
+                                }
+                            }
+                        }
+                        #endregion Subject & Staff Release
+
+                        #region Release All Sets From This Date For Highlighted Subject And Staff
+
+                        if (!remSubAndStafAllocForDiffCae)
+                        {
+                            attquery = "delete from subjectChooser_New where semester='" + sem + "' and fromdate='" + frdate + "'  and roll_no in(Select roll_no from registration where batch_year='" + batch + "' and degree_code='" + strbranch + "' and semester='" + sem + "' " + secCondition + " and cc=0 and delflag=0 and exam_flag<>'debar'  )";
+                            dacess.update_method_wo_parameter(attquery, "Text");
+                        }
+                        if (attvalues != "")
+                        {
+                            if (dsProceed)
+                            {
+                                strqa2ins = "insert into Alternate_schedule(degree_code,semester,batch_year,fromdate,lastrec,sections," + strqa1ins + ") values(" + ddlbranch.SelectedValue.ToString() + "," + ddlduration.SelectedValue.ToString() + "," + ddlbatch.SelectedValue.ToString() + ",'" + frdate + "',0,'" + strsecvalue + "'," + attvalues + ")";
+                                ConnectionOne.Close();
+                                ConnectionOne.Open();
+                                SqlCommand cmdins2 = new SqlCommand(strqa2ins, ConnectionOne);
+                                SqlDataReader drins2 = cmdins2.ExecuteReader();
+                                drins2.Read();
+                                btnsave.Enabled = false;
+                                ScriptManager.RegisterStartupScript(this, typeof(Page), this.UniqueID, "alert('Saved successfully')", true);
+                            }
+                        }
+                        #endregion Release All Sets From This Date For Highlighted Subject And Staff
+
+                    }
+                    colno = colno + numOfSets + 1;
+                }
+                this.batchbtn.Visible = true;
+            }
+        }
+        catch
+        {
+        }
+
+    }
+}

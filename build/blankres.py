@@ -1,5 +1,5 @@
 #!/usr/bin/env python3
-"""Writes a Win32 .res file holding one resource of type 101 (id 1) made of blank bytes (spaces).
+"""Writes a Win32 .res file holding one resource of type 101 (id 101, the id Mono looks up) made of blank bytes (spaces).
 Usage: blankres.py OUT SIZE"""
 import struct, sys
 
@@ -10,4 +10,4 @@ def entry(data, rtype, rname, flags):
 
 out, size = sys.argv[1], int(sys.argv[2])
 with open(out, 'wb') as f:
-    f.write(entry(b'', 0, 0, 0) + entry(b' ' * size, 101, 1, 0x30))
+    f.write(entry(b'', 0, 0, 0) + entry(b" " * size, 101, 101, 0x30))

@@ -310,7 +310,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
 
                         // A new client is created for each recipient. Port 587 with EnableSsl uses
                         // STARTTLS, and the college's stored account is the login.
-                        SmtpClient SMTPServer = new SmtpClient("smtp.gmail.com", 587);
+                        SmtpClient SMTPServer = new SmtpClient(System.Configuration.ConfigurationManager.AppSettings["SmtpHost"], 587);
                         MailMessage mailMsg = new MailMessage();
 
                         MailAddress mfrom = new MailAddress(SenderID1);
@@ -360,7 +360,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                         // the substitute.
                         strmsg1 = " your schedule Alterde on " + dtstr + " period-" + period + " Batch Year " + batch + "-" + degree + "-Sem " + sem + " " + hs + " Subject-" + TA_sub + " altered from staff name-" + tstaffcode;
 
-                        SmtpClient SMTPServer = new SmtpClient("smtp.gmail.com", 587);
+                        SmtpClient SMTPServer = new SmtpClient(System.Configuration.ConfigurationManager.AppSettings["SmtpHost"], 587);
                         MailMessage mailMsg = new MailMessage();
 
                         MailAddress mfrom = new MailAddress(SenderID1);

@@ -1,1 +1,0 @@
-public class DAccess2{} namespace DravanoDataAccess{ public class DravanoDirectAccess{} } public class usercontrols_newprintmaster_ascx : System.Web.UI.UserControl {} // placeholder: replaced by the real classes

@@ -2,7 +2,7 @@
 // a grid WebControl with only the members the site calls. It keeps its whole model in control state
 // across postbacks and renders it as <table id="{ClientID}">. Client protocol: a click on a plain cell
 // posts __doPostBack('{UniqueID}','CellClick,{row},{col}') (with the sheet's AutoPostBack off it only
-// stores "row,col" in the hidden field {UniqueID}$active and the events come with the next postback);
+// stores "row,col" in the hidden field named {UniqueID} and the events come with the next postback);
 // a button cell posts 'ButtonCommand,{row},{col}'; a combo cell is <select name="{UniqueID}$c{row}_{col}">
 // (with AutoPostBack its change posts 'Changed,{row},{col}') whose posted choice SaveChanges() applies.
 using System;
@@ -49,7 +49,6 @@ namespace FarPoint.Web.Spread
         {
             base.OnInit(e);
             Page.RegisterRequiresControlState(this);
-            Page.RegisterRequiresPostBack(this);
         }
 
         protected override object SaveControlState()
@@ -78,7 +77,7 @@ namespace FarPoint.Web.Spread
                     sheet.DataCell(row, column).posted = postCollection[key];
                 }
             }
-            marked = postCollection[UniqueID + "$active"];
+            marked = postCollection[UniqueID];
             return !string.IsNullOrEmpty(marked);
         }
 
@@ -127,7 +126,7 @@ namespace FarPoint.Web.Spread
             ControlStyle.AddAttributesToRender(writer, this);
             writer.AddStyleAttribute(HtmlTextWriterStyle.Overflow, "auto");
             writer.RenderBeginTag(HtmlTextWriterTag.Div);
-            writer.Write("<input type=\"hidden\" name=\"" + UniqueID + "$active\" id=\"" + ClientID + "_active\" value=\"\" />");
+            writer.Write("<input type=\"hidden\" name=\"" + UniqueID + "\" id=\"" + ClientID + "_active\" value=\"\" />");
             StringBuilder html = new StringBuilder();
             html.Append("<table id=\"" + ClientID + "\" border=\"1\" cellspacing=\"0\" cellpadding=\"3\" style=\"border-collapse:collapse\"><colgroup><col />");
             foreach (Column column in sheet.columns)

@@ -1,7 +1,8 @@
 // Stand-in for the AjaxControlToolkit extenders (assembly and namespace AjaxControlToolkit): server
 // controls with only the members the site sets. FilteredTextBoxExtender and PopupControlExtender
 // register the smallest script doing their client-side job (one document-level listener each, so
-// their text boxes keep working when an UpdatePanel redraws them); CalendarExtender and
+// their text boxes keep working when an UpdatePanel redraws them; the ScriptManager re-sends an
+// extender's lines on the partial postbacks that redraw it); CalendarExtender and
 // ModalPopupExtender render nothing, the pages work without them.
 using System;
 using System.Web;
@@ -21,10 +22,20 @@ namespace AjaxControlToolkit
             return control == null ? id : control.ClientID;
         }
 
+        /// <summary>Registers the shared listener (once per page) and this extender's own lines, also on
+        /// the partial postbacks of an UpdatePanel that redraws this extender.</summary>
         internal void RegisterScript(string shared, string own)
         {
-            Page.ClientScript.RegisterClientScriptBlock(GetType(), "shared", shared, true);
-            Page.ClientScript.RegisterStartupScript(GetType(), ClientID, own, true);
+            if (ScriptManager.GetCurrent(Page) == null)
+            {
+                Page.ClientScript.RegisterClientScriptBlock(GetType(), "shared", shared, true);
+                Page.ClientScript.RegisterStartupScript(GetType(), ClientID, own, true);
+            }
+            else
+            {
+                ScriptManager.RegisterClientScriptBlock(this, GetType(), "shared", shared, true);
+                ScriptManager.RegisterStartupScript(this, GetType(), ClientID, own, true);
+            }
         }
 
         internal static string Quote(string text)
@@ -45,9 +56,9 @@ namespace AjaxControlToolkit
     /// <summary>Lets only the characters of FilterType (and ValidChars for Custom) be typed into the target text box.</summary>
     public class FilteredTextBoxExtender : ExtenderBase
     {
-        const string Shared = "window.actFilters={};document.addEventListener('keypress',function(e){"
+        const string Shared = "if(!window.actFilters){window.actFilters={};document.addEventListener('keypress',function(e){"
             + "var ok=window.actFilters[e.target.id];"
-            + "if(ok!=null&&e.key&&e.key.length==1&&!e.ctrlKey&&!e.metaKey&&!e.altKey&&ok.indexOf(e.key)<0)e.preventDefault();});";
+            + "if(ok!=null&&e.key&&e.key.length==1&&!e.ctrlKey&&!e.metaKey&&!e.altKey&&ok.indexOf(e.key)<0)e.preventDefault();});}";
 
         public FilterTypes FilterType { get; set; }
         public string ValidChars { get; set; }
@@ -72,10 +83,10 @@ namespace AjaxControlToolkit
     /// <summary>Shows the PopupControlID panel under the target text box when the box is clicked; a click elsewhere hides it.</summary>
     public class PopupControlExtender : ExtenderBase
     {
-        const string Shared = "window.actPopups={};document.addEventListener('click',function(e){"
+        const string Shared = "if(!window.actPopups){window.actPopups={};document.addEventListener('click',function(e){"
             + "for(var t in window.actPopups){var tb=document.getElementById(t),p=document.getElementById(window.actPopups[t]);"
-            + "if(!tb||!p)continue;if(tb.contains(e.target)){actShowPopup(tb,p);}else if(!p.contains(e.target)){p.style.display='none';}}});"
-            + "function actShowPopup(tb,p){p.style.position='absolute';p.style.zIndex=1000;p.style.display='block';"
+            + "if(!tb||!p)continue;if(tb.contains(e.target)){actShowPopup(tb,p);}else if(!p.contains(e.target)&&p.style.display!='none'){p.style.display='none';window.actOpen=null;}}});}"
+            + "function actShowPopup(tb,p){window.actOpen=p.id;p.style.position='absolute';p.style.zIndex=1000;p.style.display='block';"
             + "var r=tb.getBoundingClientRect(),o=p.offsetParent,x=r.left+window.pageXOffset,y=r.bottom+window.pageYOffset;"
             + "if(o&&o!=document.body){var q=o.getBoundingClientRect();x=r.left-q.left+o.scrollLeft-o.clientLeft;y=r.bottom-q.top+o.scrollTop-o.clientTop;}"
             + "p.style.left=x+'px';p.style.top=y+'px';}";
@@ -86,9 +97,11 @@ namespace AjaxControlToolkit
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
-            string panel = ClientIdOf(PopupControlID);
-            RegisterScript(Shared, "window.actPopups[" + Quote(ClientIdOf(TargetControlID)) + "]=" + Quote(panel)
-                + ";(function(p){if(p)p.style.display='none';})(document.getElementById(" + Quote(panel) + "));");
+            // A panel redrawn by a partial postback while it was open stays open.
+            string target = Quote(ClientIdOf(TargetControlID));
+            string panel = Quote(ClientIdOf(PopupControlID));
+            RegisterScript(Shared, "window.actPopups[" + target + "]=" + panel + ";(function(tb,p){if(!tb||!p)return;"
+                + "if(window.actOpen==p.id)actShowPopup(tb,p);else p.style.display='none';})(document.getElementById(" + target + "),document.getElementById(" + panel + "));");
         }
     }
 

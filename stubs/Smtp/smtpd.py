@@ -1,6 +1,7 @@
 # Stand-in for the college's mail server (the SMTP host in appSettings "SmtpHost"): receives mail on localhost with STARTTLS into a Maildir.
 # Usage: /usr/bin/python3 smtpd.py PORT MAILDIR CERTFILE KEYFILE   (runs until killed)
 # Mono's SmtpClient with EnableSsl speaks TLS 1.0 only, so the context allows it; any login is accepted.
+import os
 import signal
 import ssl
 import sys
@@ -10,6 +11,8 @@ from aiosmtpd.handlers import Mailbox
 from aiosmtpd.smtp import AuthResult
 
 port, maildir, certfile, keyfile = int(sys.argv[1]), sys.argv[2], sys.argv[3], sys.argv[4]
+for sub in ("tmp", "new", "cur"):  # Maildir only makes these itself when MAILDIR does not exist yet
+    os.makedirs(os.path.join(maildir, sub), exist_ok=True)
 
 context = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
 context.minimum_version = ssl.TLSVersion.TLSv1

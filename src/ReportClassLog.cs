@@ -11,9 +11,10 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using AjaxControlToolkit;
 
-// Code-behind of the absentee report AttendanceMOD/AbsenteeRt.aspx (compiled page ASP.attendancemod_absenteert_aspx):
-// the controls it builds, Page_Load and the handlers it wires. The report itself is in ReportClassLog.Report.cs.
-public partial class ReportClassLog : System.Web.UI.Page
+// Code-behind of the absentee report AttendanceMOD/AbsenteeRt.aspx (compiled page ASP.attendancemod_absenteert_aspx, which
+// gets session state through this class): the controls it builds, Page_Load and the handlers it wires.
+// The report itself is in ReportClassLog.Report.cs.
+public partial class ReportClassLog : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState
 {
     protected ScriptManager ScriptManager1;
     protected UpdatePanel UpdatePanel4, UpdatePanel1, UpdatePanel_Department, UpdatePanel_go;
@@ -35,6 +36,17 @@ public partial class ReportClassLog : System.Web.UI.Page
     protected GridView GridView1, GridView2, GridView3;
     protected usercontrols_newprintmaster_ascx Printcontrol;
 
+    // A precompiled page is not wired automatically under Mono: Page_Load is wired here, once, on every runtime.
+    public ReportClassLog()
+    {
+        Load += Page_Load;
+    }
+
+    protected override bool SupportAutoEvents
+    {
+        get { return false; }
+    }
+
     protected void Page_Load(object sender, EventArgs e)
     {
         try
@@ -46,11 +58,11 @@ public partial class ReportClassLog : System.Web.UI.Page
             }
             if (!IsPostBack)
             {
+                txtFromDate.Text = DateTime.Today.ToString("d/MM/yyyy");
+                txtToDate.Text = DateTime.Today.ToString("d/MM/yyyy");
                 ClassFilter.BindBatch(ddlbatch, Convert.ToString(Session["collegecode"]));
                 ClassFilter.BindDegree(ddldegree, Convert.ToString(Session["collegecode"]));
                 BindBranch();
-                txtFromDate.Text = DateTime.Today.ToString("d/MM/yyyy");
-                txtToDate.Text = DateTime.Today.ToString("d/MM/yyyy");
                 foreach (string size in new string[] { "10", "20", "50", "100", "Others" })
                     DropDownListpage.Items.Add(size);
                 HideResult();
@@ -213,8 +225,11 @@ public partial class ReportClassLog : System.Web.UI.Page
             cmd.Parameters.AddWithValue("@degree", Convert.ToString(ddlbranch.SelectedValue));
             cmd.Parameters.AddWithValue("@sem", Convert.ToString(ddlduration.SelectedValue));
             cmd.Parameters.AddWithValue("@sec", Convert.ToString(ddlsec.SelectedValue));
-            cmd.Parameters.AddWithValue("@from", from);
-            cmd.Parameters.AddWithValue("@to", to);
+            if (sql.Contains("@from"))
+            {
+                cmd.Parameters.AddWithValue("@from", from);
+                cmd.Parameters.AddWithValue("@to", to);
+            }
             new SqlDataAdapter(cmd).Fill(dt);
         }
         return dt;
@@ -391,6 +406,7 @@ public partial class ReportClassLog : System.Web.UI.Page
                 DataTable dt = Session["AbsenteeRt" + (i + 1)] as DataTable;
                 if (dt == null)
                     continue;
+                grids[i].Visible = true;
                 grids[i].AllowPaging = false;
                 grids[i].DataSource = dt;
                 grids[i].DataBind();

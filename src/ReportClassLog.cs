@@ -416,6 +416,8 @@ public partial class ReportClassLog : System.Web.UI.Page, System.Web.SessionStat
             Response.ContentType = "application/vnd.ms-excel";
             Response.AddHeader("Content-Disposition", "attachment; filename=" + name + ".xls");
             Response.Write(sw.ToString());
+            Response.Flush();
+            Response.SuppressContent = true;
             Response.End();
         }
         catch { }

@@ -157,6 +157,7 @@ public class AbsenteeReportTests(StackFixture fx)
         Assert.Equal("application/vnd.ms-excel", b.LastResponse.Content.Headers.ContentType.MediaType);
         Assert.Contains("absent.xls", b.LastResponse.Content.Headers.ContentDisposition?.ToString() ?? b.LastResponse.Headers.ToString());
         Assert.Contains("R7011", b.Html);
+        Assert.DoesNotContain("__VIEWSTATE", b.Html);
     }
 
     [Fact]

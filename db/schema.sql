@@ -1,6 +1,6 @@
 -- Database schema of the college administration site, in the dialect of SQL Server (T-SQL).
 -- Every table and column that the SQL of the project reads or writes, loaded through the SQL Server stand-in.
--- Slot columns mon1 .. sun10 (day key and hour) hold "subjectno-staffcode-...-type" entries.
+-- Slot columns mon1 .. sun10 (day key and hour) hold subjectno-staffcode-...-type entries.
 
 -- Login (Default.aspx): user name and password, session keys usercode, group_code, collegecode.
 create table UserMaster (
@@ -91,7 +91,7 @@ create table holidaystudents (
     evening bit
 );
 
--- Date ranges whose day order is taken as given (Go: "consider list").
+-- Date ranges whose day order is taken as given (Go, consider list).
 create table tbl_consider_day_order (
     batch_year int,
     degree_code int,
@@ -283,7 +283,7 @@ create table tbl_alter_schedule_Details (
     sun1 nvarchar(1000), sun2 nvarchar(1000), sun3 nvarchar(1000), sun4 nvarchar(1000), sun5 nvarchar(1000), sun6 nvarchar(1000), sun7 nvarchar(1000), sun8 nvarchar(1000), sun9 nvarchar(1000), sun10 nvarchar(1000)
 );
 
--- Students subject (and lab batch) choices.
+-- Subject (and lab batch) choices of students.
 create table subjectChooser (
     roll_no varchar(30),
     semester int,
@@ -292,7 +292,7 @@ create table subjectChooser (
     Batch varchar(20)
 );
 
--- Students subject choices for altered dates (Save).
+-- Subject choices of students for altered dates (Save).
 create table subjectChooser_New (
     roll_no varchar(30),
     semester int,

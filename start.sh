@@ -14,8 +14,9 @@ mkdir -p "$STATE_DIR/mail"
 stop() {
   for f in "$STATE_DIR"/*.pid; do
     [ -f "$f" ] || continue
-    kill "$(cat "$f")" 2>/dev/null || true
-    rm -f "$f"
+    pid=$(cat "$f"); rm -f "$f"
+    kill "$pid" 2>/dev/null || continue
+    for _ in $(seq 1 50); do kill -0 "$pid" 2>/dev/null || break; sleep 0.2; done
   done
 }
 started() { echo $! > "$STATE_DIR/$1.pid"; }
@@ -31,7 +32,7 @@ stop
 [ "${1:-}" = stop ] && exit 0
 [ "${NO_BUILD:-}" = 1 ] || dotnet build "$root/CollegeAdmin.slnx" -v q -nologo > "$STATE_DIR/build.log" || { cat "$STATE_DIR/build.log"; exit 1; }
 
-pg_ctlcluster "$(ls /etc/postgresql | sort -n | tail -1)" main start 2>/dev/null || true
+pg_ctlcluster "$(ls /etc/postgresql | sort -n | tail -1)" main start > /dev/null 2>&1 || true
 wait_port 5432
 su postgres -c "psql -qc \"alter user postgres password 'postgres'\"" > /dev/null
 

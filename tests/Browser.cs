@@ -37,7 +37,8 @@ public class Browser
 
     public void Check(string name, bool on)
     {
-        if (on) fields[Name(name)] = "on"; else fields.Remove(Name(name));
+        if (on) fields[Name(name)] = Doc.QuerySelector($"[name='{Name(name)}']")?.GetAttribute("value") ?? "on";
+        else fields.Remove(Name(name));
     }
 
     public Task Click(string button) => Post(new() { [Name(button)] = Doc.QuerySelector($"[name='{Name(button)}']")?.GetAttribute("value") ?? "" });

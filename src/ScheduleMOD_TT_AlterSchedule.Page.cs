@@ -203,7 +203,5 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
         txtmulstaff.Visible = false;
         lblmulstaff.Visible = false;
         btnmulstaff.Visible = false;
-        pnlmultisubj.Visible = false;
-        txtmultisubj.Visible = false;
     }
 }

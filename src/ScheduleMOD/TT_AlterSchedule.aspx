@@ -12,6 +12,7 @@
 </head>
 <body>
     <form id="form1" runat="server">
+        <asp:ScriptManager ID="ScriptManager1" runat="server" />
         <div>
             <h2 style="display: inline">Alternate Schedule</h2>
             &nbsp;&nbsp;<asp:LinkButton ID="lb2" runat="server" Text="Logout" OnClick="lb2_Click" CausesValidation="false" />

@@ -1,0 +1,202 @@
+using Xunit;
+
+// The alternate schedule page (ScheduleMOD/TT_AlterSchedule.aspx) on the class of tests/data/alter.sql:
+// batch 2025, B.E (61), CSE (610), sem 3, section A, 4 hours a day; each test works on its own dates.
+[Collection("stack")]
+public class AlterScheduleTests(StackFixture fx)
+{
+    // Logs in, picks the class as a user does (each list posts back), sets the dates and presses Go.
+    async Task<Browser> Go(string from, string to, string alters = "1")
+    {
+        var b = new Browser(fx.BaseUrl);
+        await b.Login("admin", "admin");
+        await b.Get("ScheduleMOD/TT_AlterSchedule.aspx");
+        b.Set("ddlbatch", "2025"); await b.PostBack("ddlbatch");
+        b.Set("ddldegree", "61"); await b.PostBack("ddldegree");
+        b.Set("ddlbranch", "610"); await b.PostBack("ddlbranch");
+        b.Set("ddlduration", "3"); await b.PostBack("ddlduration");
+        b.Set("txtFromDate", from); b.Set("txtToDate", to); b.Set("txtnoofalter", alters);
+        await b.Click("btnGo");
+        return b;
+    }
+
+    // Text of data cell (row, col) of a grid (its data rows hold <td> cells); of a combo cell, the chosen item.
+    static string Cell(Browser b, string grid, int row, int col)
+    {
+        var td = b.Doc.QuerySelectorAll($"table#{grid} tr").Where(tr => tr.QuerySelector("td") != null)
+            .ElementAt(row).QuerySelectorAll("td").ElementAt(col);
+        return (td.QuerySelector("option[selected]") ?? td).TextContent.Trim();
+    }
+
+    // Ticks a check box as a browser does: it posts its value attribute, or "on" when it has none (Browser
+    // posts "" for a ticked box without a value, which the page reads as unticked, so tick those again).
+    static void Tick(Browser b, string name) => b.Set(name, b.Doc.QuerySelector($"[name='{name}']").GetAttribute("value") ?? "on");
+
+    // Posts back as a control that has no form field of its own (tree, link button) by its id.
+    static Task PostBackById(Browser b, string id, string argument = "")
+    {
+        b.Doc.QuerySelector("#" + id).SetAttribute("name", id);
+        return b.PostBack(id, argument);
+    }
+
+    // Clicks the Schedule List cell of an hour, then picks a subject in the tree (by its text).
+    static async Task PickSubject(Browser b, int hour, string subject, bool click = true)
+    {
+        if (click) await b.PostBack("SpdInfo", $"CellClick,{hour},0");
+        var link = b.Doc.QuerySelectorAll("a").First(a => a.TextContent.Trim() == subject).GetAttribute("href");
+        await PostBackById(b, "subjtree", System.Text.RegularExpressions.Regex.Match(link, @"'subjtree','(.*)'").Groups[1].Value);
+    }
+
+    int Count(string sql) => fx.Query(sql).Rows.Count;
+
+    [Fact]
+    public async Task GoShowsScheduleAlterationHolidaySundayAndFreeStaff()
+    {
+        var b = await Go("01/03/2027", "07/03/2027");
+        Assert.Equal("Data Structures-ST61-S;", Cell(b, "SpdInfo", 0, 0));          // Mon 01/03 hour 1
+        Assert.Equal("Networks-ST63-S;", Cell(b, "SpdInfo", 0, 3));                 // Tue 02/03 saved alteration
+        Assert.Equal("Founders Day Holiday", Cell(b, "SpdInfo", 1, 4));             // Wed 03/03
+        Assert.Equal("Sunday", Cell(b, "SpdInfo", 2, 12));                          // Sun 07/03
+        Assert.Contains("Alternate Schedule 1", b.Text("SpdInfo"));
+        Assert.Contains("Bala", Cell(b, "freestaff", 0, 0));                        // free in Monday hour 1
+        Assert.DoesNotContain("Arun", Cell(b, "freestaff", 0, 0));                  // teaches it
+    }
+
+    [Theory]
+    [InlineData("05/03/2027", "01/03/2027", "tofromlbl", "From date should be less than or equal to To date")]
+    [InlineData("01/03/2031", "02/03/2031", "norecordlbl", "The given date Must be between Semester day")]
+    [InlineData("01/03/2027", "01/03/2027", "lblnoofalter", "Enter the number of alternate schedules")]
+    public async Task GoRejectsBadInput(string from, string to, string label, string message)
+    {
+        var b = await Go(from, to, label == "lblnoofalter" ? "0" : "1");
+        Assert.Equal(message, b.Text(label));
+    }
+
+    [Fact]
+    public async Task SubjectTreeFillsTheChoiceGridAndOkWritesTheAlternateColumn()
+    {
+        var b = await Go("01/03/2027", "01/03/2027");
+        await PickSubject(b, 1, "Networks");
+        Assert.Equal("Networks", Cell(b, "FpSpread1", 0, 0));
+        Tick(b, "chkappend");
+        await PickSubject(b, 1, "Operating Systems", click: false);
+        Assert.Equal("Operating Systems", Cell(b, "FpSpread1", 1, 0));
+        await b.PostBack("FpSpread1", "ButtonCommand,0,2");                       // Remove the first row
+        Assert.Single(b.Doc.QuerySelectorAll("table#FpSpread1 tr"), tr => tr.QuerySelector("td") != null);
+        await b.Click("btnOk");
+        Assert.Equal("Operating Systems-ST62-S", Cell(b, "SpdInfo", 1, 1));
+    }
+
+    [Fact]
+    public async Task OkWithoutStaffAsksForAStaffName()
+    {
+        var b = await Go("01/03/2027", "01/03/2027");
+        await PickSubject(b, 0, "Library");
+        await b.Click("btnOk");
+        Assert.Equal("Select Staff name", b.Text("errmsg"));
+    }
+
+    [Fact]
+    public async Task MultiStaffPickerAndMultiSubjectList()
+    {
+        var b = await Go("01/03/2027", "01/03/2027");
+        await PickSubject(b, 0, "Data Structures");
+        Tick(b, "chkmulstaff"); await b.PostBack("chkmulstaff");
+        Assert.Equal("Staff (2)", b.Doc.QuerySelector("[name$=txtmulstaff]").GetAttribute("value"));
+        Tick(b, "chkmulstaff"); b.Check("chkmullsstaff$1", false); await b.PostBack("chkmullsstaff$1");
+        Assert.Equal("Staff (1)", b.Doc.QuerySelector("[name$=txtmulstaff]").GetAttribute("value"));
+        Tick(b, "chkmullsstaff$1");
+        await b.Click("btnmulstaff");
+        Assert.Equal("Arun-ST61-Devi-ST64", Cell(b, "FpSpread1", 0, 1));
+        Tick(b, "chk_multisubj"); await b.PostBack("chk_multisubj");
+        Tick(b, "chk_multisubj"); Tick(b, "chklistmultisubj$0"); await b.PostBack("chklistmultisubj$0");
+        Assert.Equal("1 Staff(s)", b.Doc.QuerySelector("[name$=txtmultisubj]").GetAttribute("value"));
+        b.Check("chk_multisubj", false); await b.PostBack("chk_multisubj");
+        await b.Click("btnOk");
+        Assert.Equal("Data Structures-ST61-S;Data Structures-ST64-S", Cell(b, "SpdInfo", 0, 1));
+    }
+
+    [Fact]
+    public async Task AlternateCellShowsWeeklyTimetableAndADayClickCopiesIt()
+    {
+        var b = await Go("01/03/2027", "01/03/2027");
+        await b.PostBack("SpdInfo", "CellClick,0,1");
+        Assert.Equal("DS", Cell(b, "semspread", 1, 0));
+        await b.PostBack("semspread", "CellClick,1,1");                           // Tuesday
+        Assert.Equal("Operating Systems-ST62-S", Cell(b, "SpdInfo", 1, 1));
+        Assert.Equal("DS Lab-ST61-L", Cell(b, "SpdInfo", 3, 1));
+    }
+
+    [Fact]
+    public async Task SaveWritesTheAlterationAndTheStudentsChoices()
+    {
+        var b = await Go("08/03/2027", "08/03/2027");
+        await PickSubject(b, 0, "Operating Systems");
+        await b.Click("btnOk");
+        await b.Click("btnsave");
+        Assert.Contains("Saved successfully", b.Html);
+        const string day = "fromdate='2027-03-08'";
+        Assert.Equal("6102-ST62-S", fx.Query($"select mon1 from tbl_alter_schedule_details where degree_code=610 and no_of_alter=1 and {day}").Rows[0][0]);
+        Assert.Equal("6102-ST62-S", fx.Query($"select mon1 from alternate_schedule where degree_code=610 and {day}").Rows[0][0]);
+        Assert.Equal(1, Count("select 1 from tt_altertimetabledet where tt_classfk=610 and tt_hour=1 and tt_day=1 and tt_subno=6102 and tt_staffcode='ST62' and tt_alterdate='2027-03-08'"));
+        Assert.Equal(2, Count($"select 1 from subjectchooser_new where subject_no=6102 and {day}"));
+    }
+
+    [Theory]
+    [InlineData("btnOKsave", "15/03/2027", 1)]
+    [InlineData("bt_closedalter", "29/03/2027", 0)]
+    public async Task ClashDialogNamesTheBusyStaffAndSavesOrReloads(string button, string date, int saved)
+    {
+        var b = await Go(date, date);
+        await PickSubject(b, 0, "Data Structures");
+        b.Set("FpSpread1$c0_1", "Devi-ST64");
+        await b.Click("btnOk");
+        await b.Click("btnsave");
+        Assert.Contains("The Staff Devi is BUSY in 2025-B.E-ECE-3rd Sem-A  Sec", b.Text("Label12"));
+        await b.Click(button);
+        Assert.Null(b.Doc.QuerySelector("#Label12"));
+        var iso = $"{date[6..]}-{date[3..5]}-{date[..2]}";
+        Assert.Equal(saved, Count($"select 1 from tt_altertimetabledet where tt_classfk=610 and tt_staffcode='ST64' and tt_alterdate='{iso}'"));
+        Assert.Equal(saved == 1 ? "Data Structures-ST64-S" : "", Cell(b, "SpdInfo", 0, 1));
+    }
+
+    [Fact]
+    public async Task RemoveClearsTheAlterationAndDeletesIt()
+    {
+        var b = await Go("22/03/2027", "22/03/2027");
+        Assert.Equal("Networks-ST63-S;", Cell(b, "SpdInfo", 0, 1));
+        await b.PostBack("SpdInfo", "CellClick,0,1");
+        await b.Click("btn_remove");
+        Assert.Contains("Removed successfully", b.Html);
+        Assert.Equal("", Cell(b, "SpdInfo", 0, 1));
+        Assert.Equal(0, Count("select 1 from tt_altertimetabledet where tt_classfk=610 and tt_alterdate='2027-03-22'"));
+        Assert.Equal("", fx.Query("select mon1 from tbl_alter_schedule_details where degree_code=610 and fromdate='2027-03-22'").Rows[0][0]);
+    }
+
+    [Fact]
+    public async Task ExportExcelAndPrint()
+    {
+        var b = await Go("01/03/2027", "01/03/2027");
+        await b.Click("btnxl");
+        Assert.Equal("Please Enter Your Report Name", b.Text("norecordlbl"));
+        await b.Click("btnprintmaster");
+        Assert.Contains("Model College of Engineering", b.Html);
+        Assert.Contains("Alternate Schedule Change", b.Html);
+        b.Set("txtexcelname", "altersched");
+        await b.Click("btnxl");
+        Assert.Contains("Data Structures-ST61-S;", await b.LastResponse.Content.ReadAsStringAsync());
+    }
+
+    [Fact]
+    public async Task LogoutEndsTheSessionAndBatchAllocationLeavesThePage()
+    {
+        var b = await Go("01/03/2027", "01/03/2027");
+        await b.Click("batchbtn");
+        Assert.EndsWith("/ScheduleMOD/NewAlterBatchallocation.aspx", b.LastResponse.RequestMessage.RequestUri.AbsolutePath);
+        await b.Get("ScheduleMOD/TT_AlterSchedule.aspx");
+        await PostBackById(b, "lb2");
+        Assert.EndsWith("Default.aspx", b.LastResponse.RequestMessage.RequestUri.AbsolutePath);
+        await b.Get("ScheduleMOD/TT_AlterSchedule.aspx");
+        Assert.EndsWith("Default.aspx", b.LastResponse.RequestMessage.RequestUri.AbsolutePath);
+    }
+}

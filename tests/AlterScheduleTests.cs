@@ -28,10 +28,6 @@ public class AlterScheduleTests(StackFixture fx)
         return (td.QuerySelector("option[selected]") ?? td).TextContent.Trim();
     }
 
-    // Ticks a check box as a browser does: it posts its value attribute, or "on" when it has none (Browser
-    // posts "" for a ticked box without a value, which the page reads as unticked, so tick those again).
-    static void Tick(Browser b, string name) => b.Set(name, b.Doc.QuerySelector($"[name='{name}']").GetAttribute("value") ?? "on");
-
     // Posts back as a control that has no form field of its own (tree, link button) by its id.
     static Task PostBackById(Browser b, string id, string argument = "")
     {
@@ -58,8 +54,8 @@ public class AlterScheduleTests(StackFixture fx)
         Assert.Equal("Founders Day Holiday", Cell(b, "SpdInfo", 1, 4));             // Wed 03/03
         Assert.Equal("Sunday", Cell(b, "SpdInfo", 2, 12));                          // Sun 07/03
         Assert.Contains("Alternate Schedule 1", b.Text("SpdInfo"));
-        Assert.Contains("Bala", Cell(b, "freestaff", 0, 0));                        // free in Monday hour 1
-        Assert.DoesNotContain("Arun", Cell(b, "freestaff", 0, 0));                  // teaches it
+        Assert.Equal("Bala;Chitra;", Cell(b, "freestaff", 0, 0));                   // Monday hour 1: Arun teaches it, Devi the ECE class
+        Assert.Equal("Founders Day Holiday", Cell(b, "freestaff", 2, 0));
     }
 
     [Theory]
@@ -78,7 +74,7 @@ public class AlterScheduleTests(StackFixture fx)
         var b = await Go("01/03/2027", "01/03/2027");
         await PickSubject(b, 1, "Networks");
         Assert.Equal("Networks", Cell(b, "FpSpread1", 0, 0));
-        Tick(b, "chkappend");
+        b.Check("chkappend", true);
         await PickSubject(b, 1, "Operating Systems", click: false);
         Assert.Equal("Operating Systems", Cell(b, "FpSpread1", 1, 0));
         await b.PostBack("FpSpread1", "ButtonCommand,0,2");                       // Remove the first row
@@ -101,15 +97,16 @@ public class AlterScheduleTests(StackFixture fx)
     {
         var b = await Go("01/03/2027", "01/03/2027");
         await PickSubject(b, 0, "Data Structures");
-        Tick(b, "chkmulstaff"); await b.PostBack("chkmulstaff");
+        b.Check("chkmulstaff", true); await b.PostBack("chkmulstaff");
         Assert.Equal("Staff (2)", b.Doc.QuerySelector("[name$=txtmulstaff]").GetAttribute("value"));
-        Tick(b, "chkmulstaff"); b.Check("chkmullsstaff$1", false); await b.PostBack("chkmullsstaff$1");
+        // Browser posts "" for a ticked box without a value attribute, which the page reads as unticked: tick it again.
+        b.Check("chkmulstaff", true); b.Check("chkmullsstaff$1", false); await b.PostBack("chkmullsstaff$1");
         Assert.Equal("Staff (1)", b.Doc.QuerySelector("[name$=txtmulstaff]").GetAttribute("value"));
-        Tick(b, "chkmullsstaff$1");
+        b.Check("chkmullsstaff$1", true);
         await b.Click("btnmulstaff");
         Assert.Equal("Arun-ST61-Devi-ST64", Cell(b, "FpSpread1", 0, 1));
-        Tick(b, "chk_multisubj"); await b.PostBack("chk_multisubj");
-        Tick(b, "chk_multisubj"); Tick(b, "chklistmultisubj$0"); await b.PostBack("chklistmultisubj$0");
+        b.Check("chk_multisubj", true); await b.PostBack("chk_multisubj");
+        b.Check("chk_multisubj", true); b.Check("chklistmultisubj$0", true); await b.PostBack("chklistmultisubj$0");
         Assert.Equal("1 Staff(s)", b.Doc.QuerySelector("[name$=txtmultisubj]").GetAttribute("value"));
         b.Check("chk_multisubj", false); await b.PostBack("chk_multisubj");
         await b.Click("btnOk");

@@ -58,7 +58,7 @@
             <div>
                 <asp:Button ID="btnsave" runat="server" Text="Save" OnClick="btnsave_Click" />
                 <asp:Button ID="btn_remove" runat="server" Text="Remove" OnClick="btn_remove_Click" />
-                <asp:Button ID="Button4" runat="server" Text="Reset" Visible="false" />
+                <asp:Button ID="Button4" runat="server" Visible="false" />
             </div>
             <div>
                 <asp:Label ID="lblrptname" runat="server" Text="Report Name" />

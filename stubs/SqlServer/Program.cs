@@ -196,6 +196,7 @@ class Executor : IDisposable
 {
     readonly string cs; NpgsqlConnection conn; readonly bool owned; bool inTx;
     volatile NpgsqlCommand current;
+    Dictionary<string, string> identity; // table -> identity column
     public Executor(string db) { cs = Databases.ConnectionString(db); owned = true; }
     public Executor(NpgsqlConnection c) { conn = c; }
 
@@ -288,7 +289,14 @@ class Executor : IDisposable
     {
         int i = t.Count > 1 && t[1].Is("into") ? 2 : 1;
         if (i + 2 < t.Count && t[i].Low == "dbo" && t[i + 1].Is(".")) i += 2;
-        if (i >= t.Count || !Translator.Identity.TryGetValue(t[i].Low, out var col)) return;
+        if (identity == null)
+        {
+            identity = new Dictionary<string, string>();
+            using var q = new NpgsqlCommand("select c.relname, a.attname from pg_attribute a join pg_class c on c.oid = a.attrelid where a.attidentity <> '' and c.relnamespace = 'public'::regnamespace", conn);
+            using var rd = q.ExecuteReader();
+            while (rd.Read()) identity[rd.GetString(0)] = rd.GetString(1);
+        }
+        if (i >= t.Count || !identity.TryGetValue(t[i].Low, out var col)) return;
         if (!(i + 1 < t.Count && t[i + 1].Is("(") && t.Skip(i + 1).TakeWhile(x => !x.Is(")")).Any(x => x.Low == col))) return;
         string tb = t[i].Low;
         Plain($"select setval(pg_get_serial_sequence('\"{tb}\"', '{col}'), coalesce((select max(\"{col}\") from \"{tb}\"), 1))");

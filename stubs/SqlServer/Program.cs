@@ -61,7 +61,11 @@ static class Databases
     {
         var b = new NpgsqlConnectionStringBuilder(BaseCs) { Database = db };
         if (!pooling) b.Pooling = false;
-        else if (!BaseCs.Contains("Pool Size", StringComparison.OrdinalIgnoreCase)) b.MaxPoolSize = 80;
+        else if (!BaseCs.Contains("Pool Size", StringComparison.OrdinalIgnoreCase))
+        {
+            // PostgreSQL allows 100 connections: stay below it and give idle ones back soon
+            b.MaxPoolSize = 80; b.ConnectionIdleLifetime = 30; b.ConnectionPruningInterval = 5;
+        }
         return b.ConnectionString;
     }
 

@@ -236,10 +236,9 @@ class TdsSession
             else if (t == typeof(float)) { kinds[i] = Col.Float; sizes[i] = 4; }
             else if (t == typeof(decimal)) { kinds[i] = Col.Dec; sizes[i] = r.Rows.Select(x => x[i] is decimal d ? (decimal.GetBits(d)[3] >> 16) & 0xFF : 0).DefaultIfEmpty(0).Max(); }
             else if (t == typeof(DateTime) || t == typeof(DateOnly)) kinds[i] = Col.Date;
-            else if (t == typeof(byte[])) kinds[i] = r.Rows.Any(x => x[i] is byte[] b && b.Length > 8000) ? Col.NVarMax : Col.Bin;
+            else if (t == typeof(byte[])) kinds[i] = Col.Bin;
             else if (t == typeof(Guid)) kinds[i] = Col.Guid;
             else kinds[i] = r.Rows.Any(x => x[i] != null && Text(x[i]).Length > 4000) ? Col.NVarMax : Col.NVar;
-            if (kinds[i] == Col.NVarMax && t == typeof(byte[])) kinds[i] = Col.Bin; // large binary: unused by the site
         }
         w.B(0x81); w.U16(n);
         for (int i = 0; i < n; i++)

@@ -131,7 +131,6 @@ static class Translator
             if (xw == "select" && w == "insert" && !insertHasSource) { insertHasSource = true; continue; }
             if (xw == "set" && w == "update") continue;
             if (xw == "if" && (prev == "table" || prev == "view" || prev == "index")) continue;
-            if ((xw == "tran" || xw == "transaction") && (w == "begin" || w == "commit" || w == "rollback")) continue;
             break;
         }
         var s = new Simple { Toks = t.GetRange(i, k - i) };

@@ -386,7 +386,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                                 // A staff text like "Name-S01" splits into name/code pairs, so
                                 // even indexes are names and odd ones codes; a name that itself
                                 // contains '-' would shift the pairs.
-                                string[] strarr = staffname.Split(new Char[] { '-' });
+                                string[] strarr = staffname.Split(new Char[] { '-', ';' });
                                 for (int i = 0; i <= strarr.GetUpperBound(0); i = i + 2)
                                 {
                                     if (sta_no == "")

@@ -72,15 +72,16 @@ public class AlterScheduleTests(StackFixture fx)
     public async Task SubjectTreeFillsTheChoiceGridAndOkWritesTheAlternateColumn()
     {
         var b = await Go("01/03/2027", "01/03/2027");
-        await PickSubject(b, 1, "Networks");
-        Assert.Equal("Networks", Cell(b, "FpSpread1", 0, 0));
+        await PickSubject(b, 1, "Data Structures");
+        Assert.Equal("Data Structures", Cell(b, "FpSpread1", 0, 0));
+        Assert.Equal("Arun-ST61;Devi-ST64", Cell(b, "FpSpread1", 0, 1));          // all its staff by default
         b.Check("chkappend", true);
         await PickSubject(b, 1, "Operating Systems", click: false);
         Assert.Equal("Operating Systems", Cell(b, "FpSpread1", 1, 0));
-        await b.PostBack("FpSpread1", "ButtonCommand,0,2");                       // Remove the first row
+        await b.PostBack("FpSpread1", "ButtonCommand,1,2");                       // Remove
         Assert.Single(b.Doc.QuerySelectorAll("table#FpSpread1 tr"), tr => tr.QuerySelector("td") != null);
         await b.Click("btnOk");
-        Assert.Equal("Operating Systems-ST62-S", Cell(b, "SpdInfo", 1, 1));
+        Assert.Equal("Data Structures-ST61-S;Data Structures-ST64-S", Cell(b, "SpdInfo", 1, 1));
     }
 
     [Fact]

@@ -58,6 +58,23 @@ public class AlterScheduleTests(StackFixture fx)
         Assert.Equal("Founders Day Holiday", Cell(b, "freestaff", 2, 0));
     }
 
+    [Fact]
+    public async Task FirstVisitShowsTodayAndAClassChangeRefillsTheListsAndHidesTheResult()
+    {
+        var b = new Browser(fx.BaseUrl);
+        await b.Login("admin", "admin");
+        await b.Get("ScheduleMOD/TT_AlterSchedule.aspx");
+        Assert.Equal(DateTime.Today.ToString("dd/MM/yyyy"), b.Doc.QuerySelector("[name=txtFromDate]").GetAttribute("value"));
+        Assert.Equal("1", b.Doc.QuerySelector("[name=txtnoofalter]").GetAttribute("value"));
+        Assert.Null(b.Doc.QuerySelector("#SpdInfo"));
+        b = await Go("01/03/2027", "01/03/2027");
+        Assert.NotNull(b.Doc.QuerySelector("#SpdInfo"));
+        b.Set("ddlbranch", "611"); await b.PostBack("ddlbranch");
+        Assert.Null(b.Doc.QuerySelector("#SpdInfo"));
+        Assert.Equal(["3"], b.Doc.QuerySelectorAll("[name=ddlduration] option").Select(o => o.TextContent));
+        Assert.Equal(["A"], b.Doc.QuerySelectorAll("[name=ddlsec] option").Select(o => o.TextContent));
+    }
+
     [Theory]
     [InlineData("05/03/2027", "01/03/2027", "tofromlbl", "From date should be less than or equal to To date")]
     [InlineData("01/03/2031", "02/03/2031", "norecordlbl", "The given date Must be between Semester day")]

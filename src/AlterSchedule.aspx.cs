@@ -646,6 +646,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
         {
             if (chk_multisubj.Checked == true)
             {
+                txtmultisubj.Visible = true; pnlmultisubj.Visible = true;
                 string getsubcode = string.Empty;
                 // Column 1 of the active FpSpread1 row holds a ';'-joined list. Each part becomes
                 // one checkbox item. Items are not cleared first, so checking the box again adds

@@ -123,6 +123,7 @@ public class AlterScheduleTests(StackFixture fx)
         b.Check("chkmullsstaff$1", true);
         await b.Click("btnmulstaff");
         Assert.Equal("Arun-ST61-Devi-ST64", Cell(b, "FpSpread1", 0, 1));
+        await b.PostBack("FpSpread1", "CellClick,0,0");                            // the subject cell: list refilled, hidden while unticked
         b.Check("chk_multisubj", true); await b.PostBack("chk_multisubj");
         b.Check("chk_multisubj", true); b.Check("chklistmultisubj$0", true); await b.PostBack("chklistmultisubj$0");
         Assert.Equal("1 Staff(s)", b.Doc.QuerySelector("[name$=txtmultisubj]").GetAttribute("value"));

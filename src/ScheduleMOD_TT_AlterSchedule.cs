@@ -344,7 +344,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                                     sp = attnew1.Split(splitcal);
                                     strhour = sp[0].ToString();
                                     char[] splhr = { ';' };
-                                    sp1 = strhour.Split(splhr);
+                                    sp1 = strhour.Split(splhr, StringSplitOptions.RemoveEmptyEntries);
                                     for (int week = 0; week <= sp1.GetUpperBound(0); week++)
                                     {
                                         char[] spstat = { '-' };

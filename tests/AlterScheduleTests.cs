@@ -146,7 +146,7 @@ public class AlterScheduleTests(StackFixture fx)
     [Fact]
     public async Task SaveWritesTheAlterationAndTheStudentsChoices()
     {
-        var b = await Go("08/03/2027", "08/03/2027");
+        var b = await Go("08/03/2027", "09/03/2027");                               // Tue 09/03 holds a saved alteration
         await PickSubject(b, 0, "Operating Systems");
         await b.Click("btnOk");
         await b.Click("btnsave");
@@ -156,6 +156,7 @@ public class AlterScheduleTests(StackFixture fx)
         Assert.Equal("6102-ST62-S", fx.Query($"select mon1 from alternate_schedule where degree_code=610 and {day}").Rows[0][0]);
         Assert.Equal(1, Count("select 1 from tt_altertimetabledet where tt_classfk=610 and tt_hour=1 and tt_day=1 and tt_subno=6102 and tt_staffcode='ST62' and tt_alterdate='2027-03-08'"));
         Assert.Equal(2, Count($"select 1 from subjectchooser_new where subject_no=6102 and {day}"));
+        Assert.Equal(1, Count("select 1 from tt_altertimetabledet where tt_staffcode='ST63' and tt_alterdate='2027-03-09'"));
     }
 
     [Theory]

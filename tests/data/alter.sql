@@ -78,8 +78,9 @@ values (2025, 610, 3, 'A', '2026-01-01', 'CSE3A', 1,
 insert into Semester_Schedule (batch_year, degree_code, semester, sections, FromDate, ttname, lastrec, mon1)
 values (2025, 611, 3, 'A', '2026-01-01', 'ECE3A', 1, '6111-ST64-S');
 
--- Saved alterations: Tue 02/03/2027 hour 1 to Networks/ST63; Mon 22/03/2027 hour 1 to Networks/ST63.
+-- Saved alterations: Tue 02/03/2027 and Tue 09/03/2027 hour 1 to Networks/ST63; Mon 22/03/2027 hour 1 to Networks/ST63.
 insert into TT_AlterTimetableDet (TT_ClassFK, TT_AlterDate, TT_Day, TT_Hour, TT_subno, TT_staffcode, TT_Room) values (610, '2027-03-02', 2, 1, 6103, 'ST63', 0);
+insert into TT_AlterTimetableDet (TT_ClassFK, TT_AlterDate, TT_Day, TT_Hour, TT_subno, TT_staffcode, TT_Room) values (610, '2027-03-09', 2, 1, 6103, 'ST63', 0);
 insert into TT_AlterTimetableDet (TT_ClassFK, TT_AlterDate, TT_Day, TT_Hour, TT_subno, TT_staffcode, TT_Room) values (610, '2027-03-22', 1, 1, 6103, 'ST63', 0);
 insert into tbl_alter_schedule_Details (batch_year, degree_code, semester, sections, FromDate, No_of_Alter, lastrec, mon1, mon2, mon3, mon4) values (2025, 610, 3, 'A', '2027-03-22', 1, 0, '6103-ST63-S', '', '', '');
 insert into Alternate_schedule (batch_year, degree_code, semester, sections, FromDate, lastrec, mon1, mon2, mon3, mon4) values (2025, 610, 3, 'A', '2027-03-22', 0, '6103-ST63-S', '', '', '');

@@ -500,7 +500,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                 // No_of_Alter.
                 int n = Convert.ToInt32(empty2[2].ToString());
 
-                int actcol1 = (activecol - n) + 1;
+                int actcol1 = (tempcol - n) + 1;
                 int actcol2 = actcol1 + Convert.ToInt32(n);
                 string qry = startday;
                 int i = 0;

@@ -182,7 +182,7 @@ public class AlterScheduleTests(StackFixture fx)
     {
         var b = await Go("22/03/2027", "22/03/2027");
         Assert.Equal("Networks-ST63-S;", Cell(b, "SpdInfo", 0, 1));
-        await b.PostBack("SpdInfo", "CellClick,0,1");
+        await b.PostBack("SpdInfo", "CellClick,0,0");                              // the period's Schedule List cell
         await b.Click("btn_remove");
         Assert.Contains("Removed successfully", b.Html);
         Assert.Equal("", Cell(b, "SpdInfo", 0, 1));

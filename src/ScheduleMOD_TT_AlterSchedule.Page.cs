@@ -113,7 +113,6 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
             int noofalter = 0;
             if (!int.TryParse(txtnoofalter.Text.Trim(), out noofalter) || noofalter <= 0)
             {
-                HideResult();
                 lblnoofalter.Text = "Enter the number of alternate schedules";
                 lblnoofalter.Visible = true;
                 return;

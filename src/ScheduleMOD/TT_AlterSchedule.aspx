@@ -40,7 +40,7 @@
                 <td colspan="3">
                     <asp:Button ID="btnGo" runat="server" Text="Go" OnClick="btnGo_Click" />
                     <asp:Button ID="batchbtn" runat="server" Text="Batch Allocation" OnClick="batchbtn_Click" />
-                    <asp:TextBox ID="TextBox1" runat="server" Visible="false" OnTextChanged="TextBox1_TextChanged" />
+                    <asp:TextBox ID="TextBox1" runat="server" style="display:none" OnTextChanged="TextBox1_TextChanged" />
                 </td>
             </tr>
         </table>
@@ -105,7 +105,7 @@
 
         <asp:Panel ID="sem_schedule" runat="server" CssClass="box">
             <h4>Semester Schedule</h4>
-            <asp:Label ID="semmsglbl" runat="server" CssClass="msg" Text="Click a day to copy its periods into the alternate column" />
+            <asp:Label ID="semmsglbl" runat="server" CssClass="msg" />
             <FarPoint:FpSpread ID="semspread" runat="server" OnCellClick="semspread_CellClick" OnSelectedIndexChanged="SpdInfo_SelectedIndexChanged" />
         </asp:Panel>
 

@@ -306,6 +306,9 @@ public class DAccess2
         response.Charset = "utf-8";
         response.AddHeader("Content-Disposition", "attachment; filename=\"" + reportName.Trim() + ".xls\"");
         response.Write(html.ToString());
+        // Mono does not always stop the page at End(): what the page renders after it is suppressed.
+        response.Flush();
+        response.SuppressContent = true;
         response.End();
     }
 }

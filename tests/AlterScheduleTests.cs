@@ -28,19 +28,12 @@ public class AlterScheduleTests(StackFixture fx)
         return (td.QuerySelector("option[selected]") ?? td).TextContent.Trim();
     }
 
-    // Posts back as a control that has no form field of its own (tree, link button) by its id.
-    static Task PostBackById(Browser b, string id, string argument = "")
-    {
-        b.Doc.QuerySelector("#" + id).SetAttribute("name", id);
-        return b.PostBack(id, argument);
-    }
-
     // Clicks the Schedule List cell of an hour, then picks a subject in the tree (by its text).
     static async Task PickSubject(Browser b, int hour, string subject, bool click = true)
     {
         if (click) await b.PostBack("SpdInfo", $"CellClick,{hour},0");
         var link = b.Doc.QuerySelectorAll("a").First(a => a.TextContent.Trim() == subject).GetAttribute("href");
-        await PostBackById(b, "subjtree", System.Text.RegularExpressions.Regex.Match(link, @"'subjtree','(.*)'").Groups[1].Value);
+        await b.PostBack("subjtree", System.Text.RegularExpressions.Regex.Match(link, @"'subjtree','(.*)'").Groups[1].Value);
     }
 
     int Count(string sql) => fx.Query(sql).Rows.Count;
@@ -211,7 +204,7 @@ public class AlterScheduleTests(StackFixture fx)
         await b.Click("batchbtn");
         Assert.EndsWith("/ScheduleMOD/NewAlterBatchallocation.aspx", b.LastResponse.RequestMessage.RequestUri.AbsolutePath);
         await b.Get("ScheduleMOD/TT_AlterSchedule.aspx");
-        await PostBackById(b, "lb2");
+        await b.PostBack("lb2");
         Assert.EndsWith("Default.aspx", b.LastResponse.RequestMessage.RequestUri.AbsolutePath);
         await b.Get("ScheduleMOD/TT_AlterSchedule.aspx");
         Assert.EndsWith("Default.aspx", b.LastResponse.RequestMessage.RequestUri.AbsolutePath);

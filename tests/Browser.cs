@@ -29,9 +29,10 @@ public class Browser
     public Task Get(string path) => Load(http.GetAsync(path));
 
     // The full name of the form field whose name is this one or ends with "$" + this one.
-    public string Name(string name) =>
-        fields.Keys.Concat(Doc.QuerySelectorAll("[name]").Select(e => e.GetAttribute("name")))
-            .FirstOrDefault(n => n == name || n.EndsWith("$" + name)) ?? throw new KeyNotFoundException(name);
+    public string Name(string name) => Find(name) ?? throw new KeyNotFoundException(name);
+
+    string Find(string name) => fields.Keys.Concat(Doc.QuerySelectorAll("[name]").Select(e => e.GetAttribute("name")))
+        .FirstOrDefault(n => n == name || n.EndsWith("$" + name));
 
     public void Set(string name, string value) => fields[Name(name)] = value;
 
@@ -43,8 +44,9 @@ public class Browser
 
     public Task Click(string button) => Post(new() { [Name(button)] = Doc.QuerySelector($"[name='{Name(button)}']")?.GetAttribute("value") ?? "" });
 
+    // A control without a form field of its own (link button, tree) is named by its UniqueID as given.
     public Task PostBack(string target, string argument = "") =>
-        Post(new() { ["__EVENTTARGET"] = Name(target), ["__EVENTARGUMENT"] = argument });
+        Post(new() { ["__EVENTTARGET"] = Find(target) ?? target, ["__EVENTARGUMENT"] = argument });
 
     // TextContent of the element whose id is this one or ends with "_" + this one.
     public string Text(string id) => Doc.QuerySelectorAll("[id]").FirstOrDefault(e => e.Id == id || e.Id.EndsWith("_" + id))?.TextContent.Trim();
@@ -69,7 +71,7 @@ public class Browser
         {
             if (input.Type is "submit" or "button" or "image") continue;
             if (input.Type is "checkbox" or "radio" && !input.IsChecked) continue;
-            fields[input.Name] = input.Value;
+            fields[input.Name] = input.GetAttribute("value") ?? (input.Type is "checkbox" or "radio" ? "on" : "");
         }
         foreach (var select in Doc.QuerySelectorAll<IHtmlSelectElement>("select[name]"))
             if (select.SelectedIndex >= 0) fields[select.Name] = select.Value;

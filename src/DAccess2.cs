@@ -96,19 +96,7 @@ public class DAccess2
     {
         try
         {
-            using (SqlConnection con = new SqlConnection(ConfigurationManager.AppSettings["DSN"]))
-            {
-                con.Open();
-                SqlCommand cmd = new SqlCommand(sql, con);
-                using (SqlDataReader dr = cmd.ExecuteReader())
-                {
-                    if (dr.Read())
-                    {
-                        return Convert.ToString(dr[0]);
-                    }
-                }
-            }
-            return "";
+            return new DravanoDataAccess.DravanoDirectAccess().selectScalarString(sql);
         }
         catch
         {
@@ -272,13 +260,11 @@ public class DAccess2
     }
 
     /// <summary>
-    /// Sends the grid's column header texts and cell texts to the browser as an Excel file named
-    /// reportName.xls (an HTML table served as application/vnd.ms-excel), and ends the response.
+    /// The grid's column header rows (th) and data rows (td) as HTML table rows; the print control shows the same.
     /// </summary>
-    public void printexcelreport(FarPoint.Web.Spread.FpSpread spread, string reportName)
+    public static string SpreadRows(FarPoint.Web.Spread.FpSpread spread)
     {
         StringBuilder html = new StringBuilder();
-        html.Append("<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\"></head><body><table border=\"1\">");
         int colcount = spread.Sheets[0].ColumnCount;
         for (int r = 0; r < spread.Sheets[0].ColumnHeader.RowCount; r++)
         {
@@ -298,6 +284,18 @@ public class DAccess2
             }
             html.Append("</tr>");
         }
+        return html.ToString();
+    }
+
+    /// <summary>
+    /// Sends the grid's column header texts and cell texts to the browser as an Excel file named
+    /// reportName.xls (an HTML table served as application/vnd.ms-excel), and ends the response.
+    /// </summary>
+    public void printexcelreport(FarPoint.Web.Spread.FpSpread spread, string reportName)
+    {
+        StringBuilder html = new StringBuilder();
+        html.Append("<html><head><meta http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\"></head><body><table border=\"1\">");
+        html.Append(SpreadRows(spread));
         html.Append("</table></body></html>");
 
         HttpResponse response = HttpContext.Current.Response;

@@ -155,15 +155,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
 
     protected void ddlbranch_SelectedIndexChanged(object sender, EventArgs e)
     {
-        try
-        {
-            HideResult();
-            ClassFilter.BindSem(ddlduration, ddlbatch.SelectedValue, ddlbranch.SelectedValue);
-            ClassFilter.BindSec(ddlsec, ddlbatch.SelectedValue, ddlbranch.SelectedValue);
-        }
-        catch
-        {
-        }
+        ddlbatch_SelectedIndexChanged(sender, e);
     }
 
     protected void ddlduration_SelectedIndexChanged(object sender, EventArgs e)

@@ -53,25 +53,7 @@ public class usercontrols_newprintmaster_ascx : System.Web.UI.UserControl
             GridView grid = control as GridView;
             if (spread != null)
             {
-                int colcount = spread.Sheets[0].ColumnCount;
-                for (int r = 0; r < spread.Sheets[0].ColumnHeader.RowCount; r++)
-                {
-                    html.Append("<tr>");
-                    for (int c = 0; c < colcount; c++)
-                    {
-                        html.Append("<th>" + HttpUtility.HtmlEncode(Convert.ToString(spread.Sheets[0].ColumnHeader.Cells[r, c].Text)) + "</th>");
-                    }
-                    html.Append("</tr>");
-                }
-                for (int r = 0; r < spread.Sheets[0].RowCount; r++)
-                {
-                    html.Append("<tr>");
-                    for (int c = 0; c < colcount; c++)
-                    {
-                        html.Append("<td>" + HttpUtility.HtmlEncode(Convert.ToString(spread.Sheets[0].Cells[r, c].Text)) + "</td>");
-                    }
-                    html.Append("</tr>");
-                }
+                html.Append(DAccess2.SpreadRows(spread));
             }
             else if (grid != null && grid.Controls.Count > 0 && grid.Controls[0] is Table)
             {

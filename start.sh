@@ -42,8 +42,10 @@ if [ ! -f "$CERT" ]; then
   update-ca-certificates > /dev/null 2>&1
 fi
 
-nohup dotnet "$root/stubs/SqlServer/bin/SqlServer.dll" --port "$SQL_PORT" --pg "$PG" --schema "$root/db/schema.sql" \
-  ${RECREATE:+--recreate "$DB_NAME"} > "$STATE_DIR/sqlserver.log" 2>&1 & started sqlserver
+sqlserver="$root/stubs/SqlServer/bin/SqlServer.dll"
+# the database with the schema: made when missing (or anew with RECREATE), kept as it is otherwise
+dotnet "$sqlserver" --pg "$PG" --schema "$root/db/schema.sql" ${RECREATE:+--recreate "$DB_NAME"} --exec "$DB_NAME" /dev/null
+nohup dotnet "$sqlserver" --port "$SQL_PORT" --pg "$PG" --schema "$root/db/schema.sql" > "$STATE_DIR/sqlserver.log" 2>&1 & started sqlserver
 nohup python3 "$root/stubs/SmsGateway/gateway.py" "$SMS_PORT" "$STATE_DIR/sms.jsonl" > "$STATE_DIR/sms.log" 2>&1 & started sms
 nohup /usr/bin/python3 "$root/stubs/Smtp/smtpd.py" 587 "$STATE_DIR/mail" "$CERT" "$KEY" > "$STATE_DIR/smtp.log" 2>&1 & started smtp
 

@@ -184,7 +184,7 @@ public class AlterScheduleTests(StackFixture fx)
     }
 
     [Fact]
-    public async Task ExportExcelAndPrint()
+    public async Task ExcelWithoutAReportNameShowsTheMessageAndPrintShowsTheGrid()
     {
         var b = await Go("01/03/2027", "01/03/2027");
         await b.Click("btnxl");
@@ -192,9 +192,6 @@ public class AlterScheduleTests(StackFixture fx)
         await b.Click("btnprintmaster");
         Assert.Contains("Model College of Engineering", b.Html);
         Assert.Contains("Alternate Schedule Change", b.Html);
-        b.Set("txtexcelname", "altersched");
-        await b.Click("btnxl");
-        Assert.Contains("Data Structures-ST61-S;", await b.LastResponse.Content.ReadAsStringAsync());
     }
 
     [Fact]

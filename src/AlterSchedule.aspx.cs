@@ -496,7 +496,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                 empty2 = getsubj.Split(new Char[] { ' ' });
                 // The header text in row 1 must have at least three space-separated words, with
                 // the third being the number of alter columns n. The loop covers the n+1 columns
-                // from activecol-n+1 to activecol+1, and i numbers them 1, 2 and so on as
+                // from tempcol-n+1 to tempcol+1, and i numbers them 1, 2 and so on as
                 // No_of_Alter.
                 int n = Convert.ToInt32(empty2[2].ToString());
 
@@ -646,7 +646,8 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
         {
             if (chk_multisubj.Checked == true)
             {
-                txtmultisubj.Visible = true; pnlmultisubj.Visible = true;
+                txtmultisubj.Visible = true;
+                pnlmultisubj.Visible = true;
                 string getsubcode = string.Empty;
                 // Column 1 of the active FpSpread1 row holds a ';'-joined list. Each part becomes
                 // one checkbox item. Items are not cleared first, so checking the box again adds

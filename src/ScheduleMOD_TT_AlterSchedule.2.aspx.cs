@@ -383,7 +383,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                         {
                             if (staffname != "All")
                             {
-                                // A staff text like "Name-S01" splits into name/code pairs, so
+                                // A staff text like "Name-S01" (several joined by ';') splits into name/code pairs, so
                                 // even indexes are names and odd ones codes; a name that itself
                                 // contains '-' would shift the pairs.
                                 string[] strarr = staffname.Split(new Char[] { '-', ';' });

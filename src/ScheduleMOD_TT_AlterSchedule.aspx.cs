@@ -835,10 +835,10 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                                             #region sunday
                                             for (int s = 1; s <= intNHrs; s++)
                                             {
-                                                SpdInfo.Sheets[0].Cells[s - 1, SpdInfo.Sheets[0].ColumnCount - 2].Text = "Sunday";
-                                                SpdInfo.Sheets[0].Cells[s - 1, SpdInfo.Sheets[0].ColumnCount - 1].Text = "Sunday";
-                                                SpdInfo.Sheets[0].Cells[s - 1, SpdInfo.Sheets[0].ColumnCount - 1].Note = "Holiday";
-                                                SpdInfo.Sheets[0].Cells[s - 1, SpdInfo.Sheets[0].ColumnCount - 2].Note = "Holiday";
+                                                SpdInfo.Sheets[0].Cells[s - 1, col_no].Text = "Sunday";
+                                                SpdInfo.Sheets[0].Cells[s - 1, col_no + 1].Text = "Sunday";
+                                                SpdInfo.Sheets[0].Cells[s - 1, col_no + 1].Note = "Holiday";
+                                                SpdInfo.Sheets[0].Cells[s - 1, col_no].Note = "Holiday";
                                             }
                                             #endregion
                                         }

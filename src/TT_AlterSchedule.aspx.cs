@@ -503,7 +503,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
             dtSchedule = new DataTable();
             dtSchedule.Columns.Add("TT_ClassPK");
             dtSchedule.Columns.Add("FromDate");
-            dtSchedule.Columns.Add("TTDate");
+            dtSchedule.Columns.Add("TTDate", typeof(DateTime));
 
 
             DataTable dsSchDate = new DataTable();

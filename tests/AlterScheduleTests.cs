@@ -49,6 +49,12 @@ public class AlterScheduleTests(StackFixture fx)
         Assert.Contains("Alternate Schedule 1", b.Text("SpdInfo"));
         Assert.Equal("Bala;Chitra;", Cell(b, "freestaff", 0, 0));                   // Monday hour 1: Arun teaches it, Devi the ECE class
         Assert.Equal("Founders Day Holiday", Cell(b, "freestaff", 2, 0));
+
+        b = await Go("11/11/2027", "14/11/2027", "2");                               // Thu to Sun, 3 columns a date
+        Assert.Equal("Networks-ST63-S;", Cell(b, "SpdInfo", 0, 0));                 // the 01/07/2027 version
+        Assert.Equal("Sunday", Cell(b, "SpdInfo", 0, 9));                           // Sun 14/11: Schedule List
+        Assert.Equal("Sunday", Cell(b, "SpdInfo", 0, 10));                          // and Alternate Schedule 1
+        Assert.Equal("", Cell(b, "SpdInfo", 0, 11));
     }
 
     [Fact]

@@ -68,6 +68,13 @@ insert into TT_ClassTimetableDet (TT_ClassFk, TT_Day, TT_Hour, TT_subno, TT_staf
 insert into TT_ClassTimetableDet (TT_ClassFk, TT_Day, TT_Hour, TT_subno, TT_staffcode, TT_Room) values (610, 5, 1, 6101, 'ST61', 0), (610, 5, 2, 6102, 'ST62', 0), (610, 5, 3, 6103, 'ST63', 0), (610, 5, 4, 6104, 'ST61', 0);
 insert into TT_ClassTimetableDet (TT_ClassFk, TT_Day, TT_Hour, TT_subno, TT_staffcode, TT_Room) values (610, 6, 1, 6101, 'ST61', 0), (610, 6, 2, 6102, 'ST62', 0), (610, 6, 3, 6103, 'ST63', 0), (610, 6, 4, 6104, 'ST61', 0);
 
+-- A second version of 610-A's timetable from Thu 01/07/2027 (its date sorts after 11/11/2027 as text): the same week
+-- but for Thursday hour 1, CN/ST63.
+insert into TT_ClassTimetable (TT_ClassPK, TT_colCode, TT_degCode, TT_batchyear, TT_sem, TT_sec, TT_date, TT_name) values (615, 13, 610, 2025, 3, 'A', '2027-07-01', 'CSE3A-2');
+insert into TT_ClassTimetableDet (TT_ClassFk, TT_Day, TT_Hour, TT_subno, TT_staffcode, TT_Room)
+select 615, TT_Day, TT_Hour, TT_subno, TT_staffcode, TT_Room from TT_ClassTimetableDet where TT_ClassFk = 610 and not (TT_Day = 4 and TT_Hour = 1);
+insert into TT_ClassTimetableDet (TT_ClassFk, TT_Day, TT_Hour, TT_subno, TT_staffcode, TT_Room) values (615, 4, 1, 6103, 'ST63', 0);
+
 -- The same weekly timetable as slot values "subjectno-staffcode-type" (clash check, free staff); 611-A has ST64 on Monday hour 1.
 insert into Semester_Schedule (batch_year, degree_code, semester, sections, FromDate, ttname, lastrec,
     mon1, mon2, mon3, mon4, tue1, tue2, tue3, tue4, wed1, wed2, wed3, wed4, thu1, thu2, thu3, thu4, fri1, fri2, fri3, fri4, sat1, sat2, sat3, sat4)

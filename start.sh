@@ -51,8 +51,10 @@ nohup /usr/bin/python3 "$root/stubs/Smtp/smtpd.py" 587 "$STATE_DIR/mail" "$CERT"
 
 export MONO_IOMAP=all
 nohup fastcgi-mono-server4 /applications=/:"$SITE_DIR" /socket=tcp:127.0.0.1:$FCGI_PORT > "$STATE_DIR/fastcgi.log" 2>&1 & started fastcgi
+# nginx's workers run as the user who starts it, so they can write the temp paths (large posted forms go there)
 cat > "$STATE_DIR/nginx.conf" <<CONF
 daemon off;
+user $(id -un);
 pid $STATE_DIR/nginx.pid.nginx;
 error_log $STATE_DIR/nginx.log;
 events { worker_connections 256; }

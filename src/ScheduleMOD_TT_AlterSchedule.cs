@@ -60,6 +60,13 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
             string smssetting = dacess.GetFunction("select value from Master_Settings where settings='Alternatesms'");
 
             Dictionary<string, byte> dayOrder = getDayOrder();
+            Hashtable saveParams = new Hashtable();
+            saveParams.Add("batch_year", batch);
+            saveParams.Add("degree_code", strbranch);
+            saveParams.Add("semester", ddlduration.SelectedValue.ToString());
+            saveParams.Add("sem", sem);
+            saveParams.Add("sections", ddlsec.SelectedValue.ToString());
+            saveParams.Add("collegecode", Convert.ToString(Session["collegecode"]).Trim());
 
             if (SpdInfo.Sheets[0].RowCount > 0)
             {
@@ -70,7 +77,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                 }
                 else
                 {
-                    strsec = " and sections='" + this.ddlsec.SelectedValue.ToString() + "'";
+                    strsec = " and sections=@sections";
                     secParam = " and sections=@sections";
                 }
                 string altClassFK = string.Empty;
@@ -80,8 +87,9 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                     string secValue = Convert.ToString(ddlsec.SelectedItem.Text).Trim();
                     if (!string.IsNullOrEmpty(secValue) && secValue.Trim().ToLower() != "all" && secValue.Trim().ToLower() != "-1")
                     {
-                        altClassFK = " and ct.TT_sec='" + Convert.ToString(secValue).Trim() + "'";
-                        altClassFKSave = " and nct.TT_sec='" + Convert.ToString(secValue).Trim() + "'";
+                        altClassFK = " and ct.TT_sec=@ttsec";
+                        altClassFKSave = " and nct.TT_sec=@ttsec";
+                        saveParams.Add("ttsec", Convert.ToString(secValue).Trim());
                     }
                 }
                 int numOfSets = Convert.ToInt32(txtnoofalter.Text);
@@ -96,6 +104,8 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                     });
                     frdate = sdate[1].ToString() + "/" + sdate[0].ToString() + "/" + sdate[2].ToString();
                     DateTime str1 = Convert.ToDateTime(frdate.ToString());
+                    saveParams["fromdate"] = frdate;
+                    ConnectionEight.Close();
                     ConnectionEight.Open();
                     PendingCommand = new SqlCommand("Select No_of_hrs_per_day,schorder,nodays from periodattndschedule where degree_code=@degree_code and semester = @semester", ConnectionEight);
                     PendingCommand.Parameters.AddWithValue("@degree_code", ddlbranch.SelectedValue.ToString());
@@ -165,14 +175,16 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                             string strord = ordr[1] + '/' + ordr[0] + '/' + ordr[2];
                             strday = dacess.findday(strord.ToString(), ddlbranch.SelectedValue.ToString(), ddlduration.SelectedValue.ToString(), ddlbatch.Text.ToString(), strstdate.ToString(), nodays.ToString(), this.start_dayorder.ToString());
                         }
-                        getTT = dacess.GetFunction("select  top 1 ttname from Semester_Schedule where batch_year=" + ddlbatch.SelectedValue.ToString() + " and degree_code = " + ddlbranch.SelectedValue.ToString() + " and semester = " + ddlduration.SelectedValue.ToString() + " and FromDate <='" + frdate + "'" + strsec + " order by FromDate desc");
+                        getTT = GetScalarValue("select  top 1 ttname from Semester_Schedule where batch_year=@batch_year and degree_code = @degree_code and semester = @semester and FromDate <=@fromdate" + strsec + " order by FromDate desc", new SqlParameter("@batch_year", batch), new SqlParameter("@degree_code", strbranch), new SqlParameter("@semester", ddlduration.SelectedValue.ToString()), new SqlParameter("@fromdate", frdate), new SqlParameter("@sections", ddlsec.SelectedValue.ToString()));
 
-                        getTT = dirAcc.selectScalarString("select top 1 ct.TT_name from TT_ClassTimetable ct, TT_ClassTimetableDet ctd,subject s,sub_sem ss,TT_Day_Dayorder do where ctd.TT_Day =do.TT_Day_DayorderPK and  s.subject_no = ctd.TT_subno and s.syll_code=ss.syll_code and s.subType_no = ss.subType_no and ct.TT_ClassPK = ctd.TT_ClassFk and ct.TT_colCode='" + Convert.ToString(Session["collegecode"]).Trim() + "' and ct.TT_degCode='" + Convert.ToString(ddlbranch.SelectedValue).Trim() + "' and ct.TT_batchyear='" + ddlbatch.SelectedValue + "' and ct.TT_sem='" + Convert.ToString(ddlduration.SelectedValue).Trim() + "' " + altClassFK + " and ct.TT_date=(select MAX(nct.TT_date) from TT_ClassTimetable nct where nct.TT_colCode='" + Convert.ToString(Session["collegecode"]).Trim() + "' and nct.TT_degCode='" + Convert.ToString(ddlbranch.SelectedValue).Trim() + "' and nct.TT_batchyear='" + ddlbatch.SelectedValue + "' and nct.TT_sem='" + Convert.ToString(ddlduration.SelectedValue).Trim() + "' " + altClassFKSave + " ) order by ct.TT_date desc");
-                        dirAcc.selectScalarString("select top 1 ct.TT_ClassPK from TT_ClassTimetable ct, TT_ClassTimetableDet ctd,subject s,sub_sem ss,TT_Day_Dayorder do where ctd.TT_Day =do.TT_Day_DayorderPK and  s.subject_no = ctd.TT_subno and s.syll_code=ss.syll_code and s.subType_no = ss.subType_no and ct.TT_ClassPK = ctd.TT_ClassFk and ct.TT_colCode='" + Convert.ToString(Session["collegecode"]).Trim() + "' and ct.TT_degCode='" + Convert.ToString(ddlbranch.SelectedValue).Trim() + "' and ct.TT_batchyear='" + ddlbatch.SelectedValue + "' and ct.TT_sem='" + Convert.ToString(ddlduration.SelectedValue).Trim() + "' " + altClassFK + " and ct.TT_date=(select MAX(nct.TT_date) from TT_ClassTimetable nct where nct.TT_colCode='" + Convert.ToString(Session["collegecode"]).Trim() + "' and nct.TT_degCode='" + Convert.ToString(ddlbranch.SelectedValue).Trim() + "' and nct.TT_batchyear='" + ddlbatch.SelectedValue + "' and nct.TT_sem='" + Convert.ToString(ddlduration.SelectedValue).Trim() + "' " + altClassFKSave + " ) order by ct.TT_date desc");
+                        ds = dacess.select_method("select top 1 ct.TT_name from TT_ClassTimetable ct, TT_ClassTimetableDet ctd,subject s,sub_sem ss,TT_Day_Dayorder do where ctd.TT_Day =do.TT_Day_DayorderPK and  s.subject_no = ctd.TT_subno and s.syll_code=ss.syll_code and s.subType_no = ss.subType_no and ct.TT_ClassPK = ctd.TT_ClassFk and ct.TT_colCode=@collegecode and ct.TT_degCode=@degree_code and ct.TT_batchyear=@batch_year and ct.TT_sem=@semester " + altClassFK + " and ct.TT_date=(select MAX(nct.TT_date) from TT_ClassTimetable nct where nct.TT_colCode=@collegecode and nct.TT_degCode=@degree_code and nct.TT_batchyear=@batch_year and nct.TT_sem=@semester " + altClassFKSave + " ) order by ct.TT_date desc", saveParams, "Text");
+                        getTT = ds.Tables[0].Rows.Count > 0 ? Convert.ToString(ds.Tables[0].Rows[0][0]) : "";
+                        dacess.select_method("select top 1 ct.TT_ClassPK from TT_ClassTimetable ct, TT_ClassTimetableDet ctd,subject s,sub_sem ss,TT_Day_Dayorder do where ctd.TT_Day =do.TT_Day_DayorderPK and  s.subject_no = ctd.TT_subno and s.syll_code=ss.syll_code and s.subType_no = ss.subType_no and ct.TT_ClassPK = ctd.TT_ClassFk and ct.TT_colCode=@collegecode and ct.TT_degCode=@degree_code and ct.TT_batchyear=@batch_year and ct.TT_sem=@semester " + altClassFK + " and ct.TT_date=(select MAX(nct.TT_date) from TT_ClassTimetable nct where nct.TT_colCode=@collegecode and nct.TT_degCode=@degree_code and nct.TT_batchyear=@batch_year and nct.TT_sem=@semester " + altClassFKSave + " ) order by ct.TT_date desc", saveParams, "Text");
 
                         if (getTT.Trim() != "" && getTT != null && getTT.Trim() != "0")
                         {
-                            getTT = " and Timetablename='" + getTT + "'";
+                            saveParams["ttname"] = getTT;
+                            getTT = " and Timetablename=@ttname";
                         }
                         strqa = string.Empty;
                         strqa = "select top 1 ";
@@ -211,15 +223,20 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                         {
                             strsecvalue = ddlsec.Text.ToString();
                         }
+                        saveParams["secvalue"] = strsecvalue;
+                        saveParams["day_value"] = strday;
+                        getHashValues.Clear();
+                        remSubAndStafAllocForDiffCae = false;
 
                         for (int newqueryIns = 1; newqueryIns <= numOfSets; newqueryIns++)
                         {
-                            string strqa2 = strqa + " degree_code , semester , batch_year,lastrec,sections,TTName,Fromdate,No_of_Alter from tbl_alter_schedule_Details where batch_year=" + ddlbatch.SelectedValue.ToString() + " and degree_code = " + ddlbranch.SelectedValue.ToString() + " and semester = " + ddlduration.SelectedValue.ToString() + " and FromDate ='" + frdate + "'" + strsec + " and No_of_Alter='" + newqueryIns + "' order by FromDate";
-                            ds = dacess.select_method(strqa2, QueryParams, "Text");
+                            string strqa2 = strqa + " degree_code , semester , batch_year,lastrec,sections,TTName,Fromdate,No_of_Alter from tbl_alter_schedule_Details where batch_year=@batch_year and degree_code = @degree_code and semester = @semester and FromDate =@fromdate" + strsec + " and No_of_Alter=@no_of_alter order by FromDate";
+                            saveParams["no_of_alter"] = newqueryIns;
+                            ds = dacess.select_method(strqa2, saveParams, "Text");
                             if (ds.Tables[0].Rows.Count > 0)
                             {
-                                strqa2ins = "delete from tbl_alter_schedule_Details where batch_year=" + ddlbatch.SelectedValue.ToString() + " and degree_code = " + ddlbranch.SelectedValue.ToString() + " and semester = " + ddlduration.SelectedValue.ToString() + " and FromDate ='" + frdate + "'" + strsec + " and No_of_Alter='" + newqueryIns + "'";
-                                dacess.update_method_wo_parameter(strqa2ins, "Text");
+                                strqa2ins = "delete from tbl_alter_schedule_Details where batch_year=@batch_year and degree_code = @degree_code and semester = @semester and FromDate =@fromdate" + strsec + " and No_of_Alter=@no_of_alter";
+                                dacess.insert_method(strqa2ins, saveParams, "Text");
                             }
                             string attqueryNew2 = string.Empty;
                             string strqa2view = string.Empty;
@@ -252,13 +269,14 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                                             }
                                             getHashValues[columnHeader] = currentCellTag + strnotvalue;
                                         }
+                                        saveParams["alter" + i] = currentCellTag;
                                         if (strqa2view == "")
                                         {
-                                            strqa2view = "'" + currentCellTag + "'";
+                                            strqa2view = "@alter" + i;
                                         }
                                         else
                                         {
-                                            strqa2view = strqa2view + ",'" + currentCellTag + "'";
+                                            strqa2view = strqa2view + ",@alter" + i;
                                         }
                                     }
                                     else
@@ -288,8 +306,8 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                             }
                             if (strqa2view != "" && noh > 0)
                             {
-                                attqueryNew2 = "insert into tbl_alter_schedule_Details(degree_code,semester,batch_year,fromdate,lastrec,sections,No_of_Alter," + strqa1ins + ") values(" + ddlbranch.SelectedValue.ToString() + "," + ddlduration.SelectedValue.ToString() + "," + ddlbatch.SelectedValue.ToString() + ",'" + frdate + "',0,'" + strsecvalue + "','" + newqueryIns + "'," + strqa2view + ")";
-                                dacess.update_method_wo_parameter(attqueryNew2, "Text");
+                                attqueryNew2 = "insert into tbl_alter_schedule_Details(degree_code,semester,batch_year,fromdate,lastrec,sections,No_of_Alter," + strqa1ins + ") values(@degree_code,@semester,@batch_year,@fromdate,0,@secvalue,@no_of_alter," + strqa2view + ")";
+                                dacess.insert_method(attqueryNew2, saveParams, "Text");
                             }
                         }
                         #endregion New Table Save
@@ -316,7 +334,8 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                         if (strsecvalue != "")
                         {
                             secName = ddlsec.SelectedItem.ToString();
-                            secCondition = "and sections='" + secName + "'";
+                            secCondition = "and sections=@secname";
+                            saveParams["secname"] = secName;
                         }
 
                         #region Subject & Staff Release
@@ -349,6 +368,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                                     {
                                         char[] spstat = { '-' };
                                         sp2 = sp1[week].Split(spstat);
+                                        saveParams["subject_no"] = sp2[0];
                                         char[] spstat2 = { '-' };
                                         string[] opStaffSplit = sp1[week].Split(spstat2, StringSplitOptions.RemoveEmptyEntries);
                                         //// To release the subject and staff allocation from TimeTable
@@ -362,56 +382,60 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                                             string subjno = string.Empty;
                                             string periodspan = sppp[0].ToString();
                                             int remSubAndStaff = int.Parse(sppp[1]) + 1;
+                                            saveParams["hour_value"] = remSubAndStaff;
+                                            saveParams["periodspan"] = periodspan;
                                             if (week == 0)
                                             {
-                                                subjno = "delete from subjectChooser_New where subject_no='" + sp2[0].ToString() + "' and semester='" + sem + "' and fromdate='" + frdate + "' and roll_no in( select roll_no from Registration where  batch_year='" + batch + "' and degree_code='" + strbranch + "' and semester='" + sem + "' " + secCondition + " and cc=0 and delflag=0 and exam_flag<>'debar' )";
-                                                dacess.update_method_wo_parameter(subjno, "Text");
+                                                subjno = "delete from subjectChooser_New where subject_no=@subject_no and semester=@sem and fromdate=@fromdate and roll_no in( select roll_no from Registration where  batch_year=@batch_year and degree_code=@degree_code and semester=@sem " + secCondition + " and cc=0 and delflag=0 and exam_flag<>'debar' )";
+                                                dacess.insert_method(subjno, saveParams, "Text");
 
-                                                string insquery = "delete from laballoc_new where  batch_year='" + batch + "' and degree_code='" + strbranch + "' and semester='" + sem + "' " + secCondition + " and day_value='" + strday + "' and hour_value='" + remSubAndStaff + "' and fdate='" + frdate + "'";
-                                                dacess.update_method_wo_parameter(insquery, "Text");
+                                                string insquery = "delete from laballoc_new where  batch_year=@batch_year and degree_code=@degree_code and semester=@sem " + secCondition + " and day_value=@day_value and hour_value=@hour_value and fdate=@fromdate";
+                                                dacess.insert_method(insquery, saveParams, "Text");
                                             }
-                                            subjno = "select distinct s.subtype_no,s.Batch,r.roll_no from Registration r ,subjectChooser s where r.Roll_No=s.roll_no and r.Current_Semester=s.semester and r.CC=0 and r.DelFlag=0 and r.Exam_Flag<>'Debar' and s.subject_no='" + sp2[0].ToString() + "' and batch_year='" + batch + "' and r.degree_code='" + strbranch + "' and s.semester='" + sem + "' " + secCondition + "";
-                                            ds = dacess.select_method_wo_parameter(subjno, "Text");
+                                            subjno = "select distinct s.subtype_no,s.Batch,r.roll_no from Registration r ,subjectChooser s where r.Roll_No=s.roll_no and r.Current_Semester=s.semester and r.CC=0 and r.DelFlag=0 and r.Exam_Flag<>'Debar' and s.subject_no=@subject_no and batch_year=@batch_year and r.degree_code=@degree_code and s.semester=@sem " + secCondition + "";
+                                            ds = dacess.select_method(subjno, saveParams, "Text");
                                             if (ds.Tables[0].Rows.Count > 0)
                                             {
                                                 subjno = "insert into subjectChooser_New (semester,roll_no,subject_no,subtype_no,Batch,fromdate,todate) ";
-                                                subjno += "(select s.semester,s.roll_no,s.subject_no,s.subtype_no,s.Batch,'" + frdate + "' as fromdate ,'" + frdate + "' as todate from Registration r ,subjectChooser s where r.Roll_No=s.roll_no and r.Current_Semester=s.semester and r.CC=0 and r.DelFlag=0 and r.Exam_Flag<>'Debar' and s.subject_no='" + sp2[0].ToString() + "' and batch_year='" + batch + "' and r.degree_code='" + strbranch + "' and s.semester='" + sem + "' " + secCondition + ")";
-                                                dacess.update_method_wo_parameter(subjno, "Text");
+                                                subjno += "(select s.semester,s.roll_no,s.subject_no,s.subtype_no,s.Batch,@fromdate as fromdate ,@fromdate as todate from Registration r ,subjectChooser s where r.Roll_No=s.roll_no and r.Current_Semester=s.semester and r.CC=0 and r.DelFlag=0 and r.Exam_Flag<>'Debar' and s.subject_no=@subject_no and batch_year=@batch_year and r.degree_code=@degree_code and s.semester=@sem " + secCondition + ")";
+                                                dacess.insert_method(subjno, saveParams, "Text");
                                             }
 
-                                            subjno = "select distinct Stu_Batch,Day_Value,Hour_Value from laballoc where batch_year='" + batch + "' and degree_code='" + strbranch + "' and semester='" + sem + "' " + secCondition + " and day_value='" + periodspan + "' and hour_value='" + remSubAndStaff + "' and subject_no='" + sp2[0].ToString() + "' " + getTT + "";
-                                            ds = dacess.select_method_wo_parameter(subjno, "Text");
+                                            subjno = "select distinct Stu_Batch,Day_Value,Hour_Value from laballoc where batch_year=@batch_year and degree_code=@degree_code and semester=@sem " + secCondition + " and day_value=@periodspan and hour_value=@hour_value and subject_no=@subject_no " + getTT + "";
+                                            ds = dacess.select_method(subjno, saveParams, "Text");
                                             for (int z = 0; z < ds.Tables[0].Rows.Count; z++)
                                             {
                                                 string Batch = ds.Tables[0].Rows[z]["Stu_Batch"].ToString();
+                                                saveParams["stu_batch"] = Batch;
                                                 string Day_Value = ds.Tables[0].Rows[z]["Day_Value"].ToString();
                                                 string Hour_Value = ds.Tables[0].Rows[z]["Day_Value"].ToString();
                                                 subjno = "insert into laballoc_new (Batch_Year,Degree_Code,Semester,Sections,Subject_No,Stu_Batch,Day_Value,Hour_Value,fdate,tdate) ";
-                                                subjno = subjno + "values('" + batch + "','" + strbranch + "','" + sem + "','" + secName + "','" + sp2[0].ToString() + "','" + Batch + "','" + strday + "','" + remSubAndStaff + "','" + frdate + "','" + frdate + "')";
-                                                dacess.update_method_wo_parameter(subjno, "Text");
+                                                subjno = subjno + "values(@batch_year,@degree_code,@sem,@secname,@subject_no,@stu_batch,@day_value,@hour_value,@fromdate,@fromdate)";
+                                                dacess.insert_method(subjno, saveParams, "Text");
                                             }
                                         }
                                         else
                                         {
 
                                             int schClVal = i + 1;
+                                            saveParams["hour_value"] = schClVal;
 
 
-                                            string subjno = "delete from subjectChooser_New where subject_no='" + sp2[0].ToString() + "' and semester='" + sem + "' and fromdate='" + frdate + "' and roll_no in( select roll_no from Registration where  batch_year='" + batch + "' and degree_code='" + strbranch + "' and semester='" + sem + "' " + secCondition + " and cc=0 and delflag=0 and exam_flag<>'debar' )";
-                                            dacess.update_method_wo_parameter(subjno, "Text");
+                                            string subjno = "delete from subjectChooser_New where subject_no=@subject_no and semester=@sem and fromdate=@fromdate and roll_no in( select roll_no from Registration where  batch_year=@batch_year and degree_code=@degree_code and semester=@sem " + secCondition + " and cc=0 and delflag=0 and exam_flag<>'debar' )";
+                                            dacess.insert_method(subjno, saveParams, "Text");
 
-                                            string insquery = "delete from laballoc_new where  batch_year='" + batch + "' and degree_code='" + strbranch + "' and semester='" + sem + "' " + secCondition + " and day_value='" + strday + "' and hour_value='" + schClVal + "' and fdate='" + frdate + "'";
-                                            dacess.update_method_wo_parameter(insquery, "Text");
+                                            string insquery = "delete from laballoc_new where  batch_year=@batch_year and degree_code=@degree_code and semester=@sem " + secCondition + " and day_value=@day_value and hour_value=@hour_value and fdate=@fromdate";
+                                            dacess.insert_method(insquery, saveParams, "Text");
 
-                                            subjno = "select distinct s.subtype_no,s.Batch,r.roll_no from Registration r ,subjectChooser s where r.Roll_No=s.roll_no and r.Current_Semester=s.semester and r.CC=0 and r.DelFlag=0 and r.Exam_Flag<>'Debar' and s.subject_no='" + sp2[0].ToString() + "' and batch_year='" + batch + "' and r.degree_code='" + strbranch + "' and s.semester='" + sem + "' " + secCondition + "";
-                                            ds = dacess.select_method_wo_parameter(subjno, "Text");
+                                            subjno = "select distinct s.subtype_no,s.Batch,r.roll_no from Registration r ,subjectChooser s where r.Roll_No=s.roll_no and r.Current_Semester=s.semester and r.CC=0 and r.DelFlag=0 and r.Exam_Flag<>'Debar' and s.subject_no=@subject_no and batch_year=@batch_year and r.degree_code=@degree_code and s.semester=@sem " + secCondition + "";
+                                            ds = dacess.select_method(subjno, saveParams, "Text");
                                             if (ds.Tables.Count > 0)
                                             {
                                                 if (ds.Tables[0].Rows.Count > 0)
                                                 {
                                                     subjno = "insert into subjectChooser_New (semester,roll_no,subject_no,subtype_no,Batch,fromdate,todate) ";
-                                                    subjno += "(select s.semester,s.roll_no,s.subject_no,s.subtype_no,s.Batch,'" + frdate + "' as fromdate ,'" + frdate + "' as todate from Registration r ,subjectChooser s where r.Roll_No=s.roll_no and r.Current_Semester=s.semester and r.CC=0 and r.DelFlag=0 and r.Exam_Flag<>'Debar' and s.subject_no='" + sp2[0].ToString() + "' and batch_year='" + batch + "' and r.degree_code='" + strbranch + "' and s.semester='" + sem + "' " + secCondition + ")";
-                                                    dacess.update_method_wo_parameter(subjno, "Text");
+                                                    subjno += "(select s.semester,s.roll_no,s.subject_no,s.subtype_no,s.Batch,@fromdate as fromdate ,@fromdate as todate from Registration r ,subjectChooser s where r.Roll_No=s.roll_no and r.Current_Semester=s.semester and r.CC=0 and r.DelFlag=0 and r.Exam_Flag<>'Debar' and s.subject_no=@subject_no and batch_year=@batch_year and r.degree_code=@degree_code and s.semester=@sem " + secCondition + ")";
+                                                    dacess.insert_method(subjno, saveParams, "Text");
                                                     remSubAndStafAllocForDiffCae = true;
                                                 }
                                             }
@@ -421,16 +445,21 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                                         string currentDayOrder = dayOrder[currentSave].ToString();
 
                                         string classFk = Convert.ToString(this.SpdInfo.Sheets[0].Cells[i, colno - 1].Tag).Trim();
+                                        saveParams["tt_hour"] = i + 1;
+                                        saveParams["tt_day"] = currentDayOrder;
+                                        saveParams["classfk"] = classFk;
 
-                                        insertTTCC_Hour = " delete from TT_AlterTimetableDet where TT_Hour ='" + (i + 1) + "' and TT_Day='" + currentDayOrder + "' and  TT_AlterDate='" + frdate + "' and TT_ClassFk='" + classFk + "'";
-                                        dirAcc.insertData(insertTTCC_Hour);
+                                        insertTTCC_Hour = " delete from TT_AlterTimetableDet where TT_Hour =@tt_hour and TT_Day=@tt_day and  TT_AlterDate=@fromdate and TT_ClassFk=@classfk";
+                                        dacess.insert_method(insertTTCC_Hour, saveParams, "Text");
                                         if (opStaffSplit.Length > 2)
                                         {
+                                            saveParams["tt_subno"] = opStaffSplit[0];
                                             for (int w = 1; w < opStaffSplit.Length - 1; w++)
                                             {
                                                 string staffcode = opStaffSplit[w];
-                                                string altcmd = " if exists ( select TT_AlterDetPK from TT_AlterTimetableDet where TT_Hour ='" + (i + 1) + "' and TT_Day='" + currentDayOrder + "' and TT_ClassFK='" + classFk + "' and TT_subno='" + opStaffSplit[0] + "' and TT_staffcode='" + staffcode + "' and TT_AlterDate='" + frdate + "') update TT_AlterTimetableDet  set TT_subno='" + opStaffSplit[0] + "',TT_staffcode='" + staffcode + "'  where TT_Hour ='" + (i + 1) + "' and TT_Day='" + currentDayOrder + "' and TT_ClassFK='" + classFk + "'  and TT_subno='" + opStaffSplit[0] + "' and TT_staffcode='" + staffcode + "' and TT_AlterDate='" + frdate + "' else insert into TT_AlterTimetableDet (TT_Hour,TT_Day,TT_ClassFK,TT_subno,TT_staffcode,TT_Room,TT_AlterDate) values ('" + (i + 1) + "','" + currentDayOrder + "','" + classFk + "','" + opStaffSplit[0] + "','" + staffcode + "','0','" + frdate + "') ";
-                                                dirAcc.updateData(altcmd);
+                                                saveParams["staffcode"] = staffcode;
+                                                string altcmd = " if exists ( select TT_AlterDetPK from TT_AlterTimetableDet where TT_Hour =@tt_hour and TT_Day=@tt_day and TT_ClassFK=@classfk and TT_subno=@tt_subno and TT_staffcode=@staffcode and TT_AlterDate=@fromdate) update TT_AlterTimetableDet  set TT_subno=@tt_subno,TT_staffcode=@staffcode  where TT_Hour =@tt_hour and TT_Day=@tt_day and TT_ClassFK=@classfk  and TT_subno=@tt_subno and TT_staffcode=@staffcode and TT_AlterDate=@fromdate else insert into TT_AlterTimetableDet (TT_Hour,TT_Day,TT_ClassFK,TT_subno,TT_staffcode,TT_Room,TT_AlterDate) values (@tt_hour,@tt_day,@classfk,@tt_subno,@staffcode,'0',@fromdate) ";
+                                                dacess.insert_method(altcmd, saveParams, "Text");
                                             }
                                         }
                                     }
@@ -439,14 +468,15 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                                 {
                                 }
 
+                                saveParams["hour" + i] = strhour;
                                 if (attvalues == "")
                                 {
-                                    attvalues = "'" + strhour + "'";
+                                    attvalues = "@hour" + i;
                                     dsProceed = true;
                                 }
                                 else
                                 {
-                                    attvalues = attvalues + ",'" + strhour + "'";
+                                    attvalues = attvalues + ",@hour" + i;
                                     dsProceed = true;
                                 }
                                 if (smssetting.Trim() != "" && smssetting != null && smssetting.Trim() != "0")
@@ -472,17 +502,19 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
 
                         if (!remSubAndStafAllocForDiffCae)
                         {
-                            attquery = "delete from subjectChooser_New where semester='" + sem + "' and fromdate='" + frdate + "'  and roll_no in(Select roll_no from registration where batch_year='" + batch + "' and degree_code='" + strbranch + "' and semester='" + sem + "' " + secCondition + " and cc=0 and delflag=0 and exam_flag<>'debar'  )";
-                            dacess.update_method_wo_parameter(attquery, "Text");
+                            attquery = "delete from subjectChooser_New where semester=@sem and fromdate=@fromdate  and roll_no in(Select roll_no from registration where batch_year=@batch_year and degree_code=@degree_code and semester=@sem " + secCondition + " and cc=0 and delflag=0 and exam_flag<>'debar'  )";
+                            dacess.insert_method(attquery, saveParams, "Text");
                         }
                         if (attvalues != "")
                         {
                             if (dsProceed)
                             {
-                                strqa2ins = "insert into Alternate_schedule(degree_code,semester,batch_year,fromdate,lastrec,sections," + strqa1ins + ") values(" + ddlbranch.SelectedValue.ToString() + "," + ddlduration.SelectedValue.ToString() + "," + ddlbatch.SelectedValue.ToString() + ",'" + frdate + "',0,'" + strsecvalue + "'," + attvalues + ")";
+                                strqa2ins = "insert into Alternate_schedule(degree_code,semester,batch_year,fromdate,lastrec,sections," + strqa1ins + ") values(@degree_code,@semester,@batch_year,@fromdate,0,@secvalue," + attvalues + ")";
                                 ConnectionOne.Close();
                                 ConnectionOne.Open();
                                 SqlCommand cmdins2 = new SqlCommand(strqa2ins, ConnectionOne);
+                                foreach (DictionaryEntry entry in saveParams)
+                                    cmdins2.Parameters.AddWithValue("@" + entry.Key, entry.Value);
                                 SqlDataReader drins2 = cmdins2.ExecuteReader();
                                 drins2.Read();
                                 btnsave.Enabled = false;
@@ -494,11 +526,14 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                     }
                     colno = colno + numOfSets + 1;
                 }
+                TimeTablecon.Close();
                 this.batchbtn.Visible = true;
             }
         }
-        catch
+        catch (Exception ex)
         {
+            norecordlbl.Text = ex.Message;
+            norecordlbl.Visible = true;
         }
 
     }

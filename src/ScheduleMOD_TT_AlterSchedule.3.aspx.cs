@@ -16,9 +16,9 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
 {
     /// <summary>
     /// Handles a save for every date column in the grid. Each date column is followed by
-    /// txtnoofalter alteration columns. For each alteration, the method deletes any stored row for
-    /// that date and alteration number, collects the subjects entered in the unlocked cells, runs
-    /// the clash check, and then either shows the clash message and stops or calls Save().
+    /// txtnoofalter alteration columns. For each alteration, the method collects the subjects
+    /// entered in the unlocked cells, runs the clash check, and then either shows the clash message
+    /// and stops, or deletes any stored row for that date and alteration number and calls Save().
     /// </summary>
     protected void getAlert()
     {
@@ -71,8 +71,8 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                     }
                 }
 
-                // Throws on text that is not a number. The exception is swallowed by the catch
-                // below, and nothing is saved.
+                // Throws on text that is not a number. The catch below shows the error, and
+                // nothing is saved.
                 int noalt = Convert.ToInt32(txtnoofalter.Text);
                 Hashtable ht = new Hashtable();
                 i = 1;
@@ -88,6 +88,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                     DateTime fd = Convert.ToDateTime(date.ToString());
 
                     //Period Attend Schedule
+                    ConnectionEight.Close();
                     ConnectionEight.Open();
                     // Reads the number of hours per day, the schedule order mode and the number of
                     // days for this degree and semester. If no row exists, the previous values
@@ -232,6 +233,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                         SqlDataReader dr3;
                         dr3 = cmddt.ExecuteReader();
                         dr3.Read();
+                        con1.Close();
                         string lastrec = string.Empty;
                         string subno = string.Empty;
                         string lastsubject = string.Empty;
@@ -259,19 +261,6 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                                 altcmd.Parameters.AddWithValue("@noalter", altv.ToString());
                                 SqlDataAdapter altda = new SqlDataAdapter(altcmd);
                                 altda.Fill(ds1);
-                                // Removes the previously stored alteration for this date and
-                                // number before the new one is collected and saved. Saving again
-                                // therefore replaces the row rather than adding a duplicate.
-                                if (ds1.Tables[0].Rows.Count > 0)
-                                {
-                                    string dt = "delete from tbl_alter_schedule_Details where batch_year=@batchyear" +
-                                        " and degree_code = @degreecode and semester = @semester" +
-                                        " and FromDate =@fromdate" + secs + " and No_of_Alter=@noalter";
-                                    SqlCommand delcmd = new SqlCommand(dt, altcon);
-                                    AddScheduleParameters(delcmd, date);
-                                    delcmd.Parameters.AddWithValue("@noalter", altv.ToString());
-                                    delcmd.ExecuteNonQuery();
-                                }
                             }
 
                             string lastrec1 = string.Empty;
@@ -384,6 +373,24 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                             }
                             else
                             {
+                                // Removes the previously stored alteration for this date and
+                                // number once the check has passed, before the new one is saved.
+                                // Saving again therefore replaces the row rather than adding a
+                                // duplicate, and a clash keeps the stored row.
+                                if (ds1.Tables[0].Rows.Count > 0)
+                                {
+                                    using (SqlConnection altcon = new SqlConnection(System.Configuration.ConfigurationManager.AppSettings["DSN"]))
+                                    {
+                                        altcon.Open();
+                                        string dt = "delete from tbl_alter_schedule_Details where batch_year=@batchyear" +
+                                            " and degree_code = @degreecode and semester = @semester" +
+                                            " and FromDate =@fromdate" + secs + " and No_of_Alter=@noalter";
+                                        SqlCommand delcmd = new SqlCommand(dt, altcon);
+                                        AddScheduleParameters(delcmd, date);
+                                        delcmd.Parameters.AddWithValue("@noalter", altv.ToString());
+                                        delcmd.ExecuteNonQuery();
+                                    }
+                                }
                                 Save();
                             }
                         }
@@ -395,8 +402,10 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                 }
             }
         }
-        catch
+        catch (Exception ex)
         {
+            norecordlbl.Text = ex.Message;
+            norecordlbl.Visible = true;
         }
     }
 

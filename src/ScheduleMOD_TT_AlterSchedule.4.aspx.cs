@@ -131,9 +131,9 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                     }
 
                     // The column name comes from the caller and cannot be escaped like a value, so
-                    // it is bracket-quoted instead. Rows are sorted by FromDate ascending, so "top
-                    // 1" picks the earliest schedule starting on or before the date.
-                    string difstaff = dacess.GetFunction("select top 1 " + QuoteIdentifier(day) + " from Semester_Schedule where batch_year='" + EscapeSql(batch) + "' and degree_code = '" + EscapeSql(degree) + "' and semester = '" + EscapeSql(sem) + "' and FromDate<='" + EscapeSql(date) + "' " + ts + " order by FromDate");
+                    // it is bracket-quoted instead. Rows are sorted by FromDate descending, so "top
+                    // 1" picks the schedule in force: the latest one starting on or before the date.
+                    string difstaff = dacess.GetFunction("select top 1 " + QuoteIdentifier(day) + " from Semester_Schedule where batch_year='" + EscapeSql(batch) + "' and degree_code = '" + EscapeSql(degree) + "' and semester = '" + EscapeSql(sem) + "' and FromDate<='" + EscapeSql(date) + "' " + ts + " order by FromDate desc");
                     if (difstaff.Trim() != "" && difstaff != "0" && difstaff != null)
                     {
                         string[] staffsubjectsplit = difstaff.Split(';');
@@ -332,6 +332,8 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                         SMTPServer.UseDefaultCredentials = false;
                         SMTPServer.Credentials = NetworkCred;
                         SMTPServer.Send(mailMsg);
+                        mailMsg.Dispose();
+                        SMTPServer.Dispose();
                     }
                 }
 
@@ -379,6 +381,8 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                         SMTPServer.UseDefaultCredentials = false;
                         SMTPServer.Credentials = NetworkCred;
                         SMTPServer.Send(mailMsg);
+                        mailMsg.Dispose();
+                        SMTPServer.Dispose();
                     }
                 }
             }
@@ -411,6 +415,8 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
             System.IO.StreamReader reader = new System.IO.StreamReader(resStream);
 
             string groupMessageId = reader.ReadToEnd();
+            reader.Close();
+            response.Close();
             string finalGroupMessageId = string.Empty;
             finalGroupMessageId = groupMessageId.Trim().ToString();
 

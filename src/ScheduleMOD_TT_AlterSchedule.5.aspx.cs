@@ -10,7 +10,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
     /// <summary>
     /// The grid is filled with one row per date in the range and one column per period. Each cell
     /// lists the names of the selected class's staff who have no class in that period. Any
-    /// exception stops filling silently and keeps the rows already built.
+    /// exception stops filling, shows its message and keeps the rows already built.
     /// </summary>
     protected void free_staff()
     {
@@ -32,7 +32,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                 // Text boxes hold day/month/year. The first two parts are swapped to
                 // month/day/year before Convert.ToDateTime, so parsing depends on the server
                 // culture reading month first. A value without two slashes throws and ends in the
-                // empty catch below.
+                // catch below.
                 dt1 = split[1].ToString() + '/' + split[0].ToString() + '/' + split[2].ToString();
 
                 string todate = txtToDate.Text.ToString();
@@ -217,12 +217,11 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                                     string semesterquery = "(" + sem_first + ") union all (" + sem_other + ") union all (" + sem_regular + ") union all (" + sem_nonsem + ")";
 
                                     string altYears = "(select distinct(registration.batch_year) from registration,Alternate_schedule where registration.degree_code=Alternate_schedule.degree_code and registration.cc=0 and delflag=0 and registration.exam_flag<>'DEBAR' AND registration.current_Semester = Alternate_schedule.semester)";
-                                    string alt_first = query2 + " semester,sections from Alternate_schedule where batch_year in " + altYears + " and " + option + " and semester=1 and degree_code in (select degree_code from degree where Exam_System= 'Semester' and First_Year_Nonsemester<>0)";
+                                    string alt_first = query2 + " semester,sections from Alternate_schedule where FromDate =@fromdate and batch_year in " + altYears + " and " + option + " and semester=1 and degree_code in (select degree_code from degree where Exam_System= 'Semester' and First_Year_Nonsemester<>0)";
                                     string alt_regular = query2 + " semester,sections from Alternate_schedule where  FromDate =@fromdate  and batch_year in " + altYears + " and " + option + " and degree_code in (select degree_code from degree where Exam_System='Semester' and First_Year_Nonsemester=0)";
                                     string alt_nonsem = query2 + " semester,sections from Alternate_schedule where  FromDate =@fromdate and batch_year in " + altYears + " and " + option + " and degree_code in (select degree_code from degree where Exam_System='Non Semester') ";
                                     string alt_other = query2 + " semester,sections from Alternate_schedule where  FromDate =@fromdate  and batch_year in " + altYears + " and " + option + " and semester<>1  and degree_code in (select degree_code from degree where Exam_System= 'Semester' and First_Year_Nonsemester<>0)";
-                                    // Alternate branches have no batch_year column. Only the first
-                                    // branch omits the FromDate filter.
+                                    // Alternate branches have no batch_year column.
                                     string alterquery = "(" + alt_first + ") union all (" + alt_other + ") union all (" + alt_regular + ") union all (" + alt_nonsem + ")";
 
                                     ConnectionFour.Close();
@@ -230,7 +229,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                                     // Period p of this table sits at column p+1, after degree_code
                                     // and semester. That is why dtalter is indexed with attndv + 1
                                     // below.
-                                    SqlDataAdapter daalter = new SqlDataAdapter("select degree_code,semester," + alterdt + " sections from Alternate_schedule where fromdate=@fromdate", ConnectionFour);
+                                    SqlDataAdapter daalter = new SqlDataAdapter("select degree_code,semester," + alterdt + " sections,batch_year from Alternate_schedule where fromdate=@fromdate", ConnectionFour);
                                     daalter.SelectCommand.Parameters.AddWithValue("@fromdate", dt13[0]);
                                     DataTable dtalter = new DataTable();
                                     daalter.Fill(dtalter);
@@ -267,7 +266,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                                         else
                                         {
                                             // Each regular-schedule match only counts when the
-                                            // from-date falls inside that class's semester start
+                                            // row's date falls inside that class's semester start
                                             // and end dates.
                                             for (int coms = 0; coms < dt1x.Rows.Count; coms++)
                                             {
@@ -280,35 +279,36 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                                                 SqlDataAdapter daw = new SqlDataAdapter(cmd1);
                                                 DataTable dtw = new DataTable();
                                                 daw.Fill(dtw);
+                                                Attnd_Date1 = Attnd_Date2 = null;
                                                 if (dtw.Rows.Count > 0)
                                                 {
                                                     Attnd_Date1 = Convert.ToDateTime(dtw.Rows[0]["Start_date"].ToString());
                                                     Attnd_Date2 = Convert.ToDateTime(dtw.Rows[0]["end_date"].ToString());
                                                 }
-                                                // The comparison uses the from-date (dt), not the
-                                                // row's own date. If seminfo has no row, the bounds
-                                                // from the previous row are reused. Both bounds null
-                                                // make the test false.
-                                                if (Convert.ToDateTime(dt) >= Attnd_Date1 && Convert.ToDateTime(dt) <= Attnd_Date2)
+                                                // The comparison uses the row's own date. If seminfo
+                                                // has no row, both bounds are null, which makes the
+                                                // test false.
+                                                if (dtspread >= Attnd_Date1 && dtspread <= Attnd_Date2)
                                                 {
 
                                                     // In dt1x, period p is column p+1, after degree_code
-                                                    // and the hours subquery. Contains is a substring
-                                                    // test, so one code that is part of a longer code
-                                                    // also counts.
+                                                    // and the hours subquery. Only a whole '-' or ';'
+                                                    // piece of the slot text counts as the staff code.
                                                     ageYears = dt1x.Rows[coms][attndv + 1].ToString();
-                                                    if (ageYears.Contains(staffcode))
+                                                    if (Array.IndexOf(ageYears.Split('-', ';'), staffcode) >= 0)
                                                     {
                                                         flag++;
                                                     }
-                                                    // Any alternate-schedule entry for this period on
-                                                    // this date clears the regular-timetable match. The
-                                                    // alternate schedule then replaces the semester one
-                                                    // for that period.
+                                                    // An alternate-schedule entry of the same class for
+                                                    // this period on this date clears the regular-timetable
+                                                    // match. The alternate schedule then replaces that
+                                                    // class's semester one for that period.
+                                                    string regularClass = dt1x.Rows[coms]["batch_year"] + "-" + dt1x.Rows[coms]["degree_code"] + "-" + dt1x.Rows[coms]["semester"] + "-" + dt1x.Rows[coms]["sections"];
                                                     for (int alsem = 0; alsem < dtalter.Rows.Count; alsem++)
                                                     {
                                                         ageYears = dtalter.Rows[alsem][attndv + 1].ToString();
-                                                        if (!string.IsNullOrEmpty(ageYears))
+                                                        string alterClass = dtalter.Rows[alsem]["batch_year"] + "-" + dtalter.Rows[alsem]["degree_code"] + "-" + dtalter.Rows[alsem]["semester"] + "-" + dtalter.Rows[alsem]["sections"];
+                                                        if (!string.IsNullOrEmpty(ageYears) && alterClass == regularClass)
                                                         {
                                                             flagst = 1;
                                                             flag = 0;
@@ -323,7 +323,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                                             for (int coms = 0; coms < dtix.Rows.Count; coms++)
                                             {
                                                 ageYears = dtix.Rows[coms][attndv + 1].ToString();
-                                                if (ageYears.Contains(staffcode))
+                                                if (Array.IndexOf(ageYears.Split('-', ';'), staffcode) >= 0)
                                                 {
                                                     flag++;
                                                     flagst = 1;
@@ -369,9 +369,10 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
 
             }
         }
-        catch
+        catch (Exception ex)
         {
-
+            norecordlbl.Text = ex.Message;
+            norecordlbl.Visible = true;
         }
     }
     /// <summary>

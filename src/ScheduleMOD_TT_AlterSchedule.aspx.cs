@@ -242,6 +242,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                                         Panel3.Visible = false;
                                         norecordlbl.Text = "Update semester Information";
                                         norecordlbl.ForeColor = System.Drawing.Color.Red;
+                                        MainConnection.Close();
                                         return;
                                     }
                                 }
@@ -251,6 +252,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                                     Panel3.Visible = false;
                                     norecordlbl.Text = "Update semester Information";
                                     norecordlbl.ForeColor = System.Drawing.Color.Red;
+                                    MainConnection.Close();
                                     return;
                                 }
                                 #endregion
@@ -753,7 +755,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                                                                 {
                                                                     for (int lockrow = 0; lockrow < dset.Tables[0].Rows.Count; lockrow++)
                                                                     {
-                                                                        SpdInfo.Sheets[0].Cells[lockhr - 1, lockrow + 1].Locked = true;
+                                                                        SpdInfo.Sheets[0].Cells[lockhr - 1, SpdInfo.Sheets[0].ColumnCount - (intcol - lockrow)].Locked = true;
                                                                     }
                                                                 }
                                                             }
@@ -790,18 +792,18 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                                                                                 alterText = "";
 
                                                                                 batchbtn.Visible = true;
-                                                                                SpdInfo.Sheets[0].Cells[checkval1 - 1, checkval + 1].Locked = true;
+                                                                                SpdInfo.Sheets[0].Cells[checkval1 - 1, altcol].Locked = true;
                                                                             }
                                                                         }
                                                                         else if (SSubno != "" && SSubno != "\0")
                                                                         {
                                                                             if (ht.Contains(dt1))
                                                                             {
-                                                                                SpdInfo.Sheets[0].Cells[checkval1 - 1, checkval + 1].Locked = true;
+                                                                                SpdInfo.Sheets[0].Cells[checkval1 - 1, altcol].Locked = true;
                                                                             }
                                                                             else
                                                                             {
-                                                                                SpdInfo.Sheets[0].Cells[checkval1 - 1, checkval + 1].Locked = false;
+                                                                                SpdInfo.Sheets[0].Cells[checkval1 - 1, altcol].Locked = false;
                                                                                 alterNote = SSubno;
                                                                                 string[] perio1 = SSubno.Split(new char[] { ';' });
                                                                                 for (int proval = 0; proval <= perio1.GetUpperBound(0); proval++)
@@ -849,6 +851,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
 
 
 
+                                tempcon.Close();
                                 free_staff();
                                 #region reset
                                 if (flag_errfresh1 == false)
@@ -936,8 +939,13 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                 frmlbl.Text = "Entar valid from date";
             }
         }
-        catch
+        catch (Exception ex)
         {
+            MainConnection.Close();
+            tempcon.Close();
+            Panel3.Visible = false;
+            norecordlbl.Text = ex.Message;
+            norecordlbl.Visible = true;
         }
 
 

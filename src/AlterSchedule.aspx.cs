@@ -437,8 +437,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
             cmd.Parameters.AddWithValue("@semester", ddlduration.SelectedValue.ToString());
             cmd.Parameters.AddWithValue("@batch_year", ddlbatch.Text.ToString());
             // ExecuteScalar returns null when there is no seminfo row, and converting that empty
-            // string to a date throws. The empty catch then swallows the error and nothing is
-            // removed.
+            // string to a date throws. The catch then shows the error and nothing is removed.
             DateTime startdate = Convert.ToDateTime(Convert.ToString(cmd.ExecuteScalar()));
             cmd = CreateCommand("select starting_dayorder from seminfo where degree_code=@degree_code and semester=@semester and batch_year=@batch_year");
             cmd.Parameters.AddWithValue("@degree_code", ddlbranch.SelectedValue.ToString());
@@ -605,8 +604,10 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
             }
         }
 
-        catch
+        catch (Exception ex)
         {
+            norecordlbl.Text = ex.Message;
+            norecordlbl.Visible = true;
         }
     }
 
@@ -650,10 +651,10 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                 pnlmultisubj.Visible = true;
                 string getsubcode = string.Empty;
                 // Column 1 of the active FpSpread1 row holds a ';'-joined list. Each part becomes
-                // one checkbox item. Items are not cleared first, so checking the box again adds
-                // duplicates.
+                // one checkbox item; the list is cleared first, so each part is listed once.
                 getsubcode = FpSpread1.Sheets[0].Cells[FpSpread1.Sheets[0].ActiveRow, 1].Value.ToString();
                 string[] splitsubcode = getsubcode.Split(new char[] { ';' });
+                chklistmultisubj.Items.Clear();
                 for (int l = 0; l <= splitsubcode.GetUpperBound(0); l++)
                 {
                     chklistmultisubj.Items.Add(splitsubcode[l]);

@@ -153,7 +153,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                             string subj_no = subjtree.Nodes[par].ChildNodes[i1].Value;
                             // The subject number goes through Convert.ToInt32 before being joined
                             // into the SQL, so a non-numeric node value throws and the outer catch
-                            // drops the whole selection silently.
+                            // shows the error instead of the selection.
                             string strstaff = "select staff_code,staff_name from staffmaster where staff_code in (select staff_code from staff_selector where subject_no = " + Convert.ToInt32(subj_no) + " and batch_year=@batch_year  " + section + ")";
                             DataSet dss = new DataSet();
                             SqlCommand staffCommand = new SqlCommand(strstaff, ConnectionFour);
@@ -278,8 +278,10 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                 }
             }
         }
-        catch
+        catch (Exception ex)
         {
+            norecordlbl.Text = ex.Message;
+            norecordlbl.Visible = true;
         }
     }
 
@@ -477,6 +479,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                     for (int srow = 0; srow <= Convert.ToInt32(FpSpread1.Sheets[0].RowCount) - 1; srow++)
                     {
                         string[] strarr1 = new string[0];
+                        staffcode = string.Empty;
                         for (int l1c = 0; l1c < chklistmultisubj.Items.Count; l1c++)
                         {
                             if (chklistmultisubj.Items[l1c].Selected == true)
@@ -486,8 +489,6 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                                 altstaffnameno = strarr[0].ToString();
                                 sta_no = strarr[1].ToString();
                                 subjno = FpSpread1.Sheets[0].Cells[srow, 0].Tag.ToString();
-                                // staffcode is not reset between rows, so each later row carries
-                                // the staff of all earlier rows as well.
                                 if (staffcode == "")
                                 {
                                     staffcode = sta_no;
@@ -626,8 +627,8 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                 {
                     noofdays = Convert.ToInt32(newst_[2]);
                 }
-                // A non-numeric txtnoofalter throws and the outer catch silently drops the rest of
-                // the click.
+                // A non-numeric txtnoofalter throws and the outer catch shows the error instead of
+                // the rest of the click.
                 int alt = Convert.ToInt32(txtnoofalter.Text);
                 if (newst_[0].ToString() == "Alternate")
                 {
@@ -723,8 +724,10 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                 }
             }
         }
-        catch
+        catch (Exception ex)
         {
+            norecordlbl.Text = ex.Message;
+            norecordlbl.Visible = true;
         }
     }
 

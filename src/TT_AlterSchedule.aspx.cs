@@ -195,7 +195,10 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
             }
         }
         catch (Exception Ex)
-        { }
+        {
+            norecordlbl.Text = Ex.Message;
+            norecordlbl.Visible = true;
+        }
     }
 
 
@@ -351,7 +354,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                                     alertMessage = alertMessage + " ; " + batchYear + "-" + courseName + "-" + acronym + "-" + sem + "nd Sem";
                                     if (sec != null && sec != "")
                                     {
-                                        alertMessage += "-" + sec + "-Sec";
+                                        alertMessage += "-" + sec + "  Sec";
                                     }
                                 }
                                 else if (sem == "3")

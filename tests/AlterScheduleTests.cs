@@ -55,6 +55,19 @@ public class AlterScheduleTests(StackFixture fx)
         Assert.Equal("Sunday", Cell(b, "SpdInfo", 0, 9));                           // Sun 14/11: Schedule List
         Assert.Equal("Sunday", Cell(b, "SpdInfo", 0, 10));                          // and Alternate Schedule 1
         Assert.Equal("", Cell(b, "SpdInfo", 0, 11));
+
+        b = await Go("26/04/2027", "26/04/2027");                                   // ECE hands its hour 1 from Devi to Bala
+        Assert.Equal("Devi;Chitra;", Cell(b, "freestaff", 0, 0));
+    }
+
+    [Fact]
+    public async Task AConsideredDayLocksItsOwnAlternateCells()
+    {
+        var b = await Go("10/05/2027", "11/05/2027");                               // Tue 11/05: Sports Day, hour 1 altered
+        await b.PostBack("SpdInfo", "CellClick,0,3");
+        Assert.Equal("You Can't Edit This Details", b.Text("lblcellerrmsg"));
+        await b.PostBack("SpdInfo", "CellClick,0,1");                              // Mon 10/05 stays editable
+        Assert.Null(b.Text("lblcellerrmsg"));
     }
 
     [Fact]
@@ -78,6 +91,7 @@ public class AlterScheduleTests(StackFixture fx)
     [InlineData("05/03/2027", "01/03/2027", "tofromlbl", "From date should be less than or equal to To date")]
     [InlineData("01/03/2031", "02/03/2031", "norecordlbl", "The given date Must be between Semester day")]
     [InlineData("01/03/2027", "01/03/2027", "lblnoofalter", "Enter the number of alternate schedules")]
+    [InlineData("1O/03/2027", "10/03/2027", "norecordlbl", "Input string was not in a correct format.")]
     public async Task GoRejectsBadInput(string from, string to, string label, string message)
     {
         var b = await Go(from, to, label == "lblnoofalter" ? "0" : "1");
@@ -129,17 +143,31 @@ public class AlterScheduleTests(StackFixture fx)
         b.Check("chk_multisubj", false); await b.PostBack("chk_multisubj");
         await b.Click("btnOk");
         Assert.Equal("Data Structures-ST61-S;Data Structures-ST64-S", Cell(b, "SpdInfo", 0, 1));
+
+        await PickSubject(b, 1, "Data Structures");                                 // two subjects, both to the ticked staff
+        b.Check("chkappend", true);
+        await PickSubject(b, 1, "Operating Systems", click: false);
+        await b.PostBack("FpSpread1", "CellClick,0,0");
+        b.Check("chk_multisubj", true); await b.PostBack("chk_multisubj");
+        b.Check("chk_multisubj", true); b.Check("chklistmultisubj$0", true); await b.PostBack("chklistmultisubj$0");
+        b.Check("chk_multisubj", true);
+        await b.Click("btnOk");
+        Assert.Equal("Data Structures-ST61-S;Operating Systems-ST61-S", Cell(b, "SpdInfo", 1, 1));
+        Assert.Contains("title=\"6101-ST61-S;6102-ST61-S\"", b.Html);              // the cell's note
     }
 
     [Fact]
     public async Task AlternateCellShowsWeeklyTimetableAndADayClickCopiesIt()
     {
-        var b = await Go("01/03/2027", "01/03/2027");
+        var b = await Go("03/05/2027", "03/05/2027");
         await b.PostBack("SpdInfo", "CellClick,0,1");
         Assert.Equal("DS", Cell(b, "semspread", 1, 0));
         await b.PostBack("semspread", "CellClick,1,1");                           // Tuesday
         Assert.Equal("Operating Systems-ST62-S", Cell(b, "SpdInfo", 1, 1));
         Assert.Equal("DS Lab-ST61-L", Cell(b, "SpdInfo", 3, 1));
+        await b.Click("btnsave");                                                   // Arun already has hour 4: save anyway
+        await b.Click("btnOKsave");
+        Assert.Equal(1, Count("select 1 from tt_altertimetabledet where tt_classfk=610 and tt_hour=4 and tt_subno=6104 and tt_staffcode='ST61' and tt_alterdate='2027-05-03'"));
     }
 
     [Fact]
@@ -148,6 +176,10 @@ public class AlterScheduleTests(StackFixture fx)
         var b = await Go("08/03/2027", "09/03/2027");                               // Tue 09/03 holds a saved alteration
         await PickSubject(b, 0, "Operating Systems");
         await b.Click("btnOk");
+        b.Set("txtnoofalter", "one");
+        await b.Click("btnsave");
+        Assert.Equal("Input string was not in a correct format.", b.Text("norecordlbl"));
+        b.Set("txtnoofalter", "1");
         await b.Click("btnsave");
         Assert.Contains("Saved successfully", b.Html);
         const string day = "fromdate='2027-03-08'";
@@ -156,12 +188,20 @@ public class AlterScheduleTests(StackFixture fx)
         Assert.Equal(1, Count("select 1 from tt_altertimetabledet where tt_classfk=610 and tt_hour=1 and tt_day=1 and tt_subno=6102 and tt_staffcode='ST62' and tt_alterdate='2027-03-08'"));
         Assert.Equal(2, Count($"select 1 from subjectchooser_new where subject_no=6102 and {day}"));
         Assert.Equal(1, Count("select 1 from tt_altertimetabledet where tt_staffcode='ST63' and tt_alterdate='2027-03-09'"));
+
+        b = await Go("12/04/2027", "19/04/2027");                                   // two Mondays, only the first altered
+        await PickSubject(b, 0, "Operating Systems");
+        await b.Click("btnOk");
+        await b.Click("btnsave");
+        Assert.Equal(1, Count("select 1 from tt_altertimetabledet where tt_staffcode='ST62' and tt_alterdate='2027-04-12'"));
+        Assert.Equal(0, Count("select 1 from tt_altertimetabledet where tt_alterdate='2027-04-19'"));
+        Assert.Equal(0, Count("select 1 from subjectchooser_new where fromdate='2027-04-19'"));  // the removed alteration's choices
     }
 
     [Theory]
-    [InlineData("btnOKsave", "15/03/2027", 1)]
-    [InlineData("bt_closedalter", "29/03/2027", 0)]
-    public async Task ClashDialogNamesTheBusyStaffAndSavesOrReloads(string button, string date, int saved)
+    [InlineData("btnOKsave", "15/03/2027", 1, "6101-ST64-S")]
+    [InlineData("bt_closedalter", "29/03/2027", 0, "6103-ST63-S")]                  // keeps the alteration saved before
+    public async Task ClashDialogNamesTheBusyStaffAndSavesOrReloads(string button, string date, int saved, string stored)
     {
         var b = await Go(date, date);
         await PickSubject(b, 0, "Data Structures");
@@ -173,7 +213,8 @@ public class AlterScheduleTests(StackFixture fx)
         Assert.Null(b.Doc.QuerySelector("#Label12"));
         var iso = $"{date[6..]}-{date[3..5]}-{date[..2]}";
         Assert.Equal(saved, Count($"select 1 from tt_altertimetabledet where tt_classfk=610 and tt_staffcode='ST64' and tt_alterdate='{iso}'"));
-        Assert.Equal(saved == 1 ? "Data Structures-ST64-S" : "", Cell(b, "SpdInfo", 0, 1));
+        Assert.Equal(saved == 1 ? "Data Structures-ST64-S" : "Networks-ST63-S;", Cell(b, "SpdInfo", 0, 1));
+        Assert.Equal(stored, fx.Query($"select mon1 from tbl_alter_schedule_details where degree_code=610 and fromdate='{iso}'").Rows[0][0]);
     }
 
     [Fact]
@@ -187,6 +228,12 @@ public class AlterScheduleTests(StackFixture fx)
         Assert.Equal("", Cell(b, "SpdInfo", 0, 1));
         Assert.Equal(0, Count("select 1 from tt_altertimetabledet where tt_classfk=610 and tt_alterdate='2027-03-22'"));
         Assert.Equal("", fx.Query("select mon1 from tbl_alter_schedule_details where degree_code=610 and fromdate='2027-03-22'").Rows[0][0]);
+
+        b = await Go("15/05/2027", "16/05/2027");                                   // Sunday 16/05: no day order to delete by
+        await b.PostBack("SpdInfo", "CellClick,0,3");
+        await b.Click("btn_remove");
+        Assert.DoesNotContain("Removed successfully", b.Html);
+        Assert.Equal("The given key 'Sunday' was not present in the dictionary.", b.Text("norecordlbl"));
     }
 
     [Fact]

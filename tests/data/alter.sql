@@ -1,7 +1,8 @@
 -- Alternate schedule page (tests/AlterScheduleTests.cs): college 13, course 61 (B.E), branches 610 (CSE, the class
 -- altered) and 611 (ECE, where staff ST64 teaches Monday hour 1), batch 2025, semester 3, section A, 4 hours a day,
 -- weekday timetable. Semester 01/01/2026 to 31/12/2030. Holiday Wed 03/03/2027. A saved alteration Tue 02/03/2027
--- (shown by Go) and Mon 22/03/2027 (removed by a test).
+-- (shown by Go) and Mon 22/03/2027 (removed by a test). The day orders are Monday to Saturday: the college has no
+-- Sunday row.
 insert into collinfo (college_code, collname) select 13, 'Model College of Engineering' where not exists (select 1 from collinfo where college_code = 13);
 insert into TT_Day_Dayorder (TT_Day_DayorderPK, Daydiscription) select 1, 'Monday' where not exists (select 1 from TT_Day_Dayorder where TT_Day_DayorderPK = 1);
 insert into TT_Day_Dayorder (TT_Day_DayorderPK, Daydiscription) select 2, 'Tuesday' where not exists (select 1 from TT_Day_Dayorder where TT_Day_DayorderPK = 2);
@@ -9,7 +10,6 @@ insert into TT_Day_Dayorder (TT_Day_DayorderPK, Daydiscription) select 3, 'Wedne
 insert into TT_Day_Dayorder (TT_Day_DayorderPK, Daydiscription) select 4, 'Thursday' where not exists (select 1 from TT_Day_Dayorder where TT_Day_DayorderPK = 4);
 insert into TT_Day_Dayorder (TT_Day_DayorderPK, Daydiscription) select 5, 'Friday' where not exists (select 1 from TT_Day_Dayorder where TT_Day_DayorderPK = 5);
 insert into TT_Day_Dayorder (TT_Day_DayorderPK, Daydiscription) select 6, 'Saturday' where not exists (select 1 from TT_Day_Dayorder where TT_Day_DayorderPK = 6);
-insert into TT_Day_Dayorder (TT_Day_DayorderPK, Daydiscription) select 7, 'Sunday' where not exists (select 1 from TT_Day_Dayorder where TT_Day_DayorderPK = 7);
 
 insert into Course (course_id, course_name, college_code) values (61, 'B.E', 13);
 insert into Department (dept_code, dept_name, dept_acronym, college_code) values (61, 'Computer Science', 'CSE', 13);
@@ -70,7 +70,7 @@ insert into TT_ClassTimetableDet (TT_ClassFk, TT_Day, TT_Hour, TT_subno, TT_staf
 
 -- A second version of 610-A's timetable from Thu 01/07/2027 (its date sorts after 11/11/2027 as text): the same week
 -- but for Thursday hour 1, CN/ST63.
-insert into TT_ClassTimetable (TT_ClassPK, TT_colCode, TT_degCode, TT_batchyear, TT_sem, TT_sec, TT_date, TT_name) values (615, 13, 610, 2025, 3, 'A', '2027-07-01', 'CSE3A-2');
+insert into TT_ClassTimetable (TT_ClassPK, TT_colCode, TT_degCode, TT_batchyear, TT_sem, TT_sec, TT_date, TT_name) values (615, 13, 610, 2025, 3, 'A', '2027-07-01', 'CSE3A ''27');
 insert into TT_ClassTimetableDet (TT_ClassFk, TT_Day, TT_Hour, TT_subno, TT_staffcode, TT_Room)
 select 615, TT_Day, TT_Hour, TT_subno, TT_staffcode, TT_Room from TT_ClassTimetableDet where TT_ClassFk = 610 and not (TT_Day = 4 and TT_Hour = 1);
 insert into TT_ClassTimetableDet (TT_ClassFk, TT_Day, TT_Hour, TT_subno, TT_staffcode, TT_Room) values (615, 4, 1, 6103, 'ST63', 0);
@@ -84,6 +84,9 @@ values (2025, 610, 3, 'A', '2026-01-01', 'CSE3A', 1,
     '6101-ST61-S', '6102-ST62-S', '6103-ST63-S', '6104-ST61-L', '6101-ST61-S', '6102-ST62-S', '6103-ST63-S', '6104-ST61-L');
 insert into Semester_Schedule (batch_year, degree_code, semester, sections, FromDate, ttname, lastrec, mon1)
 values (2025, 611, 3, 'A', '2026-01-01', 'ECE3A', 1, '6111-ST64-S');
+-- An earlier draft of 610-A's schedule (superseded, lastrec 0) with Devi in Monday hour 1.
+insert into Semester_Schedule (batch_year, degree_code, semester, sections, FromDate, ttname, lastrec, mon1)
+values (2025, 610, 3, 'A', '2025-12-01', 'CSE3A', 0, '6101-ST64-S');
 
 -- Saved alterations: Tue 02/03/2027 and Tue 09/03/2027 hour 1 to Networks/ST63; Mon 22/03/2027 hour 1 to Networks/ST63.
 insert into TT_AlterTimetableDet (TT_ClassFK, TT_AlterDate, TT_Day, TT_Hour, TT_subno, TT_staffcode, TT_Room) values (610, '2027-03-02', 2, 1, 6103, 'ST63', 0);
@@ -91,3 +94,19 @@ insert into TT_AlterTimetableDet (TT_ClassFK, TT_AlterDate, TT_Day, TT_Hour, TT_
 insert into TT_AlterTimetableDet (TT_ClassFK, TT_AlterDate, TT_Day, TT_Hour, TT_subno, TT_staffcode, TT_Room) values (610, '2027-03-22', 1, 1, 6103, 'ST63', 0);
 insert into tbl_alter_schedule_Details (batch_year, degree_code, semester, sections, FromDate, No_of_Alter, lastrec, mon1, mon2, mon3, mon4) values (2025, 610, 3, 'A', '2027-03-22', 1, 0, '6103-ST63-S', '', '', '');
 insert into Alternate_schedule (batch_year, degree_code, semester, sections, FromDate, lastrec, mon1, mon2, mon3, mon4) values (2025, 610, 3, 'A', '2027-03-22', 0, '6103-ST63-S', '', '', '');
+-- Mon 29/03/2027 hour 1 to Networks/ST63 (kept when a clashing change is cancelled).
+insert into TT_AlterTimetableDet (TT_ClassFK, TT_AlterDate, TT_Day, TT_Hour, TT_subno, TT_staffcode, TT_Room) values (610, '2027-03-29', 1, 1, 6103, 'ST63', 0);
+insert into tbl_alter_schedule_Details (batch_year, degree_code, semester, sections, FromDate, No_of_Alter, lastrec, mon1, mon2, mon3, mon4) values (2025, 610, 3, 'A', '2027-03-29', 1, 0, '6103-ST63-S', '', '', '');
+insert into Alternate_schedule (batch_year, degree_code, semester, sections, FromDate, lastrec, mon1, mon2, mon3, mon4) values (2025, 610, 3, 'A', '2027-03-29', 0, '6103-ST63-S', '', '', '');
+-- Tue 11/05/2027 is a considered day (Sports Day) with a saved alteration of hour 1.
+insert into tbl_consider_day_order (batch_year, degree_code, semester, From_Date, To_Date, Reason) values (2025, 610, 3, '2027-05-11', '2027-05-11', 'Sports Day');
+insert into TT_AlterTimetableDet (TT_ClassFK, TT_AlterDate, TT_Day, TT_Hour, TT_subno, TT_staffcode, TT_Room) values (610, '2027-05-11', 2, 1, 6103, 'ST63', 0);
+-- Students' choices left for Mon 19/04/2027 by an alteration that was removed (a save of that date clears them).
+insert into subjectChooser_New (roll_no, semester, subject_no, subtype_no, Batch, fromdate, todate) values ('61001', 3, 6102, 611, '', '2027-04-19', '2027-04-19'), ('61002', 3, 6102, 611, '', '2027-04-19', '2027-04-19');
+-- Other classes' alterations: ECE 611-A hands Monday 26/04/2027 hour 1 to Bala (ST62); a first-year class (degree
+-- 613, first year not by semester) hands Monday 07/06/2027 hour 1 to Bala too.
+insert into Alternate_schedule (batch_year, degree_code, semester, sections, FromDate, lastrec, mon1) values (2025, 611, 3, 'A', '2027-04-26', 0, '6111-ST62-S');
+insert into Department (dept_code, dept_name, dept_acronym, college_code) values (64, 'General', 'GEN', 13);
+insert into Degree (degree_code, course_id, dept_code, college_code, Acronym, Exam_System, First_Year_Nonsemester) values (613, 61, 64, 13, 'GEN', 'Semester', 1);
+insert into Registration (roll_no, stud_name, batch_year, degree_code, current_semester, sections, college_code, cc, delflag, exam_flag) values ('61301', 'Ezhil', 2026, 613, 1, 'A', 13, 0, 0, 'OK');
+insert into Alternate_schedule (batch_year, degree_code, semester, sections, FromDate, lastrec, mon1) values (2026, 613, 1, 'A', '2027-06-07', 0, '6131-ST62-S');

@@ -510,13 +510,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                             if (dsProceed)
                             {
                                 strqa2ins = "insert into Alternate_schedule(degree_code,semester,batch_year,fromdate,lastrec,sections," + strqa1ins + ") values(@degree_code,@semester,@batch_year,@fromdate,0,@secvalue," + attvalues + ")";
-                                ConnectionOne.Close();
-                                ConnectionOne.Open();
-                                SqlCommand cmdins2 = new SqlCommand(strqa2ins, ConnectionOne);
-                                foreach (DictionaryEntry entry in saveParams)
-                                    cmdins2.Parameters.AddWithValue("@" + entry.Key, entry.Value);
-                                SqlDataReader drins2 = cmdins2.ExecuteReader();
-                                drins2.Read();
+                                dacess.insert_method(strqa2ins, saveParams, "Text");
                                 btnsave.Enabled = false;
                                 ScriptManager.RegisterStartupScript(this, typeof(Page), this.UniqueID, "alert('Saved successfully')", true);
                             }

@@ -23,7 +23,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
             string dt1 = "";
             string dt2 = "";
             string staffcode = string.Empty;
-            string day = ""; string columnead = "";
+            string day = ""; string rowdate = "";
             freestaff.Sheets[0].SheetCorner.Cells[0, 0].Text = "Date";
             if (txtFromDate.Text.ToString() != "" && txtFromDate.Text.ToString() != "\0" && txtToDate.Text.ToString() != "" && txtToDate.Text.ToString() != "\0")
             {
@@ -45,49 +45,48 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                 // before the from-date gives a negative value and skips the grid.
                 long days = ts.Days;
 
-                string qeryid = "select No_of_hrs_per_day from PeriodAttndSchedule where degree_code=@degreecode and semester=@semester ";
+                string hoursquery = "select No_of_hrs_per_day from PeriodAttndSchedule where degree_code=@degreecode and semester=@semester ";
                 // GetScalarText returns "" when there is no row, and Convert.ToInt32("") throws.
                 // The catch then leaves the sheet with only its cleared headers.
-                Int32 no_of_hrs_per_day = Convert.ToInt32(GetScalarText(ConnectionOne, qeryid, new SqlParameter("@degreecode", ddlbranch.SelectedValue.ToString()), new SqlParameter("@semester", ddlduration.SelectedValue.ToString())));
+                Int32 no_of_hrs_per_day = Convert.ToInt32(GetScalarText(ConnectionOne, hoursquery, new SqlParameter("@degreecode", ddlbranch.SelectedValue.ToString()), new SqlParameter("@semester", ddlduration.SelectedValue.ToString())));
                 if (days >= 0 && no_of_hrs_per_day != 0)
                 {
                     // Period n goes in column n-1. This matches the attndv - 1 indexing used when
                     // the cells are filled.
-                    for (int lol = 1; lol <= no_of_hrs_per_day; lol++)
+                    for (int periodno = 1; periodno <= no_of_hrs_per_day; periodno++)
                     {
-                        freestaff.Sheets[0].ColumnCount = freestaff.Sheets[0].ColumnCount + 1; freestaff.Sheets[0].ColumnHeader.Cells[0, freestaff.Sheets[0].ColumnCount - 1].Text = "Period " + Convert.ToString(lol); freestaff.Sheets[0].Columns[freestaff.Sheets[0].ColumnCount - 1].Width = 100; freestaff.Sheets[0].Columns[freestaff.Sheets[0].ColumnCount - 1].Locked = true;
-                        freestaff.Sheets[0].Columns[lol - 1].Font.Name = "Book Antiqua";
-                        freestaff.Sheets[0].Columns[lol - 1].Font.Size = FontUnit.Medium;
+                        freestaff.Sheets[0].ColumnCount = freestaff.Sheets[0].ColumnCount + 1; freestaff.Sheets[0].ColumnHeader.Cells[0, freestaff.Sheets[0].ColumnCount - 1].Text = "Period " + Convert.ToString(periodno); freestaff.Sheets[0].Columns[freestaff.Sheets[0].ColumnCount - 1].Width = 100; freestaff.Sheets[0].Columns[freestaff.Sheets[0].ColumnCount - 1].Locked = true;
+                        freestaff.Sheets[0].Columns[periodno - 1].Font.Name = "Book Antiqua";
+                        freestaff.Sheets[0].Columns[periodno - 1].Font.Size = FontUnit.Medium;
                     }
                     for (int col = 0; col <= days; col++)
                     {
                         DateTime dtspread = dtfrom.AddDays(col);
-                        string dtt = string.Empty;
-                        dtt = dtspread.ToString();
+                        string dtt = dtspread.ToString();
                         // dtspread.ToString() is split on the space and on '/'. This assumes the
                         // culture's short date uses '/' with month first, and the swap turns it
                         // back into day/month/year for the row header.
                         string[] dt13 = dtt.Split(' ');
                         string[] dt14 = dt13[0].Split('/');
-                        columnead = dt14[1].ToString() + '/' + dt14[0].ToString() + '/' + dt14[2].ToString();
+                        rowdate = dt14[1].ToString() + '/' + dt14[0].ToString() + '/' + dt14[2].ToString();
                         freestaff.Sheets[0].RowCount = freestaff.Sheets[0].RowCount + 1;
-                        freestaff.Sheets[0].RowHeader.Cells[freestaff.Sheets[0].RowCount - 1, 0].Text = columnead;
+                        freestaff.Sheets[0].RowHeader.Cells[freestaff.Sheets[0].RowCount - 1, 0].Text = rowdate;
 
                         // Every command reopens the connection first, so an earlier open or closed
                         // state does not matter.
                         ConnectionOne.Close();
                         ConnectionOne.Open();
 
-                        SqlCommand makeholiday;
+                        SqlCommand holidaycmd;
                         string holiday_desc;
 
-                        makeholiday = new SqlCommand("select holiday_desc from holidaystudents where holiday_date=@holidaydate and degree_code=@degreecode and semester=@semester", ConnectionOne);
-                        makeholiday.Parameters.AddWithValue("@holidaydate", dt13[0].ToString());
-                        makeholiday.Parameters.AddWithValue("@degreecode", ddlbranch.SelectedValue.ToString());
-                        makeholiday.Parameters.AddWithValue("@semester", ddlduration.SelectedValue.ToString());
+                        holidaycmd = new SqlCommand("select holiday_desc from holidaystudents where holiday_date=@holidaydate and degree_code=@degreecode and semester=@semester", ConnectionOne);
+                        holidaycmd.Parameters.AddWithValue("@holidaydate", dt13[0].ToString());
+                        holidaycmd.Parameters.AddWithValue("@degreecode", ddlbranch.SelectedValue.ToString());
+                        holidaycmd.Parameters.AddWithValue("@semester", ddlduration.SelectedValue.ToString());
                         // ExecuteScalar gives null when the date is no holiday. The null string
                         // cast is allowed, and IsNullOrEmpty later treats it as a working day.
-                        holiday_desc = (string)makeholiday.ExecuteScalar();
+                        holiday_desc = (string)holidaycmd.ExecuteScalar();
                         ConnectionOne.Close();
                         ConnectionOne.Open();
 
@@ -113,12 +112,12 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                                     day = dtspread.ToString("ddd");
 
                                     // This value is overwritten below whenever intNHrs is
-                                    // positive. weeks.ToString() is never empty, so the check
+                                    // positive. semstartdate.ToString() is never empty, so the check
                                     // always passes.
-                                    DateTime weeks = Convert.ToDateTime(GetScalarText(SecondaryConnection, "select start_date from seminfo where degree_code=@degreecode and semester=@semester and batch_year=@batchyear ", new SqlParameter("@degreecode", ddlbranch.SelectedValue.ToString()), new SqlParameter("@semester", ddlduration.SelectedValue.ToString()), new SqlParameter("@batchyear", ddlbatch.Text.ToString())));
-                                    if (weeks.ToString() != "" && weeks.ToString() != null)
+                                    DateTime semstartdate = Convert.ToDateTime(GetScalarText(SecondaryConnection, "select start_date from seminfo where degree_code=@degreecode and semester=@semester and batch_year=@batchyear ", new SqlParameter("@degreecode", ddlbranch.SelectedValue.ToString()), new SqlParameter("@semester", ddlduration.SelectedValue.ToString()), new SqlParameter("@batchyear", ddlbatch.Text.ToString())));
+                                    if (semstartdate.ToString() != "" && semstartdate.ToString() != null)
                                     {
-                                        day = weeks.ToString("ddd");
+                                        day = semstartdate.ToString("ddd");
                                     }
 
                                     MainConnection.Close();
@@ -157,9 +156,9 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
 
                                         else
                                         {
-                                            string[] split11 = columnead.ToString().Split('/');
+                                            string[] split11 = rowdate.ToString().Split('/');
                                             string dtn = split11[1].ToString() + '/' + split11[0].ToString() + '/' + split11[2].ToString();
-                                            day = dacess.findday(dtn.ToString(), ddlbranch.SelectedValue.ToString(), ddlduration.SelectedValue.ToString(), ddlbatch.Text.ToString(), weeks.ToString(), nodays.ToString(), start_dayorder.ToString());
+                                            day = dacess.findday(dtn.ToString(), ddlbranch.SelectedValue.ToString(), ddlduration.SelectedValue.ToString(), ddlbatch.Text.ToString(), semstartdate.ToString(), nodays.ToString(), start_dayorder.ToString());
                                         }
 
                                     }
@@ -247,16 +246,16 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                                     DataTable dtix = new DataTable();
                                     da.Fill(dtix);
 
-                                    int six_row = 0;
-                                    string eq = string.Empty;
-                                    DateTime? Attnd_Date1 = null;
-                                    DateTime? Attnd_Date2 = null;
+                                    int lastrow = 0;
+                                    string celltext = string.Empty;
+                                    DateTime? semstart = null;
+                                    DateTime? semend = null;
                                     for (int attndv = 1; attndv <= no_of_hrs_per_day; attndv++)
                                     {
                                         int flag = 0;
 
                                         int flagst = 0;
-                                        string ageYears = "";
+                                        string slottext = "";
                                         // A holiday fills every period cell of the day with its
                                         // description, and the timetable checks are skipped.
                                         if (!string.IsNullOrEmpty(holiday_desc))
@@ -279,23 +278,23 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                                                 SqlDataAdapter daw = new SqlDataAdapter(cmd1);
                                                 DataTable dtw = new DataTable();
                                                 daw.Fill(dtw);
-                                                Attnd_Date1 = Attnd_Date2 = null;
+                                                semstart = semend = null;
                                                 if (dtw.Rows.Count > 0)
                                                 {
-                                                    Attnd_Date1 = Convert.ToDateTime(dtw.Rows[0]["Start_date"].ToString());
-                                                    Attnd_Date2 = Convert.ToDateTime(dtw.Rows[0]["end_date"].ToString());
+                                                    semstart = Convert.ToDateTime(dtw.Rows[0]["Start_date"].ToString());
+                                                    semend = Convert.ToDateTime(dtw.Rows[0]["end_date"].ToString());
                                                 }
                                                 // The comparison uses the row's own date. If seminfo
                                                 // has no row, both bounds are null, which makes the
                                                 // test false.
-                                                if (dtspread >= Attnd_Date1 && dtspread <= Attnd_Date2)
+                                                if (dtspread >= semstart && dtspread <= semend)
                                                 {
 
                                                     // In dt1x, period p is column p+1, after degree_code
                                                     // and the hours subquery. Only a whole '-' or ';'
                                                     // piece of the slot text counts as the staff code.
-                                                    ageYears = dt1x.Rows[coms][attndv + 1].ToString();
-                                                    if (Array.IndexOf(ageYears.Split('-', ';'), staffcode) >= 0)
+                                                    slottext = dt1x.Rows[coms][attndv + 1].ToString();
+                                                    if (Array.IndexOf(slottext.Split('-', ';'), staffcode) >= 0)
                                                     {
                                                         flag++;
                                                     }
@@ -306,9 +305,9 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                                                     string regularClass = dt1x.Rows[coms]["batch_year"] + "-" + dt1x.Rows[coms]["degree_code"] + "-" + dt1x.Rows[coms]["semester"] + "-" + dt1x.Rows[coms]["sections"];
                                                     for (int alsem = 0; alsem < dtalter.Rows.Count; alsem++)
                                                     {
-                                                        ageYears = dtalter.Rows[alsem][attndv + 1].ToString();
+                                                        slottext = dtalter.Rows[alsem][attndv + 1].ToString();
                                                         string alterClass = dtalter.Rows[alsem]["batch_year"] + "-" + dtalter.Rows[alsem]["degree_code"] + "-" + dtalter.Rows[alsem]["semester"] + "-" + dtalter.Rows[alsem]["sections"];
-                                                        if (!string.IsNullOrEmpty(ageYears) && alterClass == regularClass)
+                                                        if (!string.IsNullOrEmpty(slottext) && alterClass == regularClass)
                                                         {
                                                             flagst = 1;
                                                             flag = 0;
@@ -322,8 +321,8 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                                             // the staff member busy, even after the reset above.
                                             for (int coms = 0; coms < dtix.Rows.Count; coms++)
                                             {
-                                                ageYears = dtix.Rows[coms][attndv + 1].ToString();
-                                                if (Array.IndexOf(ageYears.Split('-', ';'), staffcode) >= 0)
+                                                slottext = dtix.Rows[coms][attndv + 1].ToString();
+                                                if (Array.IndexOf(slottext.Split('-', ';'), staffcode) >= 0)
                                                 {
                                                     flag++;
                                                     flagst = 1;
@@ -344,16 +343,16 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                                             {
                                                 // Rows are added one per date, so the last row is
                                                 // the row for col.
-                                                six_row = Convert.ToInt32(freestaff.Sheets[0].RowCount) - 1;
-                                                eq = freestaff.Sheets[0].Cells[six_row, attndv - 1].Text;
+                                                lastrow = freestaff.Sheets[0].RowCount - 1;
+                                                celltext = freestaff.Sheets[0].Cells[lastrow, attndv - 1].Text;
 
-                                                string Desc_SubNameStaff = GetScalarText(ConnectionFour, "select staff_name from staffmaster where staff_code=@staffcode", new SqlParameter("@staffcode", staffcode));
+                                                string staffname = GetScalarText(ConnectionFour, "select staff_name from staffmaster where staff_code=@staffcode", new SqlParameter("@staffcode", staffcode));
                                                 // The subject query can return the same staff code
                                                 // for several subjects. This check keeps a name from
                                                 // being appended twice to one cell.
-                                                if (!eq.Contains(Desc_SubNameStaff))
+                                                if (!celltext.Contains(staffname))
                                                 {
-                                                    freestaff.Sheets[0].Cells[col, attndv - 1].Text = freestaff.Sheets[0].Cells[col, attndv - 1].Text + Desc_SubNameStaff + ";";
+                                                    freestaff.Sheets[0].Cells[col, attndv - 1].Text = freestaff.Sheets[0].Cells[col, attndv - 1].Text + staffname + ";";
                                                 }
                                             }
                                         }
@@ -415,8 +414,8 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
     {
         try
         {
-            string alter = GetSyllabusYear(ddlbranch.SelectedValue.ToString(), ddlbatch.SelectedValue.ToString(), ddlduration.SelectedValue.ToString());
-            if (alter.ToString() != "0")
+            string syllyear = GetSyllabusYear(ddlbranch.SelectedValue.ToString(), ddlbatch.SelectedValue.ToString(), ddlduration.SelectedValue.ToString());
+            if (syllyear.ToString() != "0")
             {
                 loadschedule();
             }

@@ -1,7 +1,7 @@
 using System.Text.Json;
 using Xunit;
 
-// Issue 5 through the alternate schedule page: SMS and mail notices of a saved alteration (DAccess2.send_sms, the SMS
+// Through the alternate schedule page: SMS and mail notices of a saved alteration (DAccess2.send_sms, the SMS
 // gateway and mail stand-ins), day orders after a holiday (DAccess2.findday) and the Excel export (printexcelreport).
 // Data: tests/data/alter.sql (class 610, weekday timetable) and tests/data/dataaccess.sql (SMS setting, accounts,
 // day-order class 612).

@@ -47,7 +47,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
             Dictionary<string, string> hsstaffname = new Dictionary<string, string>();
             string hstaffcode = "";
             string Msubject = "";
-            string tstaffcode = string.Empty;
+            string tstaffname = string.Empty;
             string TA_staff = "";
             string TA_sub = "";
             string stname = string.Empty;
@@ -90,40 +90,40 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                             // ';', add no subject and no staff.
                             if (splitstaffcode.GetUpperBound(0) > 0)
                             {
-                                string alterstaff = dacess.GetFunction("Select Subject_code from subject where subject_no='" + EscapeSql(splitstaffcode[0].ToString()) + "'");
+                                string altsubjectcode = dacess.GetFunction("Select Subject_code from subject where subject_no='" + EscapeSql(splitstaffcode[0].ToString()) + "'");
                                 if (TA_sub == "")
                                 {
-                                    TA_sub = alterstaff;
+                                    TA_sub = altsubjectcode;
                                 }
                                 else
                                 {
-                                    TA_sub = TA_sub + ',' + alterstaff;
+                                    TA_sub = TA_sub + ',' + altsubjectcode;
                                 }
                                 // The loop stops before the last dash segment, so that segment is
                                 // never read as a staff code. For example, "12-ST01-ST02-X" yields
                                 // ST01 and ST02. "12-ST01" yields only the subject and no staff.
                                 for (int s = 1; s < splitstaffcode.GetUpperBound(0); s++)
                                 {
-                                    string btstaffcodebat = splitstaffcode[s];
-                                    string btstaffname = dacess.GetFunction("Select staff_name from staffmaster where staff_code='" + EscapeSql(btstaffcodebat) + "'");
+                                    string altstaffcode = splitstaffcode[s];
+                                    string altstaffname = dacess.GetFunction("Select staff_name from staffmaster where staff_code='" + EscapeSql(altstaffcode) + "'");
 
                                     // A code seen in both groups keeps the name stored first,
                                     // which is the substitute's lookup. Both lookups query the
                                     // same table, so the names match.
-                                    if (!hsstaffname.ContainsKey(btstaffcodebat))
+                                    if (!hsstaffname.ContainsKey(altstaffcode))
                                     {
-                                        hsstaffname.Add(btstaffcodebat, btstaffname);
+                                        hsstaffname.Add(altstaffcode, altstaffname);
                                     }
 
                                     if (TA_staff == "")
                                     {
-                                        TA_staff = btstaffcodebat;
-                                        stname = btstaffname;
+                                        TA_staff = altstaffcode;
+                                        stname = altstaffname;
                                     }
                                     else
                                     {
-                                        TA_staff = TA_staff + ',' + btstaffcodebat;
-                                        stname = stname + ',' + btstaffname;
+                                        TA_staff = TA_staff + ',' + altstaffcode;
+                                        stname = stname + ',' + altstaffname;
                                     }
                                 }
                             }
@@ -133,24 +133,24 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                     // The column name comes from the caller and cannot be escaped like a value, so
                     // it is bracket-quoted instead. Rows are sorted by FromDate descending, so "top
                     // 1" picks the schedule in force: the latest one starting on or before the date.
-                    string difstaff = dacess.GetFunction("select top 1 " + QuoteIdentifier(day) + " from Semester_Schedule where batch_year='" + EscapeSql(batch) + "' and degree_code = '" + EscapeSql(degree) + "' and semester = '" + EscapeSql(sem) + "' and FromDate<='" + EscapeSql(date) + "' " + ts + " order by FromDate desc");
-                    if (difstaff.Trim() != "" && difstaff != "0" && difstaff != null)
+                    string regularslot = dacess.GetFunction("select top 1 " + QuoteIdentifier(day) + " from Semester_Schedule where batch_year='" + EscapeSql(batch) + "' and degree_code = '" + EscapeSql(degree) + "' and semester = '" + EscapeSql(sem) + "' and FromDate<='" + EscapeSql(date) + "' " + ts + " order by FromDate desc");
+                    if (regularslot.Trim() != "" && regularslot != "0" && regularslot != null)
                     {
-                        string[] staffsubjectsplit = difstaff.Split(';');
+                        string[] staffsubjectsplit = regularslot.Split(';');
                         for (int j = 0; j <= staffsubjectsplit.GetUpperBound(0); j++)
                         {
                             string[] splitstaffcode = staffsubjectsplit[j].Split('-');
 
                             if (splitstaffcode.GetUpperBound(0) > 0)
                             {
-                                string actualstaff = dacess.GetFunction("Select Subject_code from subject where subject_no='" + EscapeSql(splitstaffcode[0].ToString()) + "'");
+                                string subjectcode = dacess.GetFunction("Select Subject_code from subject where subject_no='" + EscapeSql(splitstaffcode[0].ToString()) + "'");
                                 if (Msubject == "")
                                 {
-                                    Msubject = actualstaff;
+                                    Msubject = subjectcode;
                                 }
                                 else
                                 {
-                                    Msubject = Msubject + ',' + actualstaff;
+                                    Msubject = Msubject + ',' + subjectcode;
                                 }
                                 // Same bound as the substitute loop: the final dash segment of
                                 // each timetable entry is never treated as a staff code.
@@ -167,12 +167,12 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                                     if (hstaffcode == "")
                                     {
                                         hstaffcode = staffcodebat;
-                                        tstaffcode = stafname;
+                                        tstaffname = stafname;
                                     }
                                     else
                                     {
                                         hstaffcode = hstaffcode + ',' + staffcodebat;
-                                        tstaffcode = tstaffcode + ',' + stafname;
+                                        tstaffname = tstaffname + ',' + stafname;
                                     }
                                 }
                             }
@@ -191,24 +191,25 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                     // whole method.
                     string[] split = date.Split('/');
                     string dtstr = split[1] + '/' + split[0] + '/' + split[2];
-                    // The regular staff are notified before the substitutes. Both messages use the
-                    // same Msubject, stname and TA_sub totals built above. An empty hstaffcode
-                    // still gives one empty code, and that code fails the lookup check below.
-                    string[] sp_mphno = hstaffcode.Split(',');
+                    // The regular staff are notified before the substitutes, with the totals built above:
+                    // Msubject, stname and TA_sub for the regular staff, TA_sub and tstaffname for the
+                    // substitutes. An empty hstaffcode still gives one empty code, and that code fails the
+                    // lookup check below.
+                    string[] staffcodes = hstaffcode.Split(',');
 
-                    for (int i = 0; i <= sp_mphno.GetUpperBound(0); i++)
+                    for (int i = 0; i <= staffcodes.GetUpperBound(0); i++)
                     {
-                        string phoneno = sp_mphno[i].ToString();
+                        string staffcode = staffcodes[i].ToString();
 
-                        string sno = GetFunction("select per_mobileno from staff_appl_master a,staffmaster m where m.appl_no = a.appl_no and m.college_code = a.college_code and m.staff_code = '" + EscapeSql(phoneno) + "'");
+                        string mobileno = GetFunction("select per_mobileno from staff_appl_master a,staffmaster m where m.appl_no = a.appl_no and m.college_code = a.college_code and m.staff_code = '" + EscapeSql(staffcode) + "'");
 
                         // A message is sent only when the mobile number is not blank and not "0",
                         // and the code has a name in hsstaffname. Codes with no stored name are
                         // skipped even if they have a number.
-                        if (sno != null && sno.Trim() != "0" && sno.Trim() != "" && hsstaffname.ContainsKey(phoneno))
+                        if (mobileno != null && mobileno.Trim() != "0" && mobileno.Trim() != "" && hsstaffname.ContainsKey(staffcode))
                         {
-                            string staffname = hsstaffname[phoneno];
-                            string sex = dacess.GetFunction("select sa.sex from staffmaster sm,staff_appl_master sa where sa.appl_no=sm.appl_no and sm.staff_code='" + EscapeSql(phoneno) + "'");
+                            string staffname = hsstaffname[staffcode];
+                            string sex = dacess.GetFunction("select sa.sex from staffmaster sm,staff_appl_master sa where sa.appl_no=sm.appl_no and sm.staff_code='" + EscapeSql(staffcode) + "'");
                             // Any sex value other than male or female, including blank, is used
                             // as-is for the greeting prefix.
                             if (sex.Trim().ToLower() == "male")
@@ -225,22 +226,22 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                             // codes.
                             string strmsg = sex + staffname + " your schedule on " + dtstr + " period-" + period + " Batch Year " + batch + "-" + degree + "-Sem " + sem + " " + hs + " Subject-" + Msubject + " has been altered to staff name-" + stname + " subject code-" + TA_sub;
 
-                            DataAccess.send_sms(api, Session["collegecode"].ToString(), usercode, sno, strmsg, "1", null, null, null);
+                            DataAccess.send_sms(api, Session["collegecode"].ToString(), usercode, mobileno, strmsg, "1", null, null, null);
                         }
                     }
 
-                    string[] sp_mphno_after = TA_staff.Split(',');
+                    string[] altstaffcodes = TA_staff.Split(',');
 
-                    for (int i = 0; i <= sp_mphno_after.GetUpperBound(0); i++)
+                    for (int i = 0; i <= altstaffcodes.GetUpperBound(0); i++)
                     {
-                        string phoneno = sp_mphno_after[i].ToString();
+                        string staffcode = altstaffcodes[i].ToString();
 
-                        string sno = GetFunction("select per_mobileno from staff_appl_master a,staffmaster m where m.appl_no = a.appl_no and m.college_code = a.college_code and m.staff_code = '" + EscapeSql(phoneno) + "'");
+                        string mobileno = GetFunction("select per_mobileno from staff_appl_master a,staffmaster m where m.appl_no = a.appl_no and m.college_code = a.college_code and m.staff_code = '" + EscapeSql(staffcode) + "'");
 
-                        if (sno != null && sno.Trim() != "0" && sno.Trim() != "" && hsstaffname.ContainsKey(phoneno))
+                        if (mobileno != null && mobileno.Trim() != "0" && mobileno.Trim() != "" && hsstaffname.ContainsKey(staffcode))
                         {
-                            string staffname = hsstaffname[phoneno];
-                            string sex = dacess.GetFunction("select sa.sex from staffmaster sm,staff_appl_master sa where sa.appl_no=sm.appl_no and sm.staff_code='" + EscapeSql(phoneno) + "'");
+                            string staffname = hsstaffname[staffcode];
+                            string sex = dacess.GetFunction("select sa.sex from staffmaster sm,staff_appl_master sa where sa.appl_no=sm.appl_no and sm.staff_code='" + EscapeSql(staffcode) + "'");
                             if (sex.Trim().ToLower() == "male")
                             {
                                 sex = "Mr ";
@@ -252,9 +253,9 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
 
                             // Tells the substitute whose period they take. Alongside the schedule
                             // details, the message lists the regular staff names.
-                            string strmsg = sex + staffname + " your schedule Alterde on " + dtstr + " period-" + period + " Batch Year " + batch + "-" + degree + "-Sem " + sem + " " + hs + " Subject-" + TA_sub + " altered from staff name-" + tstaffcode;
+                            string strmsg = sex + staffname + " your schedule Alterde on " + dtstr + " period-" + period + " Batch Year " + batch + "-" + degree + "-Sem " + sem + " " + hs + " Subject-" + TA_sub + " altered from staff name-" + tstaffname;
 
-                            DataAccess.send_sms(api, Session["collegecode"].ToString(), usercode, sno, strmsg, "1", null, null, null);
+                            DataAccess.send_sms(api, Session["collegecode"].ToString(), usercode, mobileno, strmsg, "1", null, null, null);
                         }
                     }
                 }
@@ -286,18 +287,18 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                 char period = day[3];
                 string[] split = date.Split('/');
                 string dtstr = split[1] + '/' + split[0] + '/' + split[2];
-                string[] sp_mphno = hstaffcode.Split(',');
+                string[] staffcodes = hstaffcode.Split(',');
 
-                for (int i = 0; i <= sp_mphno.GetUpperBound(0); i++)
+                for (int i = 0; i <= staffcodes.GetUpperBound(0); i++)
                 {
-                    string phoneno = sp_mphno[i].ToString();
+                    string staffcode = staffcodes[i].ToString();
 
-                    stmail = dacess.GetFunction("select email from staff_appl_master sa,staffmaster sm where sm.staff_code='" + EscapeSql(phoneno) + "' and sm.appl_no=sa.appl_no");
+                    stmail = dacess.GetFunction("select email from staff_appl_master sa,staffmaster sm where sm.staff_code='" + EscapeSql(staffcode) + "' and sm.appl_no=sa.appl_no");
 
-                    if (stmail != null && stmail.Trim() != "0" && stmail.Trim() != "" && hsstaffname.ContainsKey(phoneno))
+                    if (stmail != null && stmail.Trim() != "0" && stmail.Trim() != "" && hsstaffname.ContainsKey(staffcode))
                     {
-                        string staffname = hsstaffname[phoneno];
-                        string sex = dacess.GetFunction("select sa.sex from staffmaster sm,staff_appl_master sa where sa.appl_no=sm.appl_no and sm.staff_code='" + EscapeSql(phoneno) + "'");
+                        string staffname = hsstaffname[staffcode];
+                        string sex = dacess.GetFunction("select sa.sex from staffmaster sm,staff_appl_master sa where sa.appl_no=sm.appl_no and sm.staff_code='" + EscapeSql(staffcode) + "'");
                         if (sex.Trim().ToLower() == "male")
                         {
                             sex = "Mr ";
@@ -338,18 +339,18 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                 }
 
 
-                string[] sp_mphno_after = TA_staff.Split(',');
+                string[] altstaffcodes = TA_staff.Split(',');
 
-                for (int i = 0; i <= sp_mphno_after.GetUpperBound(0); i++)
+                for (int i = 0; i <= altstaffcodes.GetUpperBound(0); i++)
                 {
-                    string phoneno = sp_mphno_after[i].ToString();
+                    string staffcode = altstaffcodes[i].ToString();
 
-                    stmail = dacess.GetFunction("select email from staff_appl_master sa,staffmaster sm where sm.staff_code='" + EscapeSql(phoneno) + "' and sm.appl_no=sa.appl_no");
+                    stmail = dacess.GetFunction("select email from staff_appl_master sa,staffmaster sm where sm.staff_code='" + EscapeSql(staffcode) + "' and sm.appl_no=sa.appl_no");
 
-                    if (stmail != null && stmail.Trim() != "0" && stmail.Trim() != "" && hsstaffname.ContainsKey(phoneno))
+                    if (stmail != null && stmail.Trim() != "0" && stmail.Trim() != "" && hsstaffname.ContainsKey(staffcode))
                     {
-                        string staffname = hsstaffname[phoneno];
-                        string sex = dacess.GetFunction("select sa.sex from staffmaster sm,staff_appl_master sa where sa.appl_no=sm.appl_no and sm.staff_code='" + EscapeSql(phoneno) + "'");
+                        string staffname = hsstaffname[staffcode];
+                        string sex = dacess.GetFunction("select sa.sex from staffmaster sm,staff_appl_master sa where sa.appl_no=sm.appl_no and sm.staff_code='" + EscapeSql(staffcode) + "'");
                         if (sex.Trim().ToLower() == "male")
                         {
                             sex = "Mr ";
@@ -360,7 +361,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                         }
                         // This is the substitute's e-mail, with the same wording as the SMS for
                         // the substitute.
-                        strmsg1 = " your schedule Alterde on " + dtstr + " period-" + period + " Batch Year " + batch + "-" + degree + "-Sem " + sem + " " + hs + " Subject-" + TA_sub + " altered from staff name-" + tstaffcode;
+                        strmsg1 = " your schedule Alterde on " + dtstr + " period-" + period + " Batch Year " + batch + "-" + degree + "-Sem " + sem + " " + hs + " Subject-" + TA_sub + " altered from staff name-" + tstaffname;
 
                         SmtpClient SMTPServer = new SmtpClient(System.Configuration.ConfigurationManager.AppSettings["SmtpHost"], 587);
                         MailMessage mailMsg = new MailMessage();
@@ -402,14 +403,14 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
     /// that id. Any failure, whether in the request or in an insert, is swallowed. In that case
     /// some rows may already be written.
     /// </summary>
-    public void smsreport(string uril, string mobilenos, string strmsg)
+    public void smsreport(string url, string mobilenos, string strmsg)
     {
         try
         {
             // The row date is stored as MM/dd/yyyy text, for example month first, in the server's
             // current culture calendar.
             string date = DateTime.Now.ToString("MM/dd/yyyy");
-            System.Net.WebRequest request = System.Net.WebRequest.Create(uril);
+            System.Net.WebRequest request = System.Net.WebRequest.Create(url);
             System.Net.WebResponse response = request.GetResponse();
             System.IO.Stream resStream = response.GetResponseStream();
             System.IO.StreamReader reader = new System.IO.StreamReader(resStream);
@@ -417,18 +418,17 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
             string groupMessageId = reader.ReadToEnd();
             reader.Close();
             response.Close();
-            string finalGroupMessageId = string.Empty;
-            finalGroupMessageId = groupMessageId.Trim().ToString();
+            string finalGroupMessageId = groupMessageId.Trim();
 
-            string storeAttendace = string.Empty;
+            string insertquery = string.Empty;
 
             string[] mobileSplit = mobilenos.Split(',');
             for (int i = 0; i <= mobileSplit.GetUpperBound(0); i++)
             {
                 // Every row is marked isstaff '1' and stamped with the session user. The session
                 // values must exist, or this throws and the catch skips the remaining numbers.
-                storeAttendace = "insert into smsdeliverytrackmaster (mobilenos,groupmessageid,message,college_code,isstaff,date,sender_id)values( '" + EscapeSql(mobileSplit[i]) + "','" + EscapeSql(finalGroupMessageId) + "','" + EscapeSql(strmsg) + "','" + Session["collegecode"].ToString() + "','1','" + date + "','" + Session["UserCode"].ToString() + "')";
-                dacess.insert_method(storeAttendace, QueryParams, "Text");
+                insertquery = "insert into smsdeliverytrackmaster (mobilenos,groupmessageid,message,college_code,isstaff,date,sender_id)values( '" + EscapeSql(mobileSplit[i]) + "','" + EscapeSql(finalGroupMessageId) + "','" + EscapeSql(strmsg) + "','" + Session["collegecode"].ToString() + "','1','" + date + "','" + Session["UserCode"].ToString() + "')";
+                dacess.insert_method(insertquery, QueryParams, "Text");
             }
 
         }

@@ -93,10 +93,10 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                     // Reads the number of hours per day, the schedule order mode and the number of
                     // days for this degree and semester. If no row exists, the previous values
                     // stay in place.
-                    PendingCommand = new SqlCommand("Select No_of_hrs_per_day,schorder,nodays from periodattndschedule where degree_code=@degreecode and semester = @semester", ConnectionEight);
-                    PendingCommand.Parameters.AddWithValue("@degreecode", ddlbranch.SelectedValue.ToString());
-                    PendingCommand.Parameters.AddWithValue("@semester", ddlduration.SelectedValue.ToString());
-                    SqlDataReader dr1 = PendingCommand.ExecuteReader();
+                    periodScheduleCommand = new SqlCommand("Select No_of_hrs_per_day,schorder,nodays from periodattndschedule where degree_code=@degreecode and semester = @semester", ConnectionEight);
+                    periodScheduleCommand.Parameters.AddWithValue("@degreecode", ddlbranch.SelectedValue.ToString());
+                    periodScheduleCommand.Parameters.AddWithValue("@semester", ddlduration.SelectedValue.ToString());
+                    SqlDataReader dr1 = periodScheduleCommand.ExecuteReader();
                     dr1.Read();
                     if (dr1.HasRows && dr1["No_of_hrs_per_day"].ToString() != "")
                     {

@@ -107,11 +107,11 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                     saveParams["fromdate"] = frdate;
                     ConnectionEight.Close();
                     ConnectionEight.Open();
-                    PendingCommand = new SqlCommand("Select No_of_hrs_per_day,schorder,nodays from periodattndschedule where degree_code=@degree_code and semester = @semester", ConnectionEight);
-                    PendingCommand.Parameters.AddWithValue("@degree_code", ddlbranch.SelectedValue.ToString());
-                    PendingCommand.Parameters.AddWithValue("@semester", ddlduration.SelectedValue.ToString());
+                    periodScheduleCommand = new SqlCommand("Select No_of_hrs_per_day,schorder,nodays from periodattndschedule where degree_code=@degree_code and semester = @semester", ConnectionEight);
+                    periodScheduleCommand.Parameters.AddWithValue("@degree_code", ddlbranch.SelectedValue.ToString());
+                    periodScheduleCommand.Parameters.AddWithValue("@semester", ddlduration.SelectedValue.ToString());
                     SqlDataReader dr8;
-                    dr8 = PendingCommand.ExecuteReader();
+                    dr8 = periodScheduleCommand.ExecuteReader();
                     dr8.Read();
                     if (dr8.HasRows == true)
                     {

@@ -28,7 +28,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
     SqlConnection tempcon = new SqlConnection(ConfigurationManager.AppSettings["DSN"]);
     SqlConnection getcon = new SqlConnection(ConfigurationManager.AppSettings["DSN"]);
 
-    SqlCommand PendingCommand = new SqlCommand();
+    SqlCommand periodScheduleCommand = new SqlCommand();
     DAccess2 DataAccess = new DAccess2();
     string start_dayorder = string.Empty;
     DAccess2 dacess = new DAccess2();
@@ -81,14 +81,14 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
             int count = FpSpread1.Sheets[0].RowCount - 1;
             if (count != -1)
             {
-                int k = Convert.ToInt32(count);
+                int k = count;
                 if (this.chkmullsstaff.Items.Count > 0)
                 {
                     string newmulstaff = string.Empty;
-                    string allvaltry = string.Empty;
+                    string mulstaffcodes = string.Empty;
                     int o;
                     // Builds two parallel '-'-joined strings from the ticked items. newmulstaff
-                    // keeps each item's full label. allvaltry keeps only the piece after the
+                    // keeps each item's full label. mulstaffcodes keeps only the piece after the
                     // item's last '-'. For example, items "Name1-S01" and "Name2-S02" give
                     // "Name1-S01-Name2-S02" and "S01-S02".
                     for (o = 0; o < this.chkmullsstaff.Items.Count; o++)
@@ -100,12 +100,12 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                             if (newmulstaff == "")
                             {
                                 newmulstaff = this.chkmullsstaff.Items[o].Text.ToString();
-                                allvaltry = newstaff[newstaff.GetUpperBound(0)].ToString();
+                                mulstaffcodes = newstaff[newstaff.GetUpperBound(0)].ToString();
                             }
                             else
                             {
                                 newmulstaff = newmulstaff + "-" + this.chkmullsstaff.Items[o].Text.ToString();
-                                allvaltry = allvaltry + '-' + newstaff[newstaff.GetUpperBound(0)].ToString();
+                                mulstaffcodes = mulstaffcodes + '-' + newstaff[newstaff.GetUpperBound(0)].ToString();
                             }
                         }
                     }
@@ -147,13 +147,13 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                                     this.lblmulstaff.Visible = true;
                                     // Two extra slots are reserved beyond the staff rows: one for
                                     // the combined ticked selection and one for "All".
-                                    string[] staffCode = new string[ds1.Tables[0].Rows.Count + 2];
+                                    string[] comboItems = new string[ds1.Tables[0].Rows.Count + 2];
                                     string staffName = string.Empty;
                                     for (i = 0; i < ds1.Tables[0].Rows.Count; i++)
                                     {
                                         // Each combo item reads "name-code", the same shape as the
                                         // multi-staff list labels.
-                                        staffCode[i] = ds1.Tables[0].Rows[i][1].ToString() + "-" + ds1.Tables[0].Rows[i][0].ToString();
+                                        comboItems[i] = ds1.Tables[0].Rows[i][1].ToString() + "-" + ds1.Tables[0].Rows[i][0].ToString();
                                         if (staffnames == "")
                                         {
                                             staffcodes = ds1.Tables[0].Rows[i][0].ToString();
@@ -169,23 +169,23 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                                     // After the loop, i equals the number of staff rows. The two
                                     // reserved slots are filled at i and i+1, so the ticked
                                     // selection comes just before "All".
-                                    if (staffCode.GetUpperBound(0) > 0)
+                                    if (comboItems.GetUpperBound(0) > 0)
                                     {
-                                        staffCode[i] = newmulstaff;
-                                        staffCode[i + 1] = "All";
+                                        comboItems[i] = newmulstaff;
+                                        comboItems[i + 1] = "All";
                                     }
 
-                                    FarPoint.Web.Spread.ComboBoxCellType ContactName = new FarPoint.Web.Spread.ComboBoxCellType(staffCode);
+                                    FarPoint.Web.Spread.ComboBoxCellType staffCombo = new FarPoint.Web.Spread.ComboBoxCellType(comboItems);
                                     // AutoPostBack makes a change in this combo post the page back
                                     // straight away.
-                                    ContactName.AutoPostBack = true;
-                                    this.FpSpread1.Sheets[0].Cells[k, 1].CellType = ContactName;
+                                    staffCombo.AutoPostBack = true;
+                                    this.FpSpread1.Sheets[0].Cells[k, 1].CellType = staffCombo;
                                     this.FpSpread1.Sheets[0].Cells[k, 1].Locked = false;
                                 }
                                 // Whether or not a combo was built, the cell shows the ticked
                                 // selection and its tag carries the matching codes.
                                 this.FpSpread1.Sheets[0].Cells[k, 1].Text = newmulstaff;
-                                this.FpSpread1.Sheets[0].Cells[k, 1].Tag = allvaltry;
+                                this.FpSpread1.Sheets[0].Cells[k, 1].Tag = mulstaffcodes;
                                 this.treepanel.Visible = true;
                             }
                             FpSpread1.SaveChanges();
@@ -222,7 +222,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
     /// </summary>
     protected bool getAlternateScheduleCheck(string staffcode, string day, int col, string fromdate, ref string alertStr, string stfName)
     {
-        bool isexistsvisit = false;
+        bool clashFound = false;
         try
         {
             // staffcode is '-'-separated. Element 1 is used for the name lookup, so the input must
@@ -274,15 +274,15 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                 qry += " and si.Batch_Year=r.Batch_Year and si.degree_code=r.degree_code and si.semester=r.Current_Semester and ";
                 qry += " si.Batch_Year=sy.Batch_Year and sy.degree_code=r.degree_code and si.semester=sy.Semester and r.CC=0 and r.Exam_Flag<>'debar'";
                 qry += " and r.DelFlag=0 and ss.staff_code='" + SqlText(staffCodeSel) + "' and de.Degree_Code=si.degree_code and de.Course_Id=cc.Course_Id and '" + SqlText(fromdate) + "' between si.start_date and si.end_date";
-                DataSet metricsDS1 = DataAccess.select_method_wo_parameter(qry, "Text");
-                for (int i = 0; i < metricsDS1.Tables[0].Rows.Count; i++)
+                DataSet dsClassGroups = DataAccess.select_method_wo_parameter(qry, "Text");
+                for (int i = 0; i < dsClassGroups.Tables[0].Rows.Count; i++)
                 {
-                    string batchYear = metricsDS1.Tables[0].Rows[i]["batch_year"].ToString();
-                    string degCode = metricsDS1.Tables[0].Rows[i]["degree_code"].ToString();
-                    string sem = metricsDS1.Tables[0].Rows[i]["semester"].ToString();
-                    string sec = metricsDS1.Tables[0].Rows[i]["Sections"].ToString();
-                    string acronym = metricsDS1.Tables[0].Rows[i]["Acronym"].ToString();
-                    string courseName = metricsDS1.Tables[0].Rows[i]["Course_Name"].ToString();
+                    string batchYear = dsClassGroups.Tables[0].Rows[i]["batch_year"].ToString();
+                    string degCode = dsClassGroups.Tables[0].Rows[i]["degree_code"].ToString();
+                    string sem = dsClassGroups.Tables[0].Rows[i]["semester"].ToString();
+                    string sec = dsClassGroups.Tables[0].Rows[i]["Sections"].ToString();
+                    string acronym = dsClassGroups.Tables[0].Rows[i]["Acronym"].ToString();
+                    string courseName = dsClassGroups.Tables[0].Rows[i]["Course_Name"].ToString();
                     // One registration row comes back per student, so this key makes each class
                     // group checked only once per staff code.
                     if (!hash1.ContainsKey(batchYear + "-" + degCode + "-" + sem + "-" + sec))
@@ -291,15 +291,15 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                         // Takes the schedule in force on fromdate, which is the latest one
                         // starting on or before it.
                         qry = "select top 1 * from Semester_Schedule where batch_year='" + SqlText(batchYear) + "' and semester ='" + SqlText(sem) + "' and degree_code='" + SqlText(degCode) + "' and Sections='" + SqlText(sec) + "' and FromDate <= '" + SqlText(fromdate) + "' ORDER BY FromDate desc";
-                        DataSet dsvisit = DataAccess.select_method_wo_parameter(qry, "Text");
-                        if (dsvisit.Tables.Count > 0 && dsvisit.Tables[0].Rows.Count > 0)
+                        DataSet dsSemSchedule = DataAccess.select_method_wo_parameter(qry, "Text");
+                        if (dsSemSchedule.Tables.Count > 0 && dsSemSchedule.Tables[0].Rows.Count > 0)
                         {
                             // A LIKE substring match on the slot column: the staff is treated as
                             // busy if the code appears anywhere in that slot's text.
                             string filterval = colVal + " like '%" + SqlText(staffCodeSel) + "%'";
-                            dsvisit.Tables[0].DefaultView.RowFilter = filterval;
-                            DataView dvvisit = dsvisit.Tables[0].DefaultView;
-                            if (dvvisit.Count > 0)
+                            dsSemSchedule.Tables[0].DefaultView.RowFilter = filterval;
+                            DataView dvClash = dsSemSchedule.Tables[0].DefaultView;
+                            if (dvClash.Count > 0)
                             {
                                 // The first clash starts the message. Later ones are appended
                                 // after " ; ".
@@ -386,7 +386,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                 string timeTableAlert = DataAccess.GetFunction("select value from Master_Settings where  settings='Time Table Alert Rights'");
                 if (timeTableAlert.Trim() == "0" || string.IsNullOrEmpty(timeTableAlert))
                 {
-                    isexistsvisit = true;
+                    clashFound = true;
                     alertStr = "The Staff " + stfName1 + " is BUSY in " + alertMessage + " - Do you want to Schedule the Class Anyway?";
                 }
             }
@@ -394,7 +394,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
         catch
         {
         }
-        return isexistsvisit;
+        return clashFound;
     }
 
     /// <summary>
@@ -525,12 +525,12 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                         // DateTime.MinValue.
                         DateTime.TryParseExact(Convert.ToString(dsSchDate.Rows[date]["TT_date"]), "dd/MM/yyyy", null, DateTimeStyles.None, out dtDate);
 
-                        DataRow drMetrics = dtSchedule.NewRow();
+                        DataRow drSchedule = dtSchedule.NewRow();
 
                         // FromDate is stored as MM/dd/yyyy text, while TTDate keeps the DateTime
                         // value.
-                        drMetrics["FromDate"] = Convert.ToString(dtDate.ToString("MM/dd/yyyy"));
-                        drMetrics["TTDate"] = dtDate;
+                        drSchedule["FromDate"] = dtDate.ToString("MM/dd/yyyy");
+                        drSchedule["TTDate"] = dtDate;
 
                         for (int daycolumns = 0; daycolumns < 7; daycolumns++)
                         {
@@ -576,15 +576,15 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                                 }
 
                                 // All three filter keys must match: day name, hour, and the
-                                // dd/MM/yyyy date text produced at 420.
-                                dsSchSel.DefaultView.RowFilter = "Daydiscription='" + daypk + "' and TT_Hour='" + hours + "' and TT_date='" + Convert.ToString(dtDate.ToString("dd/MM/yyyy")) + "'";
+                                // dd/MM/yyyy date text of the style-103 CONVERT in the query above.
+                                dsSchSel.DefaultView.RowFilter = "Daydiscription='" + daypk + "' and TT_Hour='" + hours + "' and TT_date='" + dtDate.ToString("dd/MM/yyyy") + "'";
                                 DataTable dtcolvalue = dsSchSel.DefaultView.ToTable();
 
                                 if (dtcolvalue.Rows.Count > 0)
                                 {
                                     // The class key is taken from the first detail row in the
                                     // slot. A date with no filled slot leaves it empty.
-                                    drMetrics["TT_ClassPK"] = Convert.ToString(dtcolvalue.Rows[0]["TT_ClassPK"]);
+                                    drSchedule["TT_ClassPK"] = Convert.ToString(dtcolvalue.Rows[0]["TT_ClassPK"]);
 
                                     StringBuilder sb = new StringBuilder();
                                     for (int colval = 0; colval < dtcolvalue.Rows.Count; colval++)
@@ -619,11 +619,11 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                                         // empty, so the entry ends in "-;".
                                         sb.Append(subjectno + "-" + staffCode + "-" + paper + "-" + room + ";"); 
                                     }
-                                    drMetrics[columnName + hours] = sb.ToString();
+                                    drSchedule[columnName + hours] = sb.ToString();
                                 }
                             }
                         }
-                        dtSchedule.Rows.Add(drMetrics);
+                        dtSchedule.Rows.Add(drSchedule);
                     }
                 }
             }
@@ -680,24 +680,24 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
             dtAlterSchedule.Columns.Add("TT_ClassFK");
 
 
-            DataTable dsSchaledate = dirAcc.selectDataTable("select distinct CONVERT(varchar(20),ctd.TT_AlterDate,103) as TT_date,ctd.TT_AlterDate TTDate from TT_ClassTimetable ct, TT_AlterTimetableDet ctd,subject s,sub_sem ss,TT_Day_Dayorder do where ctd.TT_Day =do.TT_Day_DayorderPK and  s.subject_no = ctd.TT_subno and s.syll_code=ss.syll_code and s.subType_no = ss.subType_no and ct.TT_ClassPK = ctd.TT_CLassFK and ct.TT_colCode='" + SqlText(Convert.ToString(Collegecode).Trim()) + "' and ct.TT_degCode='" + SqlText(Convert.ToString(Degreecode).Trim()) + "' and ct.TT_batchyear='" + SqlText(Batchyear) + "' and ct.TT_sem='" + SqlText(Convert.ToString(Semester).Trim()) + "' " + stringSection + "  and ctd.TT_AlterDate>='" + SqlText(SemStartdate) + "' and ctd.TT_AlterDate<='" + SqlText(SemEnddate) + "' order by TTDate");
-            if (dsSchaledate.Rows.Count > 0)
+            DataTable dsAlterDates = dirAcc.selectDataTable("select distinct CONVERT(varchar(20),ctd.TT_AlterDate,103) as TT_date,ctd.TT_AlterDate TTDate from TT_ClassTimetable ct, TT_AlterTimetableDet ctd,subject s,sub_sem ss,TT_Day_Dayorder do where ctd.TT_Day =do.TT_Day_DayorderPK and  s.subject_no = ctd.TT_subno and s.syll_code=ss.syll_code and s.subType_no = ss.subType_no and ct.TT_ClassPK = ctd.TT_CLassFK and ct.TT_colCode='" + SqlText(Convert.ToString(Collegecode).Trim()) + "' and ct.TT_degCode='" + SqlText(Convert.ToString(Degreecode).Trim()) + "' and ct.TT_batchyear='" + SqlText(Batchyear) + "' and ct.TT_sem='" + SqlText(Convert.ToString(Semester).Trim()) + "' " + stringSection + "  and ctd.TT_AlterDate>='" + SqlText(SemStartdate) + "' and ctd.TT_AlterDate<='" + SqlText(SemEnddate) + "' order by TTDate");
+            if (dsAlterDates.Rows.Count > 0)
             {
                 DateTime dtDate = new DateTime();
-                for (int date = 0; date < dsSchaledate.Rows.Count; date++)
+                for (int date = 0; date < dsAlterDates.Rows.Count; date++)
                 {
-                    if (Convert.ToString(dsSchaledate.Rows[0]["TT_date"]).Trim() != "" && Convert.ToString(dsSchaledate.Rows[0]["TTDate"]).Trim() != "")
+                    if (Convert.ToString(dsAlterDates.Rows[0]["TT_date"]).Trim() != "" && Convert.ToString(dsAlterDates.Rows[0]["TTDate"]).Trim() != "")
                     {
                         // The alternate date comes back as dd/MM/yyyy text from style 103 and is
                         // parsed to a DateTime here.
-                        DateTime.TryParseExact(Convert.ToString(dsSchaledate.Rows[date]["TT_date"]), "dd/MM/yyyy", null, DateTimeStyles.None, out dtDate);
+                        DateTime.TryParseExact(Convert.ToString(dsAlterDates.Rows[date]["TT_date"]), "dd/MM/yyyy", null, DateTimeStyles.None, out dtDate);
 
-                        DataRow drMetrics = dtAlterSchedule.NewRow();
+                        DataRow drAlter = dtAlterSchedule.NewRow();
 
                         // The stored alternate date is MM/dd/yyyy text, alongside the DateTime in
                         // TTAlterDate.
-                        drMetrics["TT_AlterDate"] = Convert.ToString(dtDate.ToString("MM/dd/yyyy"));
-                        drMetrics["TTAlterDate"] = dtDate;
+                        drAlter["TT_AlterDate"] = dtDate.ToString("MM/dd/yyyy");
+                        drAlter["TTAlterDate"] = dtDate;
 
                         for (int daycolumns = 0; daycolumns < 7; daycolumns++)
                         {
@@ -776,11 +776,11 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                                         // and type letters as the regular table.
                                         sb.Append(subjectno + "-" + staffCode + "-" + paper + "-" + room + ";"); 
                                     }
-                                    drMetrics[columnName + hours] = sb.ToString();
+                                    drAlter[columnName + hours] = sb.ToString();
                                 }
                             }
                         }
-                        dtAlterSchedule.Rows.Add(drMetrics);
+                        dtAlterSchedule.Rows.Add(drAlter);
                     }
                 }
             }

@@ -24,7 +24,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
     {
         try
         {
-            string seminfo;
+            string headerdate;
             int i = 0, j = 0;
             string secs = string.Empty;
             int no_hrs = 0, order_day = 0;
@@ -82,8 +82,8 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                     // The header note in row 0 holds the date as day/month/year. It is reordered
                     // to month/day/year before Convert.ToDateTime parses it and before it is used
                     // as the @fromdate and @alterdate parameter.
-                    seminfo = SpdInfo.Sheets[0].ColumnHeader.Cells[0, i - 1].Note;
-                    string[] fromdate = seminfo.Split('/');
+                    headerdate = SpdInfo.Sheets[0].ColumnHeader.Cells[0, i - 1].Note;
+                    string[] fromdate = headerdate.Split('/');
                     date = fromdate[1].ToString() + "/" + fromdate[0].ToString() + "/" + fromdate[2].ToString();
                     DateTime fd = Convert.ToDateTime(date.ToString());
 
@@ -235,7 +235,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                         dr3.Read();
                         con1.Close();
                         string lastrec = string.Empty;
-                        string subno = string.Empty;
+                        string lastcelltext = string.Empty;
                         string lastsubject = string.Empty;
                         string desc = string.Empty;
 
@@ -266,17 +266,17 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                             string lastrec1 = string.Empty;
                             int lablastrec = 0;
                             lastrec = string.Empty;
-                            subno = string.Empty;
+                            lastcelltext = string.Empty;
 
                             // The alteration columns sit directly after their date column. For
                             // example, with i = 1 and noalt = 2, altv 1 and 2 read column indexes
                             // 1 and 2, and the date itself is in column index 0.
-                            int addrows = (altv + i) - 1;
+                            int altcol = (altv + i) - 1;
                             for (j = 0; j < no_hrs; j++)
                             {
-                                string hrval = SpdInfo.Sheets[0].Cells[j, addrows].Text;
-                                string subno1 = SpdInfo.Sheets[0].Cells[j, addrows].Note;
-                                string day1 = dday + Convert.ToInt32(j + 1);
+                                string hrval = SpdInfo.Sheets[0].Cells[j, altcol].Text;
+                                string subno1 = SpdInfo.Sheets[0].Cells[j, altcol].Note;
+                                string day1 = dday + (j + 1);
                                 string tag = string.Empty;
                                 // Cells that are empty, have no subject note, or read "Sunday" are
                                 // not entered subjects.
@@ -284,7 +284,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                                 {
                                     // Locked cells are not user edits. They only add an empty
                                     // placeholder.
-                                    if (SpdInfo.Sheets[0].Cells[j, addrows].Locked == false)
+                                    if (SpdInfo.Sheets[0].Cells[j, altcol].Locked == false)
                                     {
                                         // The key is the day key plus the hour, for example
                                         // "Mon3". When a later alteration column fills the same
@@ -293,17 +293,17 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                                         // when a tag is present.
                                         if (!ht.Contains(day1))
                                         {
-                                            if (SpdInfo.Sheets[0].Cells[j, addrows].Tag != null)
+                                            if (SpdInfo.Sheets[0].Cells[j, altcol].Tag != null)
                                             {
-                                                tag = "/" + SpdInfo.Sheets[0].Cells[j, addrows].Tag.ToString();
+                                                tag = "/" + SpdInfo.Sheets[0].Cells[j, altcol].Tag.ToString();
                                             }
                                             ht.Add(day1, subno1 + tag);
                                         }
                                         else
                                         {
-                                            if (SpdInfo.Sheets[0].Cells[j, addrows].Tag != null)
+                                            if (SpdInfo.Sheets[0].Cells[j, altcol].Tag != null)
                                             {
-                                                tag = "/" + SpdInfo.Sheets[0].Cells[j, addrows].Tag.ToString();
+                                                tag = "/" + SpdInfo.Sheets[0].Cells[j, altcol].Tag.ToString();
                                             }
                                             ht[day1] = subno1 + tag;
                                         }
@@ -324,7 +324,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                                         // the row index.
                                         lablastrec = j + 1;
                                         lastrec = subno1;
-                                        subno = hrval;
+                                        lastcelltext = hrval;
                                     }
                                     else
                                     {
@@ -358,10 +358,10 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                             string msg12 = string.Empty;
                             bool durflag = false;
 
-                            // The check only gets the last editable filled hour: its subject code
+                            // The check only gets the last editable filled hour: its cell note
                             // in lastrec, its 1-based hour in lablastrec and its cell text in
-                            // subno. Hours filled earlier in the same column are not passed in.
-                            durflag = getAlternateScheduleCheck(lastrec, dday, lablastrec, date, ref msg12, subno);
+                            // lastcelltext. Hours filled earlier in the same column are not passed in.
+                            durflag = getAlternateScheduleCheck(lastrec, dday, lablastrec, date, ref msg12, lastcelltext);
                             // Returning here stops every remaining alteration and date. Any
                             // alteration that passed the check before this one has already gone
                             // through Save().

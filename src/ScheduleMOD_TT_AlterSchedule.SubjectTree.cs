@@ -19,11 +19,10 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
     {
         try
         {
-            string Att_strqueryrights = Att_strqueryst;
             getcon.Close();
             getcon.Open();
             SqlDataReader valufromda;
-            SqlCommand mastercommand = new SqlCommand(Att_strqueryrights, getcon);
+            SqlCommand mastercommand = new SqlCommand(Att_strqueryst, getcon);
             valufromda = mastercommand.ExecuteReader();
             valufromda.Read();
             if (valufromda.HasRows == true)
@@ -67,22 +66,22 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
             string syllabus_year = string.Empty;
             SecondaryConnection.Close();
             SecondaryConnection.Open();
-            SqlCommand api_cmd = new SqlCommand("select syllabus_year from syllabus_master where degree_code=@degree_code and semester =@semester and batch_year=@batch_year ", SecondaryConnection);
-            api_cmd.Parameters.AddWithValue("@degree_code", Session["degree_code"]);
-            api_cmd.Parameters.AddWithValue("@semester", Session["semester"]);
-            api_cmd.Parameters.AddWithValue("@batch_year", Session["batch_year"]);
-            SqlDataReader api_readcmd = api_cmd.ExecuteReader();
-            api_readcmd.Read();
-            if (api_readcmd.HasRows == true)
+            SqlCommand syllabusCommand = new SqlCommand("select syllabus_year from syllabus_master where degree_code=@degree_code and semester =@semester and batch_year=@batch_year ", SecondaryConnection);
+            syllabusCommand.Parameters.AddWithValue("@degree_code", Session["degree_code"]);
+            syllabusCommand.Parameters.AddWithValue("@semester", Session["semester"]);
+            syllabusCommand.Parameters.AddWithValue("@batch_year", Session["batch_year"]);
+            SqlDataReader syllabusReader = syllabusCommand.ExecuteReader();
+            syllabusReader.Read();
+            if (syllabusReader.HasRows == true)
             {
                 // A stored value of a single NUL character is treated as no syllabus year.
-                if (api_readcmd[0].ToString() == "\0")
+                if (syllabusReader[0].ToString() == "\0")
                 {
                     syllabus_year = "-1";
                 }
                 else
                 {
-                    syllabus_year = api_readcmd[0].ToString();
+                    syllabus_year = syllabusReader[0].ToString();
                 }
             }
             else
@@ -139,8 +138,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                         if (chkappend.Checked == true)
                         {
                             FpSpread1.Sheets[0].RowCount = FpSpread1.Sheets[0].RowCount + 1;
-                            ft = FpSpread1.Sheets[0].RowCount;
-                            ft = Convert.ToInt32(ft.ToString()) - 1;
+                            ft = FpSpread1.Sheets[0].RowCount - 1;
                             FpSpread1.Sheets[0].Rows[ft].Font.Name = "Book Antiqua";
                             FpSpread1.Sheets[0].Rows[ft].Font.Size = FontUnit.Medium;
                             FpSpread1.Sheets[0].RowHeader.Cells[0, 0].Font.Name = "Book Antiqua";
@@ -166,10 +164,10 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                             staffAdapter.Fill(dss);
                             // One extra slot is left for the "All" entry; with no staff rows the
                             // array has one null slot and no "All" is added.
-                            string[] repaymode = new string[dss.Tables[0].Rows.Count + 1];
+                            string[] staffitems = new string[dss.Tables[0].Rows.Count + 1];
                             for (i = 0; i < dss.Tables[0].Rows.Count; i++)
                             {
-                                repaymode[i] = dss.Tables[0].Rows[i][1].ToString() + "-" + dss.Tables[0].Rows[i][0].ToString();
+                                staffitems[i] = dss.Tables[0].Rows[i][1].ToString() + "-" + dss.Tables[0].Rows[i][0].ToString();
                                 chkmullsstaff.Items.Add(dss.Tables[0].Rows[i][1].ToString() + "-" + dss.Tables[0].Rows[i][0].ToString());
                                 // staffcode and staffnames are declared outside the node loops, so
                                 // if several nodes were selected in one pass their staff would
@@ -188,9 +186,9 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                             // GetUpperBound is at least 1 only when at least one staff row came
                             // back, so "All" goes after the last staff name, at index i where the
                             // loop ended.
-                            if (repaymode.GetUpperBound(0) > 0)
+                            if (staffitems.GetUpperBound(0) > 0)
                             {
-                                repaymode[i] = "All";
+                                staffitems[i] = "All";
                             }
                             if (dss.Tables[0].Rows.Count > 1)
                             {
@@ -199,7 +197,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                                 btnmulstaff.Visible = true;
                                 pmulstaff.Visible = true;
                             }
-                            FarPoint.Web.Spread.ComboBoxCellType staffcell = new FarPoint.Web.Spread.ComboBoxCellType(repaymode);
+                            FarPoint.Web.Spread.ComboBoxCellType staffcell = new FarPoint.Web.Spread.ComboBoxCellType(staffitems);
                             FpSpread1.Sheets[0].Cells[ft, 1].CellType = staffcell;
                             // The tag keeps every staff code joined by '-', e.g. "S01-S07";
                             // btnOk_Click splits this tag when the row's staff text is "All".
@@ -233,10 +231,10 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                             SqlDataAdapter sda4a = new SqlDataAdapter(cmd4a);
                             DataSet ds4a = new DataSet();
                             sda4a.Fill(ds4a);
-                            string[] repaymode = new string[ds4a.Tables[0].Rows.Count + 1];
+                            string[] staffitems = new string[ds4a.Tables[0].Rows.Count + 1];
                             for (i = 0; i < ds4a.Tables[0].Rows.Count; i++)
                             {
-                                repaymode[i] = ds4a.Tables[0].Rows[i][1].ToString() + "-" + ds4a.Tables[0].Rows[i][0].ToString();
+                                staffitems[i] = ds4a.Tables[0].Rows[i][1].ToString() + "-" + ds4a.Tables[0].Rows[i][0].ToString();
                                 chkmullsstaff.Items.Add(ds4a.Tables[0].Rows[i][1].ToString() + "-" + ds4a.Tables[0].Rows[i][0].ToString());
                                 if (staffcode == "")
                                 {
@@ -249,9 +247,9 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                                     staffnames = staffnames + ";" + ds4a.Tables[0].Rows[i][1].ToString() + "-" + ds4a.Tables[0].Rows[i][0].ToString();
                                 }
                             }
-                            if (repaymode.GetUpperBound(0) > 0)
+                            if (staffitems.GetUpperBound(0) > 0)
                             {
-                                repaymode[i] = "All";
+                                staffitems[i] = "All";
                             }
                             if (ds4a.Tables[0].Rows.Count > 1)
                             {
@@ -260,7 +258,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                                 btnmulstaff.Visible = true;
                                 pmulstaff.Visible = true;
                             }
-                            FarPoint.Web.Spread.ComboBoxCellType staffcell = new FarPoint.Web.Spread.ComboBoxCellType(repaymode);
+                            FarPoint.Web.Spread.ComboBoxCellType staffcell = new FarPoint.Web.Spread.ComboBoxCellType(staffitems);
                             // Only the single-row path posts back when the staff combo changes;
                             // rows added in append mode do not.
                             staffcell.AutoPostBack = true;
@@ -329,7 +327,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                 string staffcode = "";
                 if (chk_multisubj.Checked == false)
                 {
-                    for (int srow = 0; srow <= (Convert.ToInt32(FpSpread1.Sheets[0].RowCount) - 1); srow++)
+                    for (int srow = 0; srow <= (FpSpread1.Sheets[0].RowCount - 1); srow++)
                     {
                         FpSpread1.SaveChanges();
                         staffname = Convert.ToString(FpSpread1.Sheets[0].GetText(srow, 1));
@@ -364,7 +362,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                     }
                     // Checked after the row loop, so an empty grid skips the staff check and lands
                     // here.
-                    if (Convert.ToInt32(FpSpread1.Sheets[0].RowCount) == 0)
+                    if (FpSpread1.Sheets[0].RowCount == 0)
                     {
                         subjtree.Visible = true;
                         FpSpread1.Visible = true;
@@ -375,7 +373,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                         errmsg.ForeColor = Color.Red;
                         return;
                     }
-                    for (int srow = 0; srow <= Convert.ToInt32(FpSpread1.Sheets[0].RowCount) - 1; srow++)
+                    for (int srow = 0; srow <= FpSpread1.Sheets[0].RowCount - 1; srow++)
                     {
                         altstaffnameno = string.Empty;
                         sta_no = string.Empty;
@@ -458,15 +456,15 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                                 strmulappsem = strmulappsem + ";" + subjno + "-" + sta_no + "-" + isLab;
                             }
                         }
-                        foreach (string newarr in strarr1)
+                        foreach (string stcode in strarr1)
                         {
                             if (repsubjname == "")
                             {
-                                repsubjname = subjectname + "-" + newarr + "-" + isLab;
+                                repsubjname = subjectname + "-" + stcode + "-" + isLab;
                             }
                             else
                             {
-                                repsubjname = repsubjname + ";" + subjectname + "-" + newarr + "-" + isLab;
+                                repsubjname = repsubjname + ";" + subjectname + "-" + stcode + "-" + isLab;
                             }
                         }
                     }
@@ -476,7 +474,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                     // In multi-subject mode the staff come from the checked items of
                     // chklistmultisubj, each read as "name-code", and the same staff list is
                     // applied to every row.
-                    for (int srow = 0; srow <= Convert.ToInt32(FpSpread1.Sheets[0].RowCount) - 1; srow++)
+                    for (int srow = 0; srow <= FpSpread1.Sheets[0].RowCount - 1; srow++)
                     {
                         string[] strarr1 = new string[0];
                         staffcode = string.Empty;
@@ -520,15 +518,15 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                         {
                             strmulappsem = strmulappsem + ";" + subjno + "-" + staffcode + "-" + isLab;
                         }
-                        foreach (string newarr in strarr1)
+                        foreach (string stcode in strarr1)
                         {
                             if (repsubjname == "")
                             {
-                                repsubjname = subjectname + "-" + newarr + "-" + isLab;
+                                repsubjname = subjectname + "-" + stcode + "-" + isLab;
                             }
                             else
                             {
-                                repsubjname = repsubjname + ";" + subjectname + "-" + newarr + "-" + isLab;
+                                repsubjname = repsubjname + ";" + subjectname + "-" + stcode + "-" + isLab;
                             }
                         }
                     }
@@ -573,17 +571,9 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                 {
                     btn_remove.Visible = false;
                 }
-                string row = string.Empty;
-                string rownew = string.Empty;
-                row = SpdInfo.ActiveSheetView.ActiveRow.ToString();
-                rownew = row.ToString();
-                int r = Convert.ToInt32(rownew);
-                int col = SpdInfo.ActiveSheetView.ActiveColumn;
-                string colnew = string.Empty;
-                colnew = col.ToString();
-                int c = Convert.ToInt32(colnew);
-                string days = string.Empty;
-                days = SpdInfo.Sheets[0].Cells[r, c].Text;
+                int r = SpdInfo.ActiveSheetView.ActiveRow;
+                int c = SpdInfo.ActiveSheetView.ActiveColumn;
+                string days = SpdInfo.Sheets[0].Cells[r, c].Text;
                 // Locked cells are shown read-only with the semester schedule and an error
                 // message, and handling stops here.
                 bool rt = SpdInfo.Sheets[0].Cells[r, c].Locked;
@@ -602,11 +592,9 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                     lblcellerrmsg.Text = "You Can't Edit This Details";
                     return;
                 }
-                string coln = Convert.ToString(c);
                 if (r != -1)
                 {
-                    string scheduleapp = string.Empty;
-                    scheduleapp = SpdInfo.Sheets[0].ColumnHeader.Cells[1, c].Text;
+                    string scheduleapp = SpdInfo.Sheets[0].ColumnHeader.Cells[1, c].Text;
                     if (scheduleapp == "Schedule List")
                     {
                         if (days != "Sunday")
@@ -618,19 +606,19 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                     }
                     treeload();
                 }
-                string nodayes1 = SpdInfo.Sheets[0].ColumnHeader.Cells[1, c].Text;
-                string[] newst_ = nodayes1.Split(new Char[] { ' ' });
+                string headertext = SpdInfo.Sheets[0].ColumnHeader.Cells[1, c].Text;
+                string[] headerwords = headertext.Split(new Char[] { ' ' });
                 int noofdays = 0;
                 // A header such as "Alternate Schedule 2" yields the third word as the count of
                 // alternate days; shorter headers leave the count at 0.
-                if (newst_.GetUpperBound(0) >= 2)
+                if (headerwords.GetUpperBound(0) >= 2)
                 {
-                    noofdays = Convert.ToInt32(newst_[2]);
+                    noofdays = Convert.ToInt32(headerwords[2]);
                 }
                 // A non-numeric txtnoofalter throws and the outer catch shows the error instead of
                 // the rest of the click.
                 int alt = Convert.ToInt32(txtnoofalter.Text);
-                if (newst_[0].ToString() == "Alternate")
+                if (headerwords[0].ToString() == "Alternate")
                 {
                     if(days!="Sunday")
                     {
@@ -654,32 +642,25 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
 
             if (semclick == true)
             {
-                string semspreadrow = string.Empty;
                 int day_count = 0;
                 string periodquery = string.Empty;
                 int hrterms = 0;
                 int cell = 0;
-                string colrnew = string.Empty;
-                string cells = string.Empty;
 
-                colrnew = SpdInfo.ActiveSheetView.ActiveColumn.ToString();
-                cells = colrnew.ToString();
-                cell = Convert.ToInt32(cells);
-                semspreadrow = semspread.ActiveSheetView.ActiveRow.ToString();
-                cells = semspreadrow.ToString();
-                day_count = Convert.ToInt32(cells.ToString());
+                cell = SpdInfo.ActiveSheetView.ActiveColumn;
+                day_count = semspread.ActiveSheetView.ActiveRow;
                 MainConnection.Close();
                 MainConnection.Open();
                 cmd = new SqlCommand("Select No_of_hrs_per_day,schorder,nodays from periodattndschedule where degree_code=@degree_code and semester = @semester", MainConnection);
                 cmd.Parameters.AddWithValue("@degree_code", ddlbranch.SelectedValue.ToString());
                 cmd.Parameters.AddWithValue("@semester", ddlduration.SelectedValue.ToString());
-                SqlDataReader dddddd = cmd.ExecuteReader();
-                dddddd.Read();
-                if (dddddd.HasRows == true)
+                SqlDataReader drperiod = cmd.ExecuteReader();
+                drperiod.Read();
+                if (drperiod.HasRows == true)
                 {
-                    if (dddddd["No_of_hrs_per_day"].ToString() != "")
+                    if (drperiod["No_of_hrs_per_day"].ToString() != "")
                     {
-                        hrterms = Convert.ToInt32(dddddd["No_of_hrs_per_day"]);
+                        hrterms = Convert.ToInt32(drperiod["No_of_hrs_per_day"]);
                     }
                 }
                 periodquery = "select No_of_hrs_per_day from PeriodAttndSchedule where degree_code=@degree_code and semester=@semester";
@@ -689,11 +670,10 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                 int ij = 0;
                 for (ij = 0; ij < hrterms; ij++)
                 {
-                    string sub_type_from_semspread = string.Empty;
                     // Each semester cell Note lists "subjectno-staff-type" items joined by ';';
                     // the subject number is the part before the first '-'.
-                    sub_type_from_semspread = semspread.Sheets[0].Cells[day_count, ij].Note.ToString();
-                    string[] mulsubjno = sub_type_from_semspread.Split(new Char[] { ';' });
+                    string semcellnote = semspread.Sheets[0].Cells[day_count, ij].Note.ToString();
+                    string[] mulsubjno = semcellnote.Split(new Char[] { ';' });
                     for (int g = 0; g <= mulsubjno.GetUpperBound(0); g++)
                     {
                         string[] newstrarr = mulsubjno[g].Split(new Char[] { '-' });
@@ -702,8 +682,8 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                             string subjno1 = newstrarr[0].ToString();
                             if (subjno1.Trim() != "" && subjno1 != null)
                             {
-                                string isLab111 = GetScalarValue("select lab from sub_sem,Subject where Subject.subtype_no=sub_sem.subtype_no and subject_no=@subject_no", new SqlParameter("@subject_no", subjno1.ToString()));
-                                if (isLab111.Trim() == "1" || isLab111.ToLower().Trim() == "true")
+                                string isLab = GetScalarValue("select lab from sub_sem,Subject where Subject.subtype_no=sub_sem.subtype_no and subject_no=@subject_no", new SqlParameter("@subject_no", subjno1.ToString()));
+                                if (isLab.Trim() == "1" || isLab.ToLower().Trim() == "true")
                                 {
                                     // For lab periods the target cell tag gets "dayorder,period",
                                     // e.g. "3,2" for the third period (index 2) on day order 3,

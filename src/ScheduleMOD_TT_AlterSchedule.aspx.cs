@@ -22,10 +22,10 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
         {
 
             string FD = string.Empty;
-            string TD = string.Empty;
+            string subsecfilter = string.Empty;
             string SD = string.Empty;
             string ED = string.Empty;
-            string modularsYear = string.Empty;
+            string headtext = string.Empty;
             int rows = 0;
             string scheduleText = string.Empty;
             string alterText = string.Empty;
@@ -66,13 +66,13 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
             {
                 strvl = null;
             }
-            string strannual = "";
-            bool blnannual = false;
+            string holidaymsg = "";
+            bool schedulelock = false;
             if (!string.IsNullOrEmpty(strvl))
             {
                 if (strvl == "1")
                 {
-                    blnannual = true;
+                    schedulelock = true;
                     string[] sd = txtFromDate.Text.Split(new char[] { '/' });
                     string[] ed1 = txtToDate.Text.Split(new char[] { '/' });
                     string sdate = sd[1] + "/" + sd[0] + "/" + sd[2];
@@ -115,7 +115,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                     SD = sdate1[1].ToString() + '/' + (sdate1[0].ToString()) + '/' + sdate1[2].ToString();
                     ED = txtToDate.Text.ToString();
                     string[] edate1 = ED.Split(new Char[] { '/' });
-                    string ED1 = string.Empty;
+                    string secfilter = string.Empty;
                     string strsecval = string.Empty;
                     if (ddlsec.Items.Count > 0)
                     {
@@ -126,8 +126,8 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                                 if (Convert.ToString(ddlsec.SelectedItem.Text).Trim().Trim().ToLower() != "-1")
                                 {
                                     strsecval = Convert.ToString(ddlsec.SelectedItem.Text).Trim();
-                                    ED1 = " and ct.TT_sec=@sec";
-                                    TD = " and nct.TT_sec=@sec";
+                                    secfilter = " and ct.TT_sec=@sec";
+                                    subsecfilter = " and nct.TT_sec=@sec";
                                 }
                             }
                         }
@@ -144,7 +144,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                             long m = ts.Days;
                             int noofHrs = 0;
 
-                            string DayPK = "";
+                            string strday = "";
 
                             MainConnection.Open();
 
@@ -169,12 +169,12 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
 
                             #region classpk
                             MainConnection.Open();
-                            SqlCommand cmdclass = new SqlCommand("select top 1 ct.TT_ClassPK from TT_ClassTimetable ct, TT_ClassTimetableDet ctd,subject s,sub_sem ss,TT_Day_Dayorder do where ctd.TT_Day =do.TT_Day_DayorderPK and  s.subject_no = ctd.TT_subno and s.syll_code=ss.syll_code and s.subType_no = ss.subType_no and ct.TT_ClassPK = ctd.TT_ClassFk and ct.TT_colCode=@colcode and ct.TT_degCode=@degcode and ct.TT_batchyear=@batchyear and ct.TT_sem=@sem " + ED1 + " and ct.TT_date=(select MAX(nct.TT_date) from TT_ClassTimetable nct where nct.TT_colCode=@colcode and nct.TT_degCode=@degcode and nct.TT_batchyear=@batchyear and nct.TT_sem=@sem " + TD + " ) order by ct.TT_date desc ", MainConnection);
+                            SqlCommand cmdclass = new SqlCommand("select top 1 ct.TT_ClassPK from TT_ClassTimetable ct, TT_ClassTimetableDet ctd,subject s,sub_sem ss,TT_Day_Dayorder do where ctd.TT_Day =do.TT_Day_DayorderPK and  s.subject_no = ctd.TT_subno and s.syll_code=ss.syll_code and s.subType_no = ss.subType_no and ct.TT_ClassPK = ctd.TT_ClassFk and ct.TT_colCode=@colcode and ct.TT_degCode=@degcode and ct.TT_batchyear=@batchyear and ct.TT_sem=@sem " + secfilter + " and ct.TT_date=(select MAX(nct.TT_date) from TT_ClassTimetable nct where nct.TT_colCode=@colcode and nct.TT_degCode=@degcode and nct.TT_batchyear=@batchyear and nct.TT_sem=@sem " + subsecfilter + " ) order by ct.TT_date desc ", MainConnection);
                             AddClassTimetableParameters(cmdclass, strsecval);
-                            string strsecrionval = Convert.ToString(cmdclass.ExecuteScalar());
+                            string classpk = Convert.ToString(cmdclass.ExecuteScalar());
                             #endregion 
                             #region  classtime
-                            SqlCommand cmdsch = new SqlCommand("select TT_subno,TT_staffcode,TT_Day,TT_Hour,isnull(Lab,'0') as Lab,isnull(Elective,'0') as Elective,isnull(s.practicalPair,0) as practicalpair,do.Daydiscription,(select room_name from Room_Detail rd where rd.roompk = ctd.TT_Room ) as Room,ct.TT_ClassPK from TT_ClassTimetable ct, TT_ClassTimetableDet ctd,subject s,sub_sem ss,TT_Day_Dayorder do where ctd.TT_Day =do.TT_Day_DayorderPK and  s.subject_no = ctd.TT_subno and s.syll_code=ss.syll_code and s.subType_no = ss.subType_no and ct.TT_ClassPK = ctd.TT_ClassFk and ct.TT_colCode=@colcode and ct.TT_degCode=@degcode and ct.TT_batchyear=@batchyear and ct.TT_sem=@sem " + ED1 + " and ct.TT_date<=@todate order by ct.TT_date desc", MainConnection);
+                            SqlCommand cmdsch = new SqlCommand("select TT_subno,TT_staffcode,TT_Day,TT_Hour,isnull(Lab,'0') as Lab,isnull(Elective,'0') as Elective,isnull(s.practicalPair,0) as practicalpair,do.Daydiscription,(select room_name from Room_Detail rd where rd.roompk = ctd.TT_Room ) as Room,ct.TT_ClassPK from TT_ClassTimetable ct, TT_ClassTimetableDet ctd,subject s,sub_sem ss,TT_Day_Dayorder do where ctd.TT_Day =do.TT_Day_DayorderPK and  s.subject_no = ctd.TT_subno and s.syll_code=ss.syll_code and s.subType_no = ss.subType_no and ct.TT_ClassPK = ctd.TT_ClassFk and ct.TT_colCode=@colcode and ct.TT_degCode=@degcode and ct.TT_batchyear=@batchyear and ct.TT_sem=@sem " + secfilter + " and ct.TT_date<=@todate order by ct.TT_date desc", MainConnection);
                             AddClassTimetableParameters(cmdsch, strsecval);
                             cmdsch.Parameters.AddWithValue("@todate", ED);
                             DataTable dsch = new DataTable();
@@ -185,8 +185,8 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                             DataTable dt2t = new DataTable();
                             SemesterandAlternateSchedule(Convert.ToString(Session["collegecode"]).Trim(), ddlbatch.SelectedValue, Convert.ToString(ddlbranch.SelectedValue).Trim(), Convert.ToString(ddlduration.SelectedValue).Trim(), strsecval, SD, ED, intNHrs, ref dt1t, ref dt2t);
                             #endregion
-                            #region annual leave
-                            if (blnannual)
+                            #region schedule lock
+                            if (schedulelock)
                             {
                                 DateTime dtAlterdate = Convert.ToDateTime(dt1.ToString("MM/dd/yyyy"));
                                 string[] sdate2 = txtFromDate.Text.ToString().Split(new Char[] { '/' });
@@ -320,19 +320,19 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                                 {
                                     if (SchOrder != 0)
                                     {
-                                        DayPK = dt1.ToString("ddd");
+                                        strday = dt1.ToString("ddd");
                                     }
                                     else
                                     {
-                                        modularsYear = SpdInfo.Sheets[0].ColumnHeader.Cells[0, 0].Text;
-                                        string[] headsplit = modularsYear.ToString().Split(new Char[] { '/' });
+                                        headtext = SpdInfo.Sheets[0].ColumnHeader.Cells[0, 0].Text;
+                                        string[] headsplit = headtext.ToString().Split(new Char[] { '/' });
                                         string headdate = headsplit[1] + '/' + headsplit[0] + '/' + headsplit[2];
-                                        DayPK = dacess.findday(headdate.ToString(), ddlbranch.SelectedValue.ToString(), ddlduration.SelectedValue.ToString(), ddlbatch.Text.ToString(), startdate.ToString(), nodays.ToString(), start_dayorder.ToString());
+                                        strday = dacess.findday(headdate.ToString(), ddlbranch.SelectedValue.ToString(), ddlduration.SelectedValue.ToString(), ddlbatch.Text.ToString(), startdate.ToString(), nodays.ToString(), start_dayorder.ToString());
                                     }
                                 }
                                 if (dt1 >= Convert.ToDateTime(startdate) && dt1 <= Convert.ToDateTime(Edate) && dt2 >= Convert.ToDateTime(startdate) && dt2 <= Convert.ToDateTime(Edate))
                                 {
-                                    if (DayPK != "Sun")
+                                    if (strday != "Sun")
                                     {
                                         MainConnection.Close();
                                         MainConnection.Open();
@@ -376,17 +376,17 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                                         }
                                         if (dta.Rows.Count > 0)
                                         {
-                                            if (strannual == "")
+                                            if (holidaymsg == "")
                                             {
-                                                strannual = dt1.ToString("dd/MM/yyyy") + " is Holiday- " + holiday;
+                                                holidaymsg = dt1.ToString("dd/MM/yyyy") + " is Holiday- " + holiday;
                                             }
                                             else
                                             {
-                                                strannual = strannual + ',' + dt1.ToString("dd/MM/yyyy") + " is Holiday- " + holiday;
+                                                holidaymsg = holidaymsg + ',' + dt1.ToString("dd/MM/yyyy") + " is Holiday- " + holiday;
                                             }
                                             for (int s = 1; s <= intNHrs; s++)
                                             {
-                                                string columnname = Convert.ToString(DayPK.Trim()) + s;
+                                                string columnname = Convert.ToString(strday.Trim()) + s;
                                                 SpdInfo.Sheets[0].Cells[s - 1, 1].HorizontalAlign = HorizontalAlign.Left;
                                                 SpdInfo.Sheets[0].Cells[s - 1, 0].HorizontalAlign = HorizontalAlign.Left;
 
@@ -430,9 +430,9 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                                                                     string[] split = perio[proval].Split(new char[] { '-' });
                                                                     if (split.GetUpperBound(0) >= 2)
                                                                     {
-                                                                        string SubTeach = GetFunction("select subject_name from subject where subject_no=" + split[0] + " ");
+                                                                        string subname = GetFunction("select subject_name from subject where subject_no=" + split[0] + " ");
                                                                         getcon.Close();
-                                                                        scheduleText = scheduleText + SubTeach + "-" + split[1] + "-" + split[2] + ";";
+                                                                        scheduleText = scheduleText + subname + "-" + split[1] + "-" + split[2] + ";";
                                                                     }
                                                                 }
                                                             }
@@ -467,7 +467,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                                                             {
                                                                 if ((checkval + 1) <= intcol)
                                                                 {
-                                                                    string period = DayPK + checkval1;
+                                                                    string period = strday + checkval1;
                                                                     string SSubno = dset.Tables[0].Rows[checkval][period].ToString().Trim();
                                                                     alterText = "";
 
@@ -636,18 +636,18 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                                         {
                                             if (SchOrder != 0)
                                             {
-                                                DayPK = dt1.ToString("ddd");
+                                                strday = dt1.ToString("ddd");
                                             }
                                             else
                                             {
-                                                modularsYear = SpdInfo.Sheets[0].ColumnHeader.Cells[0, SpdInfo.Sheets[0].ColumnCount - 2].Text;
-                                                DayPK = dacess.findday(dt1.ToString(), ddlbranch.SelectedValue.ToString(), ddlduration.SelectedValue.ToString(), ddlbatch.Text.ToString(), startdate.ToString(), nodays.ToString(), start_dayorder.ToString());
+                                                headtext = SpdInfo.Sheets[0].ColumnHeader.Cells[0, SpdInfo.Sheets[0].ColumnCount - 2].Text;
+                                                strday = dacess.findday(dt1.ToString(), ddlbranch.SelectedValue.ToString(), ddlduration.SelectedValue.ToString(), ddlbatch.Text.ToString(), startdate.ToString(), nodays.ToString(), start_dayorder.ToString());
                                             }
                                         }
                                         #endregion
-                                        if (DayPK != "Sun")
+                                        if (strday != "Sun")
                                         {
-                                            #region monday
+                                            #region weekday
 
                                             for (int r = 1; r <= intNHrs; r++)
                                             {
@@ -659,7 +659,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                                             dr1.Close();
                                             MainConnection.Close();
                                             MainConnection.Open();
-                                            #region holifill
+                                            #region timetable in force
                                             dta.Clear();
                                             if (dt1t.Rows.Count > 0)
                                             {
@@ -673,7 +673,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                                                 #region period
                                                 for (int s = 1; s <= intNHrs; s++)
                                                 {
-                                                    string columnname = Convert.ToString(DayPK.Trim()) + s;
+                                                    string columnname = Convert.ToString(strday.Trim()) + s;
 
                                                     bool boolset = false;
 
@@ -713,9 +713,9 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                                                                     string[] split = perio[proval].Split(new char[] { '-' });
                                                                     if (split.GetUpperBound(0) >= 2)
                                                                     {
-                                                                        string SubTeach = GetFunction("select subject_name from subject where subject_no=" + split[0] + " ");
+                                                                        string subname = GetFunction("select subject_name from subject where subject_no=" + split[0] + " ");
                                                                         getcon.Close();
-                                                                        scheduleText = scheduleText + SubTeach + "-" + split[1] + "-" + split[2] + ";";
+                                                                        scheduleText = scheduleText + subname + "-" + split[1] + "-" + split[2] + ";";
                                                                     }
                                                                 }
                                                             }
@@ -768,7 +768,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                                                                 {
                                                                     if ((checkval + 1) <= intcol)
                                                                     {
-                                                                        string period = DayPK + checkval1;
+                                                                        string period = strday + checkval1;
                                                                         string SSubno = dset.Tables[0].Rows[checkval][period].ToString().Trim();
                                                                         alterText = "";
                                                                         int altcol = SpdInfo.Sheets[0].ColumnCount - (intcol - checkval);
@@ -872,9 +872,9 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                                     txtFromDate.Text = ss3[1].ToString() + '/' + ss3[0].ToString() + '/' + ss3[2].ToString();
                                     norecordlbl.Visible = true;
                                     norecordlbl.ForeColor = System.Drawing.Color.Red;
-                                    if (strannual != "")
+                                    if (holidaymsg != "")
                                     {
-                                        norecordlbl.Text = strannual;
+                                        norecordlbl.Text = holidaymsg;
                                     }
                                     else
                                     {

@@ -30,10 +30,10 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
             string subject_code = string.Empty, subject_name = string.Empty;
             string subjectcode = string.Empty;
             string subjectname = string.Empty;
-            int cellval = 0;
+            int activecol = 0;
             semspread.Sheets[0].RowCount = 0;
             semspread.Sheets[0].ColumnCount = 0;
-            cellval = SpdInfo.ActiveSheetView.ActiveColumn;
+            activecol = SpdInfo.ActiveSheetView.ActiveColumn;
 
             semspread.Sheets[0].SheetCorner.Cells[0, 0].Text = "Day/Week Order";
 
@@ -144,7 +144,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                     // SpdInfo's active column header, swapped from day/month/year to
                     // month/day/year. Every day-order row gets the same Tag, the result of
                     // findday.
-                    string columnvalue = SpdInfo.Sheets[0].ColumnHeader.Cells[1, cellval].Note;
+                    string columnvalue = SpdInfo.Sheets[0].ColumnHeader.Cells[1, activecol].Note;
                     string columnvalue1 = columnvalue.ToString();
                     string[] columsplit = columnvalue1.Split(new char[] { '/' });
 
@@ -391,10 +391,10 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
             int tempcol = 0;
             activerow = SpdInfo.Sheets[0].ActiveRow;
             activecol = SpdInfo.Sheets[0].ActiveColumn;
-            string celltag = SpdInfo.Sheets[0].ColumnHeader.Cells[1, activecol].Text.Trim();
+            string colheadertext = SpdInfo.Sheets[0].ColumnHeader.Cells[1, activecol].Text.Trim();
             // When the "Schedule List" column is selected, the cell to its right is the one
             // cleared.
-            if (celltag == "Schedule List")
+            if (colheadertext == "Schedule List")
             {
                 SpdInfo.Sheets[0].Cells[activerow, activecol + 1].Text = string.Empty;
                 SpdInfo.Sheets[0].Cells[activerow, activecol + 1].Note = string.Empty;
@@ -411,7 +411,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
 
             string getfromdate = "";
             string strsec = "";
-            string getresult = string.Empty;
+            string datetext = string.Empty;
 
             if (ddlsec.Text.ToString() == "" || ddlsec.Text.ToString() == "-1")
             {
@@ -424,12 +424,12 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
 
             // The date comes from the header row 0 text, or from the Note of the column before
             // when the text is blank. The stored form is "month-day-year".
-            getresult = SpdInfo.Sheets[0].ColumnHeader.Cells[0, activecol].Text;
-            if (getresult == "")
+            datetext = SpdInfo.Sheets[0].ColumnHeader.Cells[0, activecol].Text;
+            if (datetext == "")
             {
-                getresult = SpdInfo.Sheets[0].ColumnHeader.Cells[0, activecol - 1].Note;
+                datetext = SpdInfo.Sheets[0].ColumnHeader.Cells[0, activecol - 1].Note;
             }
-            string[] datesplit = getresult.Split(new Char[] { '/' });
+            string[] datesplit = datetext.Split(new Char[] { '/' });
             getfromdate = datesplit[1] + '-' + datesplit[0] + '-' + datesplit[2];
 
             cmd = CreateCommand("select start_date from seminfo where degree_code=@degree_code and semester=@semester and batch_year=@batch_year");
@@ -476,9 +476,9 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                 }
                 else
                 {
-                    string[] empty;
-                    empty = getresult.ToString().Split(new Char[] { '/' });
-                    string fromdate = empty[1] + '/' + empty[0] + '/' + empty[2];
+                    string[] dateparts;
+                    dateparts = datetext.ToString().Split(new Char[] { '/' });
+                    string fromdate = dateparts[1] + '/' + dateparts[0] + '/' + dateparts[2];
                     startday = dacess.findday(Convert.ToString(fromdate), ddlbranch.SelectedValue.ToString(), ddlduration.SelectedValue.ToString(), Convert.ToString(ddlbatch.Text.ToString()), Convert.ToString(startdate), Convert.ToString(nodays), Convert.ToString(start_dayorder));
 
                 }
@@ -486,25 +486,25 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
             }
             btn_remove.Visible = false;
             string[] day = { "Sunday", "Monday", "Tuesday", "Wednesday", "Thursday", "Friday", "Saturday" };
-            Dictionary<string, byte> tableSchedule = getDayOrder();
+            Dictionary<string, byte> dayOrder = getDayOrder();
             if (startday != "")
             {
-                string empty = string.Empty; string getsubj = string.Empty;
-                getsubj = SpdInfo.Sheets[0].ColumnHeader.Cells[1, tempcol].Text;
-                string[] empty2;
-                empty2 = getsubj.Split(new Char[] { ' ' });
+                string lastnote = string.Empty; string headertext = string.Empty;
+                headertext = SpdInfo.Sheets[0].ColumnHeader.Cells[1, tempcol].Text;
+                string[] headerwords;
+                headerwords = headertext.Split(new Char[] { ' ' });
                 // The header text in row 1 must have at least three space-separated words, with
                 // the third being the number of alter columns n. The loop covers the n+1 columns
                 // from tempcol-n+1 to tempcol+1, and i numbers them 1, 2 and so on as
                 // No_of_Alter.
-                int n = Convert.ToInt32(empty2[2].ToString());
+                int n = Convert.ToInt32(headerwords[2].ToString());
 
                 int actcol1 = (tempcol - n) + 1;
-                int actcol2 = actcol1 + Convert.ToInt32(n);
+                int actcol2 = actcol1 + n;
                 string qry = startday;
                 int i = 0;
                 // The row index plus 1 is the period number used in the column name.
-                int no_of_hrs = activerow + 1;
+                int hourno = activerow + 1;
                 for (int j = actcol1; j <= actcol2; j++)
                 {
                     i++;
@@ -514,13 +514,13 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                         string altervalue = string.Empty;
                         if (getval.Trim() != "" && (getval1.Trim() != ""))
                         {
-                            empty = getval1;
+                            lastnote = getval1;
                             altervalue = getval1;
-                            qry = startday + no_of_hrs + "=@value";
+                            qry = startday + hourno + "=@value";
                         }
                         else
                         {
-                            qry = startday + no_of_hrs + "=@value";
+                            qry = startday + hourno + "=@value";
                         }
                         cmd = CreateCommand("select COUNT(*) from tbl_alter_schedule_Details where degree_code=@degree_code and batch_year=@batch_year " + strsec + " and semester=@semester and fromdate=@fromdate and No_of_Alter=@no_of_alter ");
                         cmd.Parameters.AddWithValue("@degree_code", ddlbranch.SelectedValue.ToString());
@@ -529,11 +529,11 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                         cmd.Parameters.AddWithValue("@semester", ddlduration.SelectedItem.ToString());
                         cmd.Parameters.AddWithValue("@fromdate", getfromdate);
                         cmd.Parameters.AddWithValue("@no_of_alter", i);
-                        string get = Convert.ToString(cmd.ExecuteScalar());
+                        string existingcount = Convert.ToString(cmd.ExecuteScalar());
                         // Each numbered alteration row is updated if it exists and inserted
                         // otherwise. The insert stores the cell Note, while the update stores
                         // altervalue, which is empty when the cell Text is blank.
-                        if (get.Trim() != "" && get.Trim() != null && get.Trim() != "0")
+                        if (existingcount.Trim() != "" && existingcount.Trim() != null && existingcount.Trim() != "0")
                         {
                             cmd = CreateCommand("update tbl_alter_schedule_Details set " + qry + " where degree_code=@degree_code and batch_year=@batch_year " + strsec + " and semester=@semester and fromdate=@fromdate and No_of_Alter=@no_of_alter");
                             cmd.Parameters.AddWithValue("@value", altervalue);
@@ -559,7 +559,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                                 secvalue = ddlsec.Text.ToString();
                             }
                             cmd = CreateCommand("insert into " +
-                                " tbl_alter_schedule_Details(batch_year,degree_code,semester,sections,fromdate,No_of_Alter," + startday + "" + no_of_hrs + ") values(@batch_year,@degree_code ,@semester ,@sections,@fromdate ,@no_of_alter,@value)");
+                                " tbl_alter_schedule_Details(batch_year,degree_code,semester,sections,fromdate,No_of_Alter," + startday + "" + hourno + ") values(@batch_year,@degree_code ,@semester ,@sections,@fromdate ,@no_of_alter,@value)");
                             cmd.Parameters.AddWithValue("@batch_year", ddlbatch.SelectedValue.ToString());
                             cmd.Parameters.AddWithValue("@degree_code", ddlbranch.SelectedValue.ToString());
                             cmd.Parameters.AddWithValue("@semester", ddlduration.SelectedItem.ToString());
@@ -577,7 +577,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                     // It writes the last non-empty Note seen into the period column of
                     // alternate_schedule.
                     cmd = new System.Data.SqlClient.SqlCommand("update alternate_schedule set " + startday + (activerow + 1) + "=@value where degree_code=@degree_code and batch_year=@batch_year " + (strsec == "" ? "" : " and sections=@sections") + " and semester=@semester and fromdate=@fromdate ", MainConnection);
-                    cmd.Parameters.AddWithValue("@value", empty);
+                    cmd.Parameters.AddWithValue("@value", lastnote);
                     cmd.Parameters.AddWithValue("@degree_code", ddlbranch.SelectedValue.ToString());
                     cmd.Parameters.AddWithValue("@batch_year", ddlbatch.SelectedItem.ToString());
                     cmd.Parameters.AddWithValue("@sections", ddlsec.Text.ToString());
@@ -590,13 +590,12 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                     string grabdaystring = day[Convert.ToInt32(GetWeakDay(startday))];
                     // GetWeakDay's result indexes a Sunday-first array. The day name found there
                     // has to be a key in getDayOrder's map, or the indexer throws.
-                    byte clsval = tableSchedule[grabdaystring];
-                    string gstrclsval = clsval.ToString();
+                    byte daypk = dayOrder[grabdaystring];
                     cmd = CreateCommand(" delete from TT_AlterTimetableDet where  TT_AlterDate=@alterdate and TT_ClassFk=@classfk and TT_Hour =@hour and TT_Day=@day and TT_ClassFK=@classfk");
                     cmd.Parameters.AddWithValue("@alterdate", getfromdate);
                     cmd.Parameters.AddWithValue("@classfk", clschedfk);
                     cmd.Parameters.AddWithValue("@hour", Convert.ToString(activerow + 1));
-                    cmd.Parameters.AddWithValue("@day", gstrclsval);
+                    cmd.Parameters.AddWithValue("@day", daypk.ToString());
                     cmd.ExecuteNonQuery();
                     ScriptManager.RegisterStartupScript(Page, typeof(Page), this.UniqueID, "alert('Removed successfully')", true);
 
@@ -649,15 +648,15 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
             {
                 txtmultisubj.Visible = true;
                 pnlmultisubj.Visible = true;
-                string getsubcode = string.Empty;
+                string staffnames = string.Empty;
                 // Column 1 of the active FpSpread1 row holds a ';'-joined list. Each part becomes
                 // one checkbox item; the list is cleared first, so each part is listed once.
-                getsubcode = FpSpread1.Sheets[0].Cells[FpSpread1.Sheets[0].ActiveRow, 1].Value.ToString();
-                string[] splitsubcode = getsubcode.Split(new char[] { ';' });
+                staffnames = FpSpread1.Sheets[0].Cells[FpSpread1.Sheets[0].ActiveRow, 1].Value.ToString();
+                string[] splitstaff = staffnames.Split(new char[] { ';' });
                 chklistmultisubj.Items.Clear();
-                for (int l = 0; l <= splitsubcode.GetUpperBound(0); l++)
+                for (int l = 0; l <= splitstaff.GetUpperBound(0); l++)
                 {
-                    chklistmultisubj.Items.Add(splitsubcode[l]);
+                    chklistmultisubj.Items.Add(splitstaff[l]);
                 }
             }
             else
@@ -704,7 +703,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
             if (cellclick1 == true)
             {
                 chklistmultisubj.Items.Clear();
-                string getsubcode = string.Empty;
+                string staffnames = string.Empty;
                 if (FpSpread1.Sheets[0].ActiveColumn == 0)
                 {
                     if (chk_multisubj.Checked == false)
@@ -712,11 +711,11 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                         txtmultisubj.Visible = false;
                         pnlmultisubj.Visible = false;
                     }
-                    getsubcode = FpSpread1.Sheets[0].Cells[FpSpread1.Sheets[0].ActiveRow, 1].Value.ToString();
-                    string[] splitsubcode = getsubcode.Split(new char[] { ';' });
-                    for (int l = 0; l <= splitsubcode.GetUpperBound(0); l++)
+                    staffnames = FpSpread1.Sheets[0].Cells[FpSpread1.Sheets[0].ActiveRow, 1].Value.ToString();
+                    string[] splitstaff = staffnames.Split(new char[] { ';' });
+                    for (int l = 0; l <= splitstaff.GetUpperBound(0); l++)
                     {
-                        chklistmultisubj.Items.Add(splitsubcode[l]);
+                        chklistmultisubj.Items.Add(splitstaff[l]);
                     }
                 }
             }

@@ -103,7 +103,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                         '/'
                     });
                     frdate = sdate[1].ToString() + "/" + sdate[0].ToString() + "/" + sdate[2].ToString();
-                    DateTime str1 = Convert.ToDateTime(frdate.ToString());
+                    DateTime fromdt = Convert.ToDateTime(frdate.ToString());
                     saveParams["fromdate"] = frdate;
                     ConnectionEight.Close();
                     ConnectionEight.Open();
@@ -163,7 +163,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                     {
                         if (schorder != 0)
                         {
-                            strday = str1.ToString("ddd");
+                            strday = fromdt.ToString("ddd");
                         }
                         else
                         {
@@ -228,10 +228,10 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                         getHashValues.Clear();
                         remSubAndStafAllocForDiffCae = false;
 
-                        for (int newqueryIns = 1; newqueryIns <= numOfSets; newqueryIns++)
+                        for (int alterno = 1; alterno <= numOfSets; alterno++)
                         {
                             string strqa2 = strqa + " degree_code , semester , batch_year,lastrec,sections,TTName,Fromdate,No_of_Alter from tbl_alter_schedule_Details where batch_year=@batch_year and degree_code = @degree_code and semester = @semester and FromDate =@fromdate" + strsec + " and No_of_Alter=@no_of_alter order by FromDate";
-                            saveParams["no_of_alter"] = newqueryIns;
+                            saveParams["no_of_alter"] = alterno;
                             ds = dacess.select_method(strqa2, saveParams, "Text");
                             if (ds.Tables[0].Rows.Count > 0)
                             {
@@ -241,15 +241,15 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                             string attqueryNew2 = string.Empty;
                             string strqa2view = string.Empty;
 
-                            int curColumnAdd = (newqueryIns + colno) - 1;
+                            int curColumnAdd = (alterno + colno) - 1;
                             for (int i = 0; i < noh; i++)
                             {
                                 string currentCellValue = this.SpdInfo.Sheets[0].Cells[i, curColumnAdd].Text;
-                                string currentCellTag = this.SpdInfo.Sheets[0].Cells[i, curColumnAdd].Note;
-                                string columnHeader = strday + Convert.ToInt32(i + 1);
+                                string currentCellNote = this.SpdInfo.Sheets[0].Cells[i, curColumnAdd].Note;
+                                string columnHeader = strday + (i + 1);
 
                                 string strnotvalue = string.Empty;
-                                if (currentCellValue != "" && currentCellTag != "" && currentCellValue != "Sunday")
+                                if (currentCellValue != "" && currentCellNote != "" && currentCellValue != "Sunday")
                                 {
                                     if (!this.SpdInfo.Sheets[0].Cells[i, curColumnAdd].Locked)
                                     {
@@ -259,7 +259,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                                             {
                                                 strnotvalue = "/" + this.SpdInfo.Sheets[0].Cells[i, curColumnAdd].Tag;
                                             }
-                                            getHashValues.Add(columnHeader, currentCellTag + strnotvalue);
+                                            getHashValues.Add(columnHeader, currentCellNote + strnotvalue);
                                         }
                                         else
                                         {
@@ -267,9 +267,9 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                                             {
                                                 strnotvalue = "/" + this.SpdInfo.Sheets[0].Cells[i, curColumnAdd].Tag;
                                             }
-                                            getHashValues[columnHeader] = currentCellTag + strnotvalue;
+                                            getHashValues[columnHeader] = currentCellNote + strnotvalue;
                                         }
-                                        saveParams["alter" + i] = currentCellTag;
+                                        saveParams["alter" + i] = currentCellNote;
                                         if (strqa2view == "")
                                         {
                                             strqa2view = "@alter" + i;
@@ -343,7 +343,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                         {
                             attnew = String.Empty;
                             attnew1 = String.Empty;
-                            day = strday + Convert.ToInt32(i + 1);
+                            day = strday + (i + 1);
                             if (getHashValues.Contains(day))
                             {
                                 attnew = GetCorrespondingKey(day, getHashValues).ToString();
@@ -358,19 +358,19 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                                     string[] sp1;
                                     string[] sp2;
                                     string getclspan = String.Empty;
-                                    string insertTTCC_Hour = string.Empty;
+                                    string delhourquery = string.Empty;
                                     char[] splitcal = { '/' };
                                     sp = attnew1.Split(splitcal);
                                     strhour = sp[0].ToString();
                                     char[] splhr = { ';' };
                                     sp1 = strhour.Split(splhr, StringSplitOptions.RemoveEmptyEntries);
-                                    for (int week = 0; week <= sp1.GetUpperBound(0); week++)
+                                    for (int entry = 0; entry <= sp1.GetUpperBound(0); entry++)
                                     {
                                         char[] spstat = { '-' };
-                                        sp2 = sp1[week].Split(spstat);
+                                        sp2 = sp1[entry].Split(spstat);
                                         saveParams["subject_no"] = sp2[0];
                                         char[] spstat2 = { '-' };
-                                        string[] opStaffSplit = sp1[week].Split(spstat2, StringSplitOptions.RemoveEmptyEntries);
+                                        string[] opStaffSplit = sp1[entry].Split(spstat2, StringSplitOptions.RemoveEmptyEntries);
                                         //// To release the subject and staff allocation from TimeTable
                                         if (sp.GetUpperBound(0) > 0)
                                         {
@@ -379,78 +379,78 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page
                                             string[] sppp;
                                             char[] hrspan = { ',' };
                                             sppp = getclspan.Split(hrspan);
-                                            string subjno = string.Empty;
+                                            string subjquery = string.Empty;
                                             string periodspan = sppp[0].ToString();
-                                            int remSubAndStaff = int.Parse(sppp[1]) + 1;
-                                            saveParams["hour_value"] = remSubAndStaff;
+                                            int spanhour = int.Parse(sppp[1]) + 1;
+                                            saveParams["hour_value"] = spanhour;
                                             saveParams["periodspan"] = periodspan;
-                                            if (week == 0)
+                                            if (entry == 0)
                                             {
-                                                subjno = "delete from subjectChooser_New where subject_no=@subject_no and semester=@sem and fromdate=@fromdate and roll_no in( select roll_no from Registration where  batch_year=@batch_year and degree_code=@degree_code and semester=@sem " + secCondition + " and cc=0 and delflag=0 and exam_flag<>'debar' )";
-                                                dacess.insert_method(subjno, saveParams, "Text");
+                                                subjquery = "delete from subjectChooser_New where subject_no=@subject_no and semester=@sem and fromdate=@fromdate and roll_no in( select roll_no from Registration where  batch_year=@batch_year and degree_code=@degree_code and semester=@sem " + secCondition + " and cc=0 and delflag=0 and exam_flag<>'debar' )";
+                                                dacess.insert_method(subjquery, saveParams, "Text");
 
-                                                string insquery = "delete from laballoc_new where  batch_year=@batch_year and degree_code=@degree_code and semester=@sem " + secCondition + " and day_value=@day_value and hour_value=@hour_value and fdate=@fromdate";
-                                                dacess.insert_method(insquery, saveParams, "Text");
+                                                string labdelquery = "delete from laballoc_new where  batch_year=@batch_year and degree_code=@degree_code and semester=@sem " + secCondition + " and day_value=@day_value and hour_value=@hour_value and fdate=@fromdate";
+                                                dacess.insert_method(labdelquery, saveParams, "Text");
                                             }
-                                            subjno = "select distinct s.subtype_no,s.Batch,r.roll_no from Registration r ,subjectChooser s where r.Roll_No=s.roll_no and r.Current_Semester=s.semester and r.CC=0 and r.DelFlag=0 and r.Exam_Flag<>'Debar' and s.subject_no=@subject_no and batch_year=@batch_year and r.degree_code=@degree_code and s.semester=@sem " + secCondition + "";
-                                            ds = dacess.select_method(subjno, saveParams, "Text");
+                                            subjquery = "select distinct s.subtype_no,s.Batch,r.roll_no from Registration r ,subjectChooser s where r.Roll_No=s.roll_no and r.Current_Semester=s.semester and r.CC=0 and r.DelFlag=0 and r.Exam_Flag<>'Debar' and s.subject_no=@subject_no and batch_year=@batch_year and r.degree_code=@degree_code and s.semester=@sem " + secCondition + "";
+                                            ds = dacess.select_method(subjquery, saveParams, "Text");
                                             if (ds.Tables[0].Rows.Count > 0)
                                             {
-                                                subjno = "insert into subjectChooser_New (semester,roll_no,subject_no,subtype_no,Batch,fromdate,todate) ";
-                                                subjno += "(select s.semester,s.roll_no,s.subject_no,s.subtype_no,s.Batch,@fromdate as fromdate ,@fromdate as todate from Registration r ,subjectChooser s where r.Roll_No=s.roll_no and r.Current_Semester=s.semester and r.CC=0 and r.DelFlag=0 and r.Exam_Flag<>'Debar' and s.subject_no=@subject_no and batch_year=@batch_year and r.degree_code=@degree_code and s.semester=@sem " + secCondition + ")";
-                                                dacess.insert_method(subjno, saveParams, "Text");
+                                                subjquery = "insert into subjectChooser_New (semester,roll_no,subject_no,subtype_no,Batch,fromdate,todate) ";
+                                                subjquery += "(select s.semester,s.roll_no,s.subject_no,s.subtype_no,s.Batch,@fromdate as fromdate ,@fromdate as todate from Registration r ,subjectChooser s where r.Roll_No=s.roll_no and r.Current_Semester=s.semester and r.CC=0 and r.DelFlag=0 and r.Exam_Flag<>'Debar' and s.subject_no=@subject_no and batch_year=@batch_year and r.degree_code=@degree_code and s.semester=@sem " + secCondition + ")";
+                                                dacess.insert_method(subjquery, saveParams, "Text");
                                             }
 
-                                            subjno = "select distinct Stu_Batch,Day_Value,Hour_Value from laballoc where batch_year=@batch_year and degree_code=@degree_code and semester=@sem " + secCondition + " and day_value=@periodspan and hour_value=@hour_value and subject_no=@subject_no " + getTT + "";
-                                            ds = dacess.select_method(subjno, saveParams, "Text");
+                                            subjquery = "select distinct Stu_Batch,Day_Value,Hour_Value from laballoc where batch_year=@batch_year and degree_code=@degree_code and semester=@sem " + secCondition + " and day_value=@periodspan and hour_value=@hour_value and subject_no=@subject_no " + getTT + "";
+                                            ds = dacess.select_method(subjquery, saveParams, "Text");
                                             for (int z = 0; z < ds.Tables[0].Rows.Count; z++)
                                             {
                                                 string Batch = ds.Tables[0].Rows[z]["Stu_Batch"].ToString();
                                                 saveParams["stu_batch"] = Batch;
                                                 string Day_Value = ds.Tables[0].Rows[z]["Day_Value"].ToString();
                                                 string Hour_Value = ds.Tables[0].Rows[z]["Day_Value"].ToString();
-                                                subjno = "insert into laballoc_new (Batch_Year,Degree_Code,Semester,Sections,Subject_No,Stu_Batch,Day_Value,Hour_Value,fdate,tdate) ";
-                                                subjno = subjno + "values(@batch_year,@degree_code,@sem,@secname,@subject_no,@stu_batch,@day_value,@hour_value,@fromdate,@fromdate)";
-                                                dacess.insert_method(subjno, saveParams, "Text");
+                                                subjquery = "insert into laballoc_new (Batch_Year,Degree_Code,Semester,Sections,Subject_No,Stu_Batch,Day_Value,Hour_Value,fdate,tdate) ";
+                                                subjquery = subjquery + "values(@batch_year,@degree_code,@sem,@secname,@subject_no,@stu_batch,@day_value,@hour_value,@fromdate,@fromdate)";
+                                                dacess.insert_method(subjquery, saveParams, "Text");
                                             }
                                         }
                                         else
                                         {
 
-                                            int schClVal = i + 1;
-                                            saveParams["hour_value"] = schClVal;
+                                            int hourno = i + 1;
+                                            saveParams["hour_value"] = hourno;
 
 
-                                            string subjno = "delete from subjectChooser_New where subject_no=@subject_no and semester=@sem and fromdate=@fromdate and roll_no in( select roll_no from Registration where  batch_year=@batch_year and degree_code=@degree_code and semester=@sem " + secCondition + " and cc=0 and delflag=0 and exam_flag<>'debar' )";
-                                            dacess.insert_method(subjno, saveParams, "Text");
+                                            string subjquery = "delete from subjectChooser_New where subject_no=@subject_no and semester=@sem and fromdate=@fromdate and roll_no in( select roll_no from Registration where  batch_year=@batch_year and degree_code=@degree_code and semester=@sem " + secCondition + " and cc=0 and delflag=0 and exam_flag<>'debar' )";
+                                            dacess.insert_method(subjquery, saveParams, "Text");
 
-                                            string insquery = "delete from laballoc_new where  batch_year=@batch_year and degree_code=@degree_code and semester=@sem " + secCondition + " and day_value=@day_value and hour_value=@hour_value and fdate=@fromdate";
-                                            dacess.insert_method(insquery, saveParams, "Text");
+                                            string labdelquery = "delete from laballoc_new where  batch_year=@batch_year and degree_code=@degree_code and semester=@sem " + secCondition + " and day_value=@day_value and hour_value=@hour_value and fdate=@fromdate";
+                                            dacess.insert_method(labdelquery, saveParams, "Text");
 
-                                            subjno = "select distinct s.subtype_no,s.Batch,r.roll_no from Registration r ,subjectChooser s where r.Roll_No=s.roll_no and r.Current_Semester=s.semester and r.CC=0 and r.DelFlag=0 and r.Exam_Flag<>'Debar' and s.subject_no=@subject_no and batch_year=@batch_year and r.degree_code=@degree_code and s.semester=@sem " + secCondition + "";
-                                            ds = dacess.select_method(subjno, saveParams, "Text");
+                                            subjquery = "select distinct s.subtype_no,s.Batch,r.roll_no from Registration r ,subjectChooser s where r.Roll_No=s.roll_no and r.Current_Semester=s.semester and r.CC=0 and r.DelFlag=0 and r.Exam_Flag<>'Debar' and s.subject_no=@subject_no and batch_year=@batch_year and r.degree_code=@degree_code and s.semester=@sem " + secCondition + "";
+                                            ds = dacess.select_method(subjquery, saveParams, "Text");
                                             if (ds.Tables.Count > 0)
                                             {
                                                 if (ds.Tables[0].Rows.Count > 0)
                                                 {
-                                                    subjno = "insert into subjectChooser_New (semester,roll_no,subject_no,subtype_no,Batch,fromdate,todate) ";
-                                                    subjno += "(select s.semester,s.roll_no,s.subject_no,s.subtype_no,s.Batch,@fromdate as fromdate ,@fromdate as todate from Registration r ,subjectChooser s where r.Roll_No=s.roll_no and r.Current_Semester=s.semester and r.CC=0 and r.DelFlag=0 and r.Exam_Flag<>'Debar' and s.subject_no=@subject_no and batch_year=@batch_year and r.degree_code=@degree_code and s.semester=@sem " + secCondition + ")";
-                                                    dacess.insert_method(subjno, saveParams, "Text");
+                                                    subjquery = "insert into subjectChooser_New (semester,roll_no,subject_no,subtype_no,Batch,fromdate,todate) ";
+                                                    subjquery += "(select s.semester,s.roll_no,s.subject_no,s.subtype_no,s.Batch,@fromdate as fromdate ,@fromdate as todate from Registration r ,subjectChooser s where r.Roll_No=s.roll_no and r.Current_Semester=s.semester and r.CC=0 and r.DelFlag=0 and r.Exam_Flag<>'Debar' and s.subject_no=@subject_no and batch_year=@batch_year and r.degree_code=@degree_code and s.semester=@sem " + secCondition + ")";
+                                                    dacess.insert_method(subjquery, saveParams, "Text");
                                                     remSubAndStafAllocForDiffCae = true;
                                                 }
                                             }
                                         }
 
-                                        string currentSave = days[Convert.ToInt32(GetWeakDay(strday))];
-                                        string currentDayOrder = dayOrder[currentSave].ToString();
+                                        string currentDayName = days[Convert.ToInt32(GetWeakDay(strday))];
+                                        string currentDayOrder = dayOrder[currentDayName].ToString();
 
                                         string classFk = Convert.ToString(this.SpdInfo.Sheets[0].Cells[i, colno - 1].Tag).Trim();
                                         saveParams["tt_hour"] = i + 1;
                                         saveParams["tt_day"] = currentDayOrder;
                                         saveParams["classfk"] = classFk;
 
-                                        insertTTCC_Hour = " delete from TT_AlterTimetableDet where TT_Hour =@tt_hour and TT_Day=@tt_day and  TT_AlterDate=@fromdate and TT_ClassFk=@classfk";
-                                        dacess.insert_method(insertTTCC_Hour, saveParams, "Text");
+                                        delhourquery = " delete from TT_AlterTimetableDet where TT_Hour =@tt_hour and TT_Day=@tt_day and  TT_AlterDate=@fromdate and TT_ClassFk=@classfk";
+                                        dacess.insert_method(delhourquery, saveParams, "Text");
                                         if (opStaffSplit.Length > 2)
                                         {
                                             saveParams["tt_subno"] = opStaffSplit[0];

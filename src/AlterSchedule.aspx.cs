@@ -198,7 +198,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
             // slot, so it ends up holding the PK of the last slot found.
             DataRow rowadd = dtprocessed.NewRow();
             // Only Monday to Saturday are scanned. Sunday is never put into dtprocessed, even
-            // though the day array below lists it.
+            // though the day array above lists it.
             for (int dayval = 0; dayval < 6; dayval++)
             {
                 string dayid = string.Empty;
@@ -650,7 +650,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
                 pnlmultisubj.Visible = true;
                 string staffnames = string.Empty;
                 // Column 1 of the active FpSpread1 row holds a ';'-joined list. Each part becomes
-                // one checkbox item; the list is cleared first, so each part is listed once.
+                // one checkbox item; the list is cleared first, so no item of an earlier row stays.
                 staffnames = FpSpread1.Sheets[0].Cells[FpSpread1.Sheets[0].ActiveRow, 1].Value.ToString();
                 string[] splitstaff = staffnames.Split(new char[] { ';' });
                 chklistmultisubj.Items.Clear();
@@ -693,8 +693,8 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
         cellclick1 = true;
     }
     /// <summary>
-    /// Acts only after a cell click on column 0. The list is rebuilt from scratch from column 1 of
-    /// the clicked row.
+    /// Acts only after a cell click, which clears the list. On column 0 the list is rebuilt from
+    /// column 1 of the clicked row.
     /// </summary>
     protected void FpSpread1_SelectedIndexChanged(object sender, EventArgs e)
     {
@@ -744,7 +744,7 @@ public partial class ScheduleMOD_TT_AlterSchedule : System.Web.UI.Page, System.W
 
     /// <summary>
     /// Finds a Hashtable entry by comparing the key text, so 5 and "5" match. Returns null when
-    /// nothing matches and throws when key is null.
+    /// nothing matches and throws when key is null and the table is not empty.
     /// </summary>
     public object GetCorrespondingKey(object key, System.Collections.Hashtable hashTable)
     {

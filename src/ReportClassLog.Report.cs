@@ -28,7 +28,7 @@ public partial class ReportClassLog
             foreach (ListItem li in ddlsubject.Items)
                 if (li.Selected)
                     subjects[li.Value] = li.Text;
-            bool count = rdiobtndetailornot.SelectedValue == "Count";
+            bool countOnly = rdiobtndetailornot.SelectedValue == "Count";
             if (chosen.Count == 0)
             {
                 norecordlbl.Text = "Please Select The Criteria";
@@ -48,11 +48,11 @@ public partial class ReportClassLog
                 chosen.Add("NE");
             LoadClass();
             if (ddlformat.SelectedValue == "General")
-                Session["AbsenteeRt2"] = General(chosen, count);
+                Session["AbsenteeRt2"] = General(chosen, countOnly);
             if (ddlformat.SelectedValue == "Absentees" && optradio.Items[0].Selected)
-                Session["AbsenteeRt1"] = Daywise(chosen, count);
+                Session["AbsenteeRt1"] = Daywise(chosen, countOnly);
             if (ddlformat.SelectedValue == "Hourwise Absentees" || (ddlformat.SelectedValue == "Absentees" && optradio.Items[1].Selected))
-                Session["AbsenteeRt3"] = Hourwise(chosen, count, ddlformat.SelectedValue == "Hourwise Absentees" ? subjects : null);
+                Session["AbsenteeRt3"] = Hourwise(chosen, countOnly, ddlformat.SelectedValue == "Hourwise Absentees" ? subjects : null);
             int rows = 0;
             for (int i = 1; i <= 3; i++)
                 if (Session["AbsenteeRt" + i] != null)
@@ -135,14 +135,14 @@ public partial class ReportClassLog
     }
 
     // One row per date and student with a chosen code in some hour (or per date, the number of such students).
-    DataTable Daywise(List<string> chosen, bool count)
+    DataTable Daywise(List<string> chosen, bool countOnly)
     {
-        DataTable dt = count ? NewTable("Date", "No of Students") : NewTable("Date", "Roll No", "Student Name", "Hours");
+        DataTable dt = countOnly ? NewTable("Date", "No of Students") : NewTable("Date", "Roll No", "Student Name", "Hours");
         for (DateTime d = fromDate; d <= toDate; d = d.AddDays(1))
         {
             string date = d.ToString("dd/MM/yyyy");
             if (holidays.ContainsKey(d) && cbldisholy.Checked)
-                dt.Rows.Add(count ? new object[] { date, Holiday(d, 0) ?? Holiday(d, hours) } : new object[] { date, string.Empty, Holiday(d, 0) ?? Holiday(d, hours), string.Empty });
+                dt.Rows.Add(countOnly ? new object[] { date, Holiday(d, 0) ?? Holiday(d, hours) } : new object[] { date, string.Empty, Holiday(d, 0) ?? Holiday(d, hours), string.Empty });
             int marked = 0;
             foreach (DataRow st in students.Rows)
             {
@@ -156,20 +156,20 @@ public partial class ReportClassLog
                 if (list == string.Empty)
                     continue;
                 marked++;
-                if (!count)
+                if (!countOnly)
                     dt.Rows.Add(date, Convert.ToString(st["roll_no"]), Convert.ToString(st["stud_name"]), list);
             }
-            if (count && marked > 0)
+            if (countOnly && marked > 0)
                 dt.Rows.Add(date, marked);
         }
         return dt;
     }
 
     // One row per date and hour with the students marked with a chosen code (or their number); with subjects, only their hours.
-    DataTable Hourwise(List<string> chosen, bool count, Dictionary<string, string> subjects)
+    DataTable Hourwise(List<string> chosen, bool countOnly, Dictionary<string, string> subjects)
     {
-        DataTable dt = subjects == null ? NewTable("Date", "Hour", count ? "No of Students" : "Roll No")
-            : NewTable("Date", "Hour", "Subject", count ? "No of Students" : "Roll No");
+        DataTable dt = subjects == null ? NewTable("Date", "Hour", countOnly ? "No of Students" : "Roll No")
+            : NewTable("Date", "Hour", "Subject", countOnly ? "No of Students" : "Roll No");
         for (DateTime d = fromDate; d <= toDate; d = d.AddDays(1))
         {
             for (int h = 1; h <= hours; h++)
@@ -199,7 +199,7 @@ public partial class ReportClassLog
                         rolls.Add(Convert.ToString(st["roll_no"]));
                 if (rolls.Count == 0)
                     continue;
-                row.Add(count ? (object)rolls.Count : string.Join(", ", rolls.ToArray()));
+                row.Add(countOnly ? (object)rolls.Count : string.Join(", ", rolls.ToArray()));
                 dt.Rows.Add(row.ToArray());
             }
         }
@@ -207,14 +207,14 @@ public partial class ReportClassLog
     }
 
     // One row per student with a chosen code: the code of every date and hour (or the number of hours of each chosen code).
-    DataTable General(List<string> chosen, bool count)
+    DataTable General(List<string> chosen, bool countOnly)
     {
         DataTable dt = NewTable("Roll No", "Student Name");
-        for (DateTime d = fromDate; d <= toDate && !count; d = d.AddDays(1))
+        for (DateTime d = fromDate; d <= toDate && !countOnly; d = d.AddDays(1))
             for (int h = 1; h <= hours; h++)
                 if (Holiday(d, h) == null || cbldisholy.Checked)
                     dt.Columns.Add(d.ToString("dd/MM/yyyy") + " - " + h);
-        if (count)
+        if (countOnly)
             foreach (string code in chosen)
                 dt.Columns.Add(code);
         foreach (DataRow st in students.Rows)
@@ -228,20 +228,20 @@ public partial class ReportClassLog
                     string holiday = Holiday(d, h);
                     if (holiday != null)
                     {
-                        if (cbldisholy.Checked && !count)
+                        if (cbldisholy.Checked && !countOnly)
                             row.Add(holiday);
                         continue;
                     }
                     string code = Code(st, d, h);
                     if (chosen.Contains(code))
                         counts[code] = (counts.ContainsKey(code) ? counts[code] : 0) + 1;
-                    if (!count)
+                    if (!countOnly)
                         row.Add(code);
                 }
             }
             if (counts.Count == 0)
                 continue;
-            if (count)
+            if (countOnly)
                 foreach (string code in chosen)
                     row.Add(counts.ContainsKey(code) ? counts[code] : 0);
             dt.Rows.Add(row.ToArray());

@@ -130,8 +130,7 @@ public class AlterScheduleTests(StackFixture fx)
         await PickSubject(b, 0, "Data Structures");
         b.Check("chkmulstaff", true); await b.PostBack("chkmulstaff");
         Assert.Equal("Staff (2)", b.Doc.QuerySelector("[name$=txtmulstaff]").GetAttribute("value"));
-        // Browser posts "" for a ticked box without a value attribute, which the page reads as unticked: tick it again.
-        b.Check("chkmulstaff", true); b.Check("chkmullsstaff$1", false); await b.PostBack("chkmullsstaff$1");
+        b.Check("chkmullsstaff$1", false); await b.PostBack("chkmullsstaff$1");
         Assert.Equal("Staff (1)", b.Doc.QuerySelector("[name$=txtmulstaff]").GetAttribute("value"));
         b.Check("chkmullsstaff$1", true);
         await b.Click("btnmulstaff");
